@@ -1,0 +1,40 @@
+using System.IO;
+using System.Text;
+
+public class TranslationJsonConverter
+{
+    private string keysFilePath;
+    private string valuesFilePath;
+    private string outputFilePath;
+
+    public TranslationJsonConverter(string keysFilePath, string valuesFilePath, string outputFilePath)
+    {
+        this.keysFilePath = keysFilePath;
+        this.valuesFilePath = valuesFilePath;
+        this.outputFilePath = outputFilePath;
+    }
+
+    public void CreateJSONFile()
+    {
+        string[] lineKeysArray = File.ReadAllLines(keysFilePath);
+        string[] lineValuesArray = File.ReadAllLines(valuesFilePath);
+
+        StringBuilder mystring = new StringBuilder();
+        mystring.Append("{\"items\": [");
+
+        for (int i = 0; i < lineKeysArray.Length; i++)
+        {
+            string item = string.Format("{{\"key\":\"{0}\",\"value\":\"{1}\"}}", lineKeysArray[i], lineValuesArray[i]);
+            mystring.Append(item);
+            if(i < lineKeysArray.Length - 1)
+            {
+                mystring.Append(",");
+            }
+        }
+
+        mystring.Append("]}");
+        StreamWriter writer = File.CreateText(outputFilePath);
+        writer.Write(mystring.ToString());
+        writer.Dispose();
+    }
+}

@@ -1,0 +1,11 @@
+using GarbenixEGMapper;
+
+public class ControllerGeometryModel
+{
+    public ControllerModuleModel[] Modules { get; private set; }
+
+    public ControllerGeometryModel(ControllerModuleModel[] geometry)
+    {
+        Modules = geometry;
+    }
+}

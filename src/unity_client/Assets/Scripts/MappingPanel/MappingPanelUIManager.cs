@@ -1,0 +1,8 @@
+using UnityEngine;
+using Utils;
+
+//==============================================================================
+public class MappingPanelUIManager : BaseUIManager
+{
+
+}
