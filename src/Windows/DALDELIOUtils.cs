@@ -4,6 +4,8 @@ using UnityEngine;
 
 public class DALDELIOUtils
 {
+    public const int ESWAP_PRO_MODULES_COUNT = 3;
+
     private const uint kMaxDpadModulesAllowed = 1;
 
     private const uint kMaxFightingModulesAllowed = 1;

@@ -130,7 +130,7 @@ public class ProfileConfig
     /// Creates a deep-copy for the given profile object
     /// </summary>
     /// <param name="newIdentifier"></param>
-    public ProfileConfig Copy(bool newIdentifier)
+    public ProfileConfig Copy(bool newIdentifier = true)
     {
         ProfileConfig newProfile = new ProfileConfig();
 

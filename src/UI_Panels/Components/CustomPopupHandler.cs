@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Utils.DelegateUtils;
+using static Utils.DelegateUtils;
 
 /// <summary>
 /// Script for custom popup that are used to display menu related popups

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Position = Properties.Position;
-using SpecificPosition = Properties.SpecificPosition;
 using Utils;
 
 public class MappedImageComposer : MonoBehaviour {

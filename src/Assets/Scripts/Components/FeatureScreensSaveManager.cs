@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Utils;
-using Utils.DelegateUtils;
+using static Utils.DelegateUtils;
 
 /// <summary>
 /// Implementation class needed for factoring save logic

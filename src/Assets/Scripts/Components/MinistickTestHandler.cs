@@ -106,7 +106,7 @@ public class MinistickTestHandler : MonoBehaviour
     /// <summary>
     /// Called when the ministick has been modified
     /// </summary>
-    public void UpdateMinistickModificationSuffered(bool modified)
+    public void UpdateMinistickModificationSuffered(bool modified = true)
     {
         changesSuffered = modified;
     }

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils.DelegateUtils;
+using static Utils.DelegateUtils;
 
 /// <summary>
 /// The panel's show/hide animation class.

@@ -83,7 +83,7 @@ public class DALDELIOTest : MonoBehaviour
         System.UIntPtr reserved = System.UIntPtr.Zero;
 
 
-        System.UInt32 status = GarbenixEGMapper.TM_EG_API_InitializeLib(2, 2, out majorVer, out minnorVer, out buildNum, reserved, reserved);
+        System.UInt32 status = GarbenixEGMapper.TM_EG_API_InitializeLib(2, 2, ref majorVer, ref minnorVer, ref buildNum, reserved, reserved);
 
         Log("InitSDK -> " + status);
     }
@@ -127,7 +127,7 @@ public class DALDELIOTest : MonoBehaviour
         System.UIntPtr reserved = System.UIntPtr.Zero;
         System.UInt32 count = 0;
 
-        System.UInt32 status = GarbenixEGMapper.TM_EG_API_GetNumberOfConnectedSupportedDevices (out count, reserved, reserved);
+        System.UInt32 status = GarbenixEGMapper.TM_EG_API_GetNumberOfConnectedSupportedDevices (ref count, reserved, reserved);
         Debug.Log("TM_EG_API_GetNumberOfConnectedSupportedDevices -> " + status + ", ulNumConnectedDevices: " + count);
     }
 
@@ -137,7 +137,7 @@ public class DALDELIOTest : MonoBehaviour
         System.UInt32 index = System.UInt32.Parse(inputDeviceIndex.text);
 
         GarbenixEGMapper.TM_DEVICE_BASIC_CAPS deviceBasicInfo = default(GarbenixEGMapper.TM_DEVICE_BASIC_CAPS);
-        System.UInt32 status = GarbenixEGMapper.TM_EG_API_GetBasicDeviceCapsViaIndex(index, out deviceBasicInfo, reserved, reserved);
+        System.UInt32 status = GarbenixEGMapper.TM_EG_API_GetBasicDeviceCapsViaIndex(index, ref deviceBasicInfo, reserved, reserved);
         Log("TM_EG_API_GetBasicDeviceCapsViaIndex" + status + ", index: -> " + index +
             "\nFriendly name: " + deviceBasicInfo.FriendlyName +
             "\nMapping supported: " + deviceBasicInfo.MappingSupported +
@@ -154,7 +154,7 @@ public class DALDELIOTest : MonoBehaviour
         System.UInt32 index = 0;
         openedDeviceHandle = System.UIntPtr.Zero;
         System.UInt32 status = TM_EG_TMAPI_STATUS_SUCCESS;
-        status = GarbenixEGMapper.TM_EG_API_OpenDeviceViaIndex(index, controlChangeCallback, context, out openedDeviceHandle, reserved, reserved);
+        status = GarbenixEGMapper.TM_EG_API_OpenDeviceViaIndex(index, controlChangeCallback, context, ref openedDeviceHandle, reserved, reserved);
 
         Log("TM_EG_API_OpenDeviceViaIndex -> " + status + " ,index: " + index);
     }

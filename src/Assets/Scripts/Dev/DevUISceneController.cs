@@ -1,4 +1,4 @@
-using Utils.DelegateUtils;
+using static Utils.DelegateUtils;
 
 public class DevUISceneController : UnityEngine.MonoBehaviour
 {

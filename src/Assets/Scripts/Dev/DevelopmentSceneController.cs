@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Utils.DelegateUtils;
+using static Utils.DelegateUtils;
 
 public class DevelopmentSceneController : MonoBehaviour
 {

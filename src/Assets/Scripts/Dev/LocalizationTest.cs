@@ -20,7 +20,7 @@ public class LocalizationTest : MonoBehaviour
 
 	public void ChangeLanguage()
     {
-        LanguageItem newLanguage = null;
+        LanguageItem newLanguage = default;
 	    if(dropdownComp.value == (int)Language.ROMANIAN)
 	    {
             newLanguage = LanguageManager.AvailableLanguages[(int)Language.ROMANIAN];

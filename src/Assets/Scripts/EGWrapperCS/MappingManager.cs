@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using GarbenixEGMapper;
+using static GarbenixEGMapper;
 using UnityEngine;
 
 /// <summary>
@@ -1314,7 +1314,7 @@ public class MappingManager
     }
 
     //Regular tagging and clearing
-    public static bool ClearSlotTagsIfNeeded(ProfileConfig profile, bool loadAsPreviewWhenDone)
+    public static bool ClearSlotTagsIfNeeded(ProfileConfig profile, bool loadAsPreviewWhenDone = false)
     {
         DropMappings();
 

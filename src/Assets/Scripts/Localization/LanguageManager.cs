@@ -35,7 +35,7 @@ public class LanguageManager
 {
     const string languagesFileName = "Localization/languages.json";
 
-    public static LanguageSelectionType languageSelectionType = LanguageSelectionType.automatic;
+    public static LanguageConfig.LanguageSelectionTypeEnum languageSelectionType = LanguageConfig.LanguageSelectionTypeEnum.automatic;
 
     static bool _finishedLoading = false;
     static LanguageItem[] _availableLanguages;

@@ -52,7 +52,7 @@ public class ProfilesPanController : MonoBehaviour, IProfileElementHandler
 
     }
 
-    public void SelectProfile(string name, bool isSlot, bool activateSecondaryState)
+    public void SelectProfile(string name, bool isSlot, bool activateSecondaryState = false)
     {
         uiManager.SelectElement(name, isSlot, activateSecondaryState);
     }

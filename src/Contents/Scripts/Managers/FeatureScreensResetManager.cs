@@ -1,4 +1,4 @@
-using GarbenixEGMapper;
+using static GarbenixEGMapper;
 
 /// <summary>
 /// Handles the complexity of properly resetting a profile from within a feature screen.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils.DelegateUtils;
+using static Utils.DelegateUtils;
 
 [RequireComponent(typeof(CanvasGroup))]
 public class PopupsPanelController : MonoBehaviour
@@ -20,19 +20,19 @@ public class PopupsPanelController : MonoBehaviour
         this.activePopups = new HashSet<CustomPopupHandler>();
     }
 
-    public static void ShowCustomPopup(BasePopupModel popupModel, Boolean locksInteraction)
+    public static void ShowCustomPopup(BasePopupModel popupModel, Boolean locksInteraction = false)
     {
         PopupsPanelController.instance.blockInteractionGO.SetActive(locksInteraction);
         PopupsPanelController.instance.ShowCustomPopup(popupModel);
     }
 
-    public static void ShowCustomPopup(OneOptionPopupModel popupModel, Boolean locksInteraction)
+    public static void ShowCustomPopup(OneOptionPopupModel popupModel, Boolean locksInteraction = false)
     {
         PopupsPanelController.instance.blockInteractionGO.SetActive(locksInteraction);
         PopupsPanelController.instance.ShowCustomPopup(popupModel);
     }
 
-    public static void ShowCustomPopup(TwoOptionPopupModel popupModel, Boolean locksInteraction)
+    public static void ShowCustomPopup(TwoOptionPopupModel popupModel, Boolean locksInteraction = false)
     {
         PopupsPanelController.instance.blockInteractionGO.SetActive(locksInteraction);
         PopupsPanelController.instance.ShowCustomPopup(popupModel);
@@ -125,7 +125,7 @@ public class PopupsPanelController : MonoBehaviour
         HideCustomPopup(popupId);
     }
 
-    public static void ShowResetPopup(CanvasMainPanelsEnum screen, CallbackBlock<PopupButtonType, int> callback, bool locksInteraction, int popupId = 1302)
+    public static void ShowResetPopup(CanvasMainPanelsEnum screen, CallbackBlock<PopupButtonType, int> callback, bool locksInteraction = true, int popupId = 1302)
     {
         PopupsPanelController.instance.blockInteractionGO.SetActive(locksInteraction);
         string title = GetResetPopuptTitle(screen);

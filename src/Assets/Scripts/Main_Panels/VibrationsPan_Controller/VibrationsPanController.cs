@@ -1,5 +1,5 @@
 using System;
-using GarbenixEGMapper;
+using static GarbenixEGMapper;
 using UnityEngine;
 using Utils;
 

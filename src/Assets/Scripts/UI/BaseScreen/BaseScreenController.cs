@@ -4,7 +4,7 @@
 /// Defines basic model/entry point of the app
 /// </summary>
 
-using GarbenixEGMapper;
+using static GarbenixEGMapper;
 using UnityEngine;
 using System;
 using System.Linq;

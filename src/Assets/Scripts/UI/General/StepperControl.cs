@@ -24,7 +24,7 @@ public class StepperControl : MonoBehaviour
         UpdateValue(value, false);
     }
 
-    public void UpdateValue(int newValue, bool reportValueChange)
+    public void UpdateValue(int newValue, bool reportValueChange = true)
     {
         Value = (int)Mathf.Clamp(newValue, Range.x, Range.y);
         inputField.text = Value.ToString();

@@ -1,4 +1,4 @@
-using GarbenixEGMapper;
+using static GarbenixEGMapper;
 
 public class ControllerGeometryModel
 {

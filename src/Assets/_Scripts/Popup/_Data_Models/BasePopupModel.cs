@@ -7,11 +7,13 @@ public class BasePopupModel
     public string Description { get; protected set; }
     public int PopupID { get; protected set; }
 
-    public BasePopupModel(Sprite icon, string title, string description, int popupID)
+    public BasePopupModel(Sprite popupContent, string title, string description, int popupId)
     {
-        Icon = icon;
+        Icon = popupContent;
         Title = title;
         Description = description;
-        PopupID = popupID;
+        PopupID = popupId;
     }
+
+    public BasePopupModel(string titleText, string descriptionText, GarbenixEGMapper.TMUtils.DISPLAY_POPUP_TEXT buttonIcon) : this(null, titleText, descriptionText, (int)buttonIcon) { }
 }

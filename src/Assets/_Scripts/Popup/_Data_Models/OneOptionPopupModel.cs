@@ -7,17 +7,17 @@ public class OneOptionPopupModel : BasePopupModel
     public DelegateUtils.CallbackBlock<PopupButtonType, int> Callback {get; protected set;}
     public bool AutoHide { get; protected set; }
 
-    public OneOptionPopupModel(Sprite icon, 
+    public OneOptionPopupModel(Sprite popupContent, 
                                 string title, 
                                 string description, 
-                                int popupID, 
-                                string optionText, 
-                                bool autoHide, 
-                                DelegateUtils.CallbackBlock<PopupButtonType, int> callback):
-                                base(icon, title, description, popupID)
+                                int popupId, 
+                                string buttonTitle, 
+                                bool darkMode, 
+                                DelegateUtils.CallbackBlock<PopupButtonType, int> buttonCallback):
+                                base(popupContent, title, description, popupId)
     {
-        OptionText = optionText;
-        Callback = callback;
-        AutoHide = autoHide;
+        OptionText = buttonTitle;
+        Callback = buttonCallback;
+        AutoHide = darkMode;
     }
 }

@@ -8,19 +8,19 @@ public class TwoOptionPopupModel : BasePopupModel
     public DelegateUtils.CallbackBlock<PopupButtonType, int> Callback {get; protected set;}
     public bool AutoHide { get; protected set; }
 
-    public TwoOptionPopupModel(Sprite icon, 
+    public TwoOptionPopupModel(Sprite popupContent, 
                                 string title, 
                                 string description, 
-                                int popupID, 
-                                string leftOptionText, 
-                                string rightOptionText, 
-                                bool autoHide, 
-                                DelegateUtils.CallbackBlock<PopupButtonType, int> callback):
-                                base(icon, title, description, popupID)
+                                int popupId, 
+                                string buttonLeftTitle, 
+                                string buttonRightTitle, 
+                                bool darkMode, 
+                                DelegateUtils.CallbackBlock<PopupButtonType, int> buttonCallback):
+                                base(popupContent, title, description, popupId)
     {
-        LeftOptionText = leftOptionText;
-        RightOptionText = rightOptionText;
-        Callback = callback;
-        AutoHide = autoHide;
+        LeftOptionText = buttonLeftTitle;
+        RightOptionText = buttonRightTitle;
+        Callback = buttonCallback;
+        AutoHide = darkMode;
     }
 }

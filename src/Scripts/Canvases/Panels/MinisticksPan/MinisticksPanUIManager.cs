@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GarbenixEGMapper;
+using static GarbenixEGMapper;
 
 using static GarbenixEGMapper.TMUtils;
 
@@ -129,6 +129,6 @@ public class MinisticksPanUIManager : BaseUIManager
         rightMinistickTester.UpdateMinistickModificationSuffered();
 
         settingsHandler.Setup(curve);
-        testhandler.Setup(v_min: short.MinValue, v_max: short.MaxValue, sense, dsmode, MinistickTestStyle.CurveRepresentation);
+        testhandler.Setup(lowerStickLimit: short.MinValue, upperStickLimit: short.MaxValue, sense, dsmode, MinistickTestStyle.CurveRepresentation);
     }
 }

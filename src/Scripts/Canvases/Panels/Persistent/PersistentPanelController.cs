@@ -3,7 +3,7 @@ using TMUtils = GarbenixEGMapper.TMUtils;
 using System.Collections;
 using System.Globalization;
 using UnityEngine;
-using Utils.DelegateUtils;
+using static Utils.DelegateUtils;
 
 /// <summary>
 /// Coordinates the action of the buttons in the peristent panel.

@@ -3,7 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Xml;
 using Ookii.Dialogs;
-using GarbenixEGMapper;
+using static GarbenixEGMapper;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;

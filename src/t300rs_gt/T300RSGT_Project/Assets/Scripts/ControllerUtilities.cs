@@ -5,6 +5,16 @@ using System.Collections.Generic;
 // PROJECT SPECIFIC
 public class ControllerUtilities
 {
+    public const uint UnassignedControlId = DALDELIOConstants.CONTROL_ID_MASK_BUTTON_INACTIVE;
+    public const uint MotorLeftControlId = DALDELIOConstants.CONTROL_ID_MOTOR_LEFT;
+    public const uint MotorRightControlId = DALDELIOConstants.CONTROL_ID_MOTOR_RIGHT;
+    public const uint TriggerLeftControlId = DALDELIOConstants.CONTROL_ID_AXIS_LEFT_TRIGGER;
+    public const uint TriggerRightControlId = DALDELIOConstants.CONTROL_ID_AXIS_RIGHT_TRIGGER;
+    public const uint MinistickLeftXControlId = DALDELIOConstants.CONTROL_ID_AXIS_LEFT_MINISTICK_X;
+    public const uint MinistickLeftYControlId = DALDELIOConstants.CONTROL_ID_AXIS_LEFT_MINISTICK_Y;
+    public const uint MinistickRightXControlId = DALDELIOConstants.CONTROL_ID_AXIS_RIGHT_MINISTICK_X;
+    public const uint MinistickRightYControlId = DALDELIOConstants.CONTROL_ID_AXIS_RIGHT_MINISTICK_Y;
+
     public static bool IsGeometryTheSame(ControllerGeometryModel geometry1, ControllerGeometryModel geometry2)
     {
         if (geometry1.Modules.Length != geometry2.Modules.Length)

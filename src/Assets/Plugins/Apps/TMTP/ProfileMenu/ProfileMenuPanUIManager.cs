@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Utils.DelegateUtils;
+using static Utils.DelegateUtils;
 
 [RequireComponent(typeof(PanelExpandAnimator))]
 public class ProfileMenuPanUIManager : MonoBehaviour

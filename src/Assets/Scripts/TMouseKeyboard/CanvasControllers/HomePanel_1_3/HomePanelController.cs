@@ -529,7 +529,7 @@ public class HomePanelController : BaseScreenController, IHomePanelActions, IHom
     {
         ProfilesManager.ProfileError error = ProfilesManager.IsNewProfileNameValid(profileName);
 
-        if(error == ProfilesManager.ProfileError.NoError) // No error
+        if(error == ProfilesManager.ProfileError.None) // No error
         {
             ProfileConfig newProfile = ProfilesManager.CreateNewProfile(profileName);
             ProfilesManager.SaveProfile(newProfile, delegate (bool success) {
@@ -546,7 +546,7 @@ public class HomePanelController : BaseScreenController, IHomePanelActions, IHom
     {
         ProfilesManager.ProfileError error = ProfilesManager.IsNewProfileNameValid(profileName);
         
-        if(error == ProfilesManager.ProfileError.NoError) // No error
+        if(error == ProfilesManager.ProfileError.None) // No error
         {
             ProfileConfig newProfile = Profile.Copy();
             newProfile.Rename(profileName);
@@ -581,7 +581,7 @@ public class HomePanelController : BaseScreenController, IHomePanelActions, IHom
     public void RenameProfileAction(string newProfileName)
     {
         ProfilesManager.ProfileError error = ProfilesManager.IsNewProfileNameValid(newProfileName);
-        if(error == ProfilesManager.ProfileError.NoError) // No error
+        if(error == ProfilesManager.ProfileError.None) // No error
         {
             ProfilesManager.RenameProfile(Profile, newProfileName, delegate (bool success, string oldPofileName, string currentProfileName) {
                 OnRenameProfileCompletion(success, oldPofileName, currentProfileName); // No error, proceed

@@ -1,3 +1,4 @@
+using static GarbenixEGMapper;
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Globalization;
 using System.Runtime.InteropServices.ComTypes;
-using GarbenixEGMapper;
+using static GarbenixEGMapper;
 
 
 [RequireComponent(typeof(SettingsPanelUIManager))]

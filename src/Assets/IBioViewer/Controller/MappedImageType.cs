@@ -1,0 +1,8 @@
+/// <summary>
+/// Kind of controller map composed by a MappedImageComposer
+/// </summary>
+public enum MappedImageType
+{
+    Full,
+    Zoomed
+}

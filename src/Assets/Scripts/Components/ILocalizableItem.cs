@@ -1,0 +1,10 @@
+/// <summary>
+/// An item whose text follows the current language
+/// </summary>
+public interface ILocalizableItem
+{
+    LocalizedItemHandler LocalizationHandler();
+    string LocalizedString();
+    void ListenLanguageChangeEvent();
+    void UnlistenLanguageChangeEvent();
+}

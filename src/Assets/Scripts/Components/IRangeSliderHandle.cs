@@ -1,0 +1,7 @@
+/// <summary>
+/// Receives the moves of a range slider handle
+/// </summary>
+public interface IRangeSliderHandle
+{
+    void DidChangeValue();
+}

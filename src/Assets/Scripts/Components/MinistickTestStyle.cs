@@ -1,0 +1,8 @@
+/// <summary>
+/// How a MinistickTestHandler shows the ministick test
+/// </summary>
+public enum MinistickTestStyle
+{
+    FreeStyle,
+    CurveRepresentation
+}

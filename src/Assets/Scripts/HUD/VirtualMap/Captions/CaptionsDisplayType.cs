@@ -1,0 +1,7 @@
+/// <summary>
+/// Which captions a MapCaptionsManager displays
+/// </summary>
+public enum CaptionsDisplayType
+{
+    OnlyChanged
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Receives the selection of a VibrationSettingsHandler
+/// </summary>
+public interface IVibrationSettingsHandler
+{
+    void OnSelect(VibrationSettingsHandler handler);
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Navigation between the connected controllers and the controller sides on the home panel
+/// </summary>
+public interface IHomePanelNavigation
+{
+    void OnNavigateNextAction();
+    void OnNavigatePreviousAction();
+    bool HasPreviousNavigation();
+    bool HasNextNavigation();
+    void OnSwitchControllerSideAction();
+}

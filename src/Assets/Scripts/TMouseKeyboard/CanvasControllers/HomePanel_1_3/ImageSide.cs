@@ -1,0 +1,12 @@
+/// <summary>
+/// Side of the controller shown by an image
+/// </summary>
+public enum ImageSide
+{
+    None,
+    Invalid,
+    Front,
+    Back,
+    Left,
+    Right
+}

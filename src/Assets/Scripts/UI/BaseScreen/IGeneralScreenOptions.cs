@@ -1,0 +1,6 @@
+/// <summary>
+/// Options available from any screen
+/// </summary>
+public interface IGeneralScreenOptions {
+        void ReturnHome();
+}

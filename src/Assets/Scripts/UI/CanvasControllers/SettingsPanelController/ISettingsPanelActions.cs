@@ -1,0 +1,6 @@
+/// <summary>
+/// Actions of the settings panel
+/// </summary>
+public interface ISettingsPanelActions {
+	void OnUpdateAction(SettingsPanelController.SettingsVersionType type);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Receives the actions of a MappingPairHandler
+/// </summary>
+public interface IMappingPairHandler
+{
+    void OnPhysicalButtonAction(MappingPairHandler sender);
+}

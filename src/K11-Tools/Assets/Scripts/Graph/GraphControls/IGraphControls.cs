@@ -1,0 +1,7 @@
+/// <summary>
+/// Receives the value changes of a GraphControlsHandler
+/// </summary>
+public interface IGraphControls
+{
+    void GraphControlsDidChangeValues(GraphControlsHandler handler);
+}

@@ -1,0 +1,4 @@
+// Namespace imported by ImageMappingUtilities (using ColliderRectsHelpers;); no type is declared in it.
+namespace ColliderRectsHelpers
+{
+}

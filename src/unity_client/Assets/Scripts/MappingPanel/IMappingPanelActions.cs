@@ -1,0 +1,7 @@
+/// <summary>
+/// Actions of the mapping panel
+/// </summary>
+public interface IMappingPanelActions
+{
+    void OnForegroundOverlayTap();
+}
