@@ -11,7 +11,7 @@ using UnityEngine;
 
 public static class ExampleScene
 {
-    const int kFillDepth = 4;
+    const int kFillDepth = 5;
 
     public static readonly Type[] MainScreens =
     {
@@ -54,8 +54,52 @@ public static class ExampleScene
         SetSprites((ImagesManager)Add(typeof(ImagesManager), "ImagesManager"));
 
         Wire(root, mainObjects);
+        WireFeatureScreens(canvas);
         root.SetActive(true);
         return root;
+    }
+
+    // Ministicks, Triggers and Vibrations screens: the scene's persistent event calls (curve, range
+    // slider and intensity slider to the screen's actions handler), one StepperControl per stepper,
+    // the square dead zone toggles' label, the range sliders' handles and bounds, the gauges' arcs.
+    static void WireFeatureScreens(CanvasUIManager canvas)
+    {
+        var ministicks = (MinisticksPanController)canvas.mainScreenControllers[2];
+        var triggers = (TriggersPanController)canvas.mainScreenControllers[3];
+        var vibrations = (VibrationsPanController)canvas.mainScreenControllers[4];
+        var m = ministicks.panelManager; var ma = ministicks.GetComponent<MinisticksPanActionsHandler>();
+        m.leftMinistickHandler.onDidChangeCurveEvent.AddListener(() => ma.OnLeftMinistickDidChangeSlope(m.leftMinistickHandler));
+        m.rightMinistickHandler.onDidChangeCurveEvent.AddListener(() => ma.OnRightMinistickDidChangeSlope(m.rightMinistickHandler));
+        foreach (var tester in new[] { m.leftMinistickTester, m.rightMinistickTester })
+            new GameObject("Label").AddComponent<UnityEngine.UI.Text>().transform.SetParent(tester.squareDeadzone.transform);
+        foreach (var steppers in ministicks.GetComponentsInChildren<SteppersHandler>(true))
+        {
+            var stepper = new GameObject("Stepper").AddComponent<StepperControl>();
+            stepper.transform.SetParent(steppers.transform);
+            SceneBuilder.FillSerializedFields(stepper);
+            steppers.stepperControls = new[] { stepper };
+        }
+        var t = triggers.panelManager; var ta = triggers.GetComponent<TriggersPanActionsHandler>();
+        t.leftTriggerHandler.rangeSlider.onValueChangedEvent.AddListener(() => ta.OnLeftSliderDidChangeValue(t.leftTriggerHandler));
+        t.rightTriggerHandler.rangeSlider.onValueChangedEvent.AddListener(() => ta.OnRightSliderDidChangeValue(t.rightTriggerHandler));
+        foreach (var slider in new[] { t.leftTriggerHandler.rangeSlider, t.rightTriggerHandler.rangeSlider })
+        {
+            RangeSliderHandleHandler low = slider.leftHandleHandler, high = slider.rightHandleHandler;
+            low.isLeftHandle = true;
+            low.otherHandleTransf = high.transform; high.otherHandleTransf = low.transform;
+            high.sliderLeftBoundTransf = low.sliderLeftBoundTransf; high.sliderRightBoundTransf = low.sliderRightBoundTransf;
+            low.sliderLeftBoundTransf.SetParent(slider.transform); low.sliderRightBoundTransf.SetParent(slider.transform);
+            low.sliderRightBoundTransf.localPosition = new Vector3(100f, 0f, 0f);
+        }
+        foreach (var gauge in new[] { t.leftTriggerFeedback, t.rightTriggerFeedback })
+        {
+            gauge.arcStartPoint.anchoredPosition = new Vector2(0f, 100f);
+            gauge.arcControlPoint.anchoredPosition = new Vector2(100f, 0f);
+            gauge.arcEndPoint.anchoredPosition = new Vector2(0f, -100f);
+        }
+        var v = vibrations.panelManager; var va = vibrations.GetComponent<VibrationsPanActionsHandler>();
+        v.leftHandler.intensitySlider.onValueChanged.AddListener(_ => va.OnLeftSliderDidChangeValue(v.leftHandler));
+        v.rightHandler.intensitySlider.onValueChanged.AddListener(_ => va.OnRightSliderDidChangeValue(v.rightHandler));
     }
 
     static void SetSprites(ImagesManager images)
