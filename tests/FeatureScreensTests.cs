@@ -102,6 +102,43 @@ public class FeatureScreensTests
         }
     }
 
+    [Fact]
+    public void MinisticksRollbackAndResetBringBackCurveAndSquareDeadzone()
+    {
+        using (new App().Started())
+        {
+            var screen = Open<MinisticksPanController>(p => p.OnMiniSticksAction());
+            MinisticksPanUIManager ui = screen.panelManager;
+            int lower = ui.leftMinistickHandler.ResponseCurve.lower;
+            ui.leftMinistickHandler.graphControlsHandler.centerStepperHandler.stepperControls[0].OnIncreaseButtonAction();
+            ui.leftMinistickTester.squareDeadzone.isOn = true;
+            screen.OnLeftSquareDeadzoneClick();
+            for (int i = 0; i < 2; i++)   // a second rollback, with nothing changed, changes nothing
+            {
+                Bar.OnRollbackButton();
+                App.Frames(2);
+                MappingManager.GetPreviewMinisticksSlopePoints(out Vector2[] left, out _, out _);
+                Assert.Equal(lower, (int)left[0].x);
+                Assert.False(ui.leftMinistickTester.squareDeadzone.isOn);
+                Assert.Equal(TM_DEVICE_MINISTICK_SENSITIVITY.MINISTICK_SENSITIVITY_STANDARD, Sensitivity(TM_DEVICE_MINISTICK.MINISTICK_LEFT));
+            }
+
+            ui.leftMinistickHandler.graphControlsHandler.centerStepperHandler.stepperControls[0].OnIncreaseButtonAction();
+            ui.leftMinistickTester.squareDeadzone.isOn = true;
+            screen.OnLeftSquareDeadzoneClick();
+            Bar.OnSaveButton();
+            Popup(1202).OnButtonAction(0);
+            Bar.OnResetButton();
+            App.Frames(2);
+            Popup(1302).OnButtonAction((int)PopupButtonType.Right);
+            App.Frames(2);
+            Assert.Equal((uint)lower, Stored().AxisMappingStates[0].AxisMappingState[0].PointA.xValue);
+            Assert.Equal(lower, ui.leftMinistickHandler.ResponseCurve.lower);
+            Assert.Equal(TM_DEVICE_MINISTICK_SENSITIVITY.MINISTICK_SENSITIVITY_STANDARD, Sensitivity(TM_DEVICE_MINISTICK.MINISTICK_LEFT));
+            Assert.False(ui.leftMinistickTester.squareDeadzone.isOn);
+        }
+    }
+
     static FeatureSpecificActionsHandler Bar => App.Get<FeatureSpecificActionsHandler>();
 
     static T Open<T>(System.Action<PersistentPanelController> sideBarAction) where T : BaseScreenController

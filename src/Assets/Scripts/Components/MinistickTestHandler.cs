@@ -106,7 +106,7 @@ public class MinistickTestHandler : MonoBehaviour
     /// <summary>
     /// Called when the ministick has been modified
     /// </summary>
-    public void UpdateMinistickModificationSuffered(bool modified = true)
+    public void UpdateMinistickModificationSuffered(bool modified = false)
     {
         changesSuffered = modified;
     }
