@@ -49,7 +49,7 @@ public class FeatureScreensTests
         using (new App().Started())
         {
             TriggersPanUIManager ui = Open<TriggersPanController>(p => p.OnTriggersAction()).panelManager;
-            ui.leftTriggerHandler.rangeSlider.leftHandleHandler.OnDrag(new PointerEventData(null) { position = new Vector2(20f, 0f) });
+            Drag(ui.leftTriggerHandler, 20f);
             MappingManager.GetPreviewTriggersSlopePoints(out Vector2[] left, out Vector2[] right, out bool ok);
             Assert.True(ok);
             Assert.Equal(51f, left[0].x);
@@ -138,6 +138,52 @@ public class FeatureScreensTests
             Assert.False(ui.leftMinistickTester.squareDeadzone.isOn);
         }
     }
+
+    [Fact]
+    public void TriggersAndVibrationsRollbackAndResetOnlyTheirOwnGroup()
+    {
+        using (new App().Started())
+        {
+            TriggersPanUIManager triggers = Open<TriggersPanController>(p => p.OnTriggersAction()).panelManager;
+            Drag(triggers.leftTriggerHandler, 20f);
+            Bar.OnRollbackButton();
+            MappingManager.GetPreviewTriggersSlopePoints(out Vector2[] left, out _, out _);
+            Assert.Equal(0f, left[0].x);
+            Assert.Equal(0f, triggers.leftTriggerHandler.ActiveZone.x);
+            Drag(triggers.leftTriggerHandler, 20f);
+            Bar.OnSaveButton();
+            Popup(1202).OnButtonAction(0);
+
+            VibrationsPanUIManager vibrations = Open<VibrationsPanController>(p => p.OnVibrationsAction()).panelManager;
+            vibrations.leftHandler.intensitySlider.value = 100f;
+            Bar.OnRollbackButton();
+            MappingManager.GetPreviewVibrationsIntensities(out uint leftMotor, out _, out _);
+            Assert.Equal(255u, leftMotor);
+            Assert.Equal(255f, vibrations.leftHandler.VibrationIntensity);
+            vibrations.leftHandler.intensitySlider.value = 100f;
+            Bar.OnSaveButton();
+            Popup(1202).OnButtonAction(0);
+            Bar.OnResetButton();
+            App.Frames(2);
+            Popup(1302).OnButtonAction((int)PopupButtonType.Right);
+            App.Frames(2);
+            Assert.Equal(255u, Stored().MotorMappingStates[0].MotorMappingStates[0].PointB.yValue);
+            Assert.Equal(255f, vibrations.leftHandler.VibrationIntensity);
+            Assert.Equal(51u, Stored().AxisMappingStates[4].AxisMappingState[0].PointA.xValue);
+
+            triggers = Open<TriggersPanController>(p => p.OnTriggersAction()).panelManager;
+            Bar.OnResetButton();
+            App.Frames(2);
+            Popup(1302).OnButtonAction((int)PopupButtonType.Right);
+            App.Frames(2);
+            Assert.Equal(0u, Stored().AxisMappingStates[4].AxisMappingState[0].PointA.xValue);
+            Assert.Equal(0f, triggers.leftTriggerHandler.ActiveZone.x);
+        }
+    }
+
+    // The user drags a trigger's lower handle to a point of its slider (0..100 across).
+    static void Drag(TriggerSettingsHandler trigger, float x) =>
+        trigger.rangeSlider.leftHandleHandler.OnDrag(new PointerEventData(null) { position = new Vector2(x, 0f) });
 
     static FeatureSpecificActionsHandler Bar => App.Get<FeatureSpecificActionsHandler>();
 

@@ -207,7 +207,7 @@ public class VibrationsPanController : BaseScreenController, IFeatureSpecificAct
     {
         if (success)
         {
-            if (featureOption == FeatureOption.Reset || featureOption == FeatureOption.Duplicate)
+            if (featureOption == FeatureOption.Reset || featureOption == FeatureOption.Duplicate || featureOption == FeatureOption.Rollback)
             {
                 Load();
             }
