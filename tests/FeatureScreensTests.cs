@@ -44,6 +44,36 @@ public class FeatureScreensTests
     }
 
     [Fact]
+    public void MinisticksSquareDeadzoneOfACustomProfileGoesToItsFileNotToTheSlot()
+    {
+        using (new App().Started())
+        {
+            bool created = false;
+            ProfilesManager.SaveProfile(ProfilesManager.CreateNewProfile("Mine"), ok => created = ok);
+            Assert.True(App.Until(() => created));
+            var screen = Open<MinisticksPanController>(p => p.OnMiniSticksAction());
+            MinisticksPanUIManager ui = screen.panelManager;
+            ui.profileDropdown.OnDidSelectOption(2);
+            Assert.True(App.Until(() => screen.Profile.Name == "Mine"));
+            ui.rightMinistickTester.squareDeadzone.isOn = true;
+            screen.OnRightSquareDeadzoneClick();
+            Bar.OnSaveButton();
+            Assert.True(App.Until(() => Popup(1202) != null));
+            byte[] data = System.IO.File.ReadAllBytes(ProfileUtils.StorePath("Mine"));
+            var stored = ProfileUtils.FromData(ref data).MappingState;
+            Assert.Equal((0u, 1u), (stored.LeftSquareDeadzone, stored.RightSquareDeadzone));
+            Assert.Equal(TM_DEVICE_MINISTICK_SENSITIVITY.MINISTICK_SENSITIVITY_STANDARD, Sensitivity(TM_DEVICE_MINISTICK.MINISTICK_RIGHT));
+
+            Popup(1202).OnButtonAction(0);
+            App.Get<PersistentPanelController>().OnHomeAction();
+            App.Frames(5);
+            ui = Open<MinisticksPanController>(p => p.OnMiniSticksAction()).panelManager;
+            Assert.True(ui.rightMinistickTester.squareDeadzone.isOn);
+            Assert.False(ui.leftMinistickTester.squareDeadzone.isOn);
+        }
+    }
+
+    [Fact]
     public void TriggersActiveZoneGaugeDuplicateAndSaveReachTheController()
     {
         using (new App().Started())
