@@ -65,8 +65,7 @@ public class FeatureScreensTests
             Assert.Equal(TM_DEVICE_MINISTICK_SENSITIVITY.MINISTICK_SENSITIVITY_STANDARD, Sensitivity(TM_DEVICE_MINISTICK.MINISTICK_RIGHT));
 
             Popup(1202).OnButtonAction(0);
-            App.Get<PersistentPanelController>().OnHomeAction();
-            App.Frames(5);
+            Assert.NotNull(Open<HomePanelController>(p => p.OnHomeAction()));
             ui = Open<MinisticksPanController>(p => p.OnMiniSticksAction()).panelManager;
             Assert.True(ui.rightMinistickTester.squareDeadzone.isOn);
             Assert.False(ui.leftMinistickTester.squareDeadzone.isOn);
