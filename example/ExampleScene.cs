@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class ExampleScene
 {
@@ -45,7 +46,7 @@ public static class ExampleScene
         canvas.mainScreenControllers = MainScreens.Select(t => (BaseScreenController)Add(t, t.Name, canvas, false)).ToArray();
         var options = Add(typeof(OptionsListController), "OptionsList", canvas);
         var contents = Add(typeof(OptionContentController), "OptionContent", options);
-        Add(typeof(LanguagesPanelController), "LanguagesPanel", contents, false);
+        var languagesPanel = Add(typeof(LanguagesPanelController), "LanguagesPanel", contents, false);
         Add(typeof(BackgroundOptionsPanelController), "BackgroundOptionsPanel", contents, false);
         Add(typeof(HelpOptController), "HelpPanel", contents, false);
         Add(typeof(PopupsPanelController), "PopupsPanel", canvas);
@@ -53,7 +54,21 @@ public static class ExampleScene
         Add(typeof(PrefabReferenceManager), "PrefabReferenceManager");
         SetSprites((ImagesManager)Add(typeof(ImagesManager), "ImagesManager"));
 
+        // Options and settings controls: the option contents, the option buttons, one language item per
+        // shipped language, the home button's localized label; the update buttons' labels under their buttons.
+        ((OptionContentController)contents).optionContent = contents.GetComponentsInChildren<BaseOptionContent>(true);
+        foreach (OptionType type in new[] { OptionType.ChangeLanguage, OptionType.ChangeBackground, OptionType.Help })
+            ((OptionButtontHandler)Add(typeof(OptionButtontHandler), type + "Button", options)).type = type;
+        for (int i = 0; i < 2; i++) Add(typeof(LanguageItemDisplayHandler), "LanguageItem" + i, languagesPanel);
+        Add(typeof(LocalizedText), "HomeButtonText", persistent).gameObject.AddComponent<Text>().GetComponent<LocalizedItemHandler>().textString = "home";
         Wire(root, mainObjects);
+        var settingsUI = canvas.GetComponentsInChildren<SettingsPanelUIManager>(true)[0];
+        settingsUI.firmwareButtonText.transform.SetParent(settingsUI.updateFWButton.transform);
+        settingsUI.appButtonText.transform.SetParent(settingsUI.updateDriverButton.transform);
+        ThemeItemHandler themeItem = root.GetComponentsInChildren<PrefabReferenceManager>(true)[0].prefabThemeItem;
+        Image hoverHighlight = new GameObject("HoverHighlight").AddComponent<Image>();
+        hoverHighlight.transform.SetParent(themeItem.transform);
+        themeItem.GetComponent<HoverActivator>().targetComp = hoverHighlight;
         root.SetActive(true);
         return root;
     }

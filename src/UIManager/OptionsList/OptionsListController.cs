@@ -7,6 +7,11 @@ public class OptionsListController : MonoBehaviour, IOptionsListActions
     public OptionsListUIManager uiManager;
     public OptionContentController optionContentController;
 
+    void Start()
+    {
+        Setup();
+    }
+
 	public void Setup()
     {
         SetupPanel();

@@ -38,7 +38,7 @@ public class PersistentPanelController : MonoBehaviour, IPersistentPanelActions,
         if (isXbox)
             StartCoroutine(DownloadXML(xboxXMLURL));
         else
-            StartCoroutine(DownloadXML(ps4XMLURL));
+            ((MasterController)FindObjectOfType(typeof(MasterController))).StartCoroutine(DownloadXML(ps4XMLURL));
 
     }
 

@@ -287,7 +287,7 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 						}
 						
 						
-					} else if (lastLineEvaluated.Contains ("succesfully") || lastLineEvaluated.Contains ("error")) {
+					} else if (lastLineEvaluated.Contains ("successfully") || lastLineEvaluated.Contains ("error")) {
 						panelManager.FirmwareProgressBar.value = 1;
 						
 						break;

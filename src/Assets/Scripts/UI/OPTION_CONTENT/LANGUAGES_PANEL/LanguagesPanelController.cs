@@ -15,7 +15,10 @@ public class LanguagesPanelController : BaseOptionContent {
         }
 
         protected override void ShowContent() {
-
+                LanguageItemDisplayHandler[] items = GetComponentsInChildren<LanguageItemDisplayHandler>(true);
+                for (int i = 0; i < items.Length; i++) {
+                        items[i].Setup(LanguageManager.AvailableLanguages[i].value, LanguageManager.AvailableLanguages[i].key);
+                }
         }
 
         protected override void HideContent() {
