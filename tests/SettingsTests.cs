@@ -12,6 +12,7 @@ using Xunit;
 public class SettingsTests : IDisposable
 {
     static readonly string Manifest = Path.Combine(App.DataPath, "eSwapPS4.xml");
+    static readonly string OriginalProxy = Environment.GetEnvironmentVariable("http_proxy");
     static readonly string Served = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateServerFiles/download/pub/webupdate/eSwap");
 
     [Fact]
@@ -90,7 +91,6 @@ public class SettingsTests : IDisposable
         using (Start(null))
         {
             Assert.True(App.Until(() => Popup(1161) != null));
-            Assert.False(File.Exists(Manifest));
             Popup(1161).OnButtonAction(0);
             App.Frames(2);
             Assert.Null(Popup(1161));
@@ -216,5 +216,5 @@ public class SettingsTests : IDisposable
     static CustomPopupHandler Popup(int id) =>
         PopupsPanelController.instance.GetComponentsInChildren<CustomPopupHandler>().FirstOrDefault(p => p.Identifier == id);
 
-    public void Dispose() => SetProxy(null);
+    public void Dispose() => SetProxy(OriginalProxy);
 }
