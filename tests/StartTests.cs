@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -35,4 +38,116 @@ public class StartTests
             Assert.True(App.Get<PersistentPanelController>().gameObject.activeSelf);
         }
     }
+
+    // J2: started without the driver library, the no-driver panel shows its driver-not-found popup.
+    [Fact]
+    public void WithoutTheDriverLibraryTheDriverNotFoundPopupShows()
+    {
+        string lib = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libTmEGThrustmapper.so");
+        File.Move(lib, lib + ".away");
+        try
+        {
+            using (new App())
+            {
+                App.Frames(5);
+                Assert.False(GarbenixEGMapper.LibraryExists());
+                NoDriverPanController noDriver = App.Get<NoDriverPanController>();
+                Assert.Equal((int)GarbenixEGMapper.TMUtils.DISPLAY_POPUP_TEXT.POPUP_INSTALL_DRIVER, noDriver.popupHandler.Identifier);
+                Assert.Equal(LocalizationManager.GetLocalizedValue("Driver not found", true), noDriver.popupHandler.titleText.text);
+            }
+        }
+        finally { File.Move(lib + ".away", lib); }
+    }
+
+    // J2: a driver that answers its init with the incompatible-version status gives the incompatible-library popup.
+    [Fact]
+    public void AnIncompatibleDriverGivesTheIncompatibleLibraryPopup()
+    {
+        Environment.SetEnvironmentVariable("TM_STUB_INIT_STATUS", "8204");
+        try
+        {
+            using (new App().Started())
+                Assert.Contains((int)GarbenixEGMapper.TMUtils.DISPLAY_POPUP_TEXT.POPUP_CONTINUE_NO_KEYBOARD, Popups());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TM_STUB_INIT_STATUS", null);
+            // The wrapper keeps its init error for the process's life: the next test is a new run of the program.
+            typeof(DALDELIOWrapper).GetField("initErrorCode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0u);
+        }
+    }
+
+    // J3: none at start, two controllers, outdated firmware (once), unplug, the controller back, module swap.
+    [Fact]
+    public void PluggingControllersShowsAndClearsTheWatcherWarnings()
+    {
+        PersistentPanelController.firmwareWarningAppearedOnce = false;
+        using (new App(controllers: 0).Started())
+        {
+            Assert.Equal(new[] { 1148 }, Popups());
+            App.TMStub_SetConnectedCount(2);
+            Assert.True(App.Until(() => Popups().Contains(1149)));
+            App.TMStub_SetFirmwareVersion(7, 30);
+            App.TMStub_SetConnectedCount(1);
+            Assert.True(App.Until(() => Popups().Contains(1153)));
+            Assert.Equal(new[] { 1153 }, Popups());
+            Assert.Equal(1u, App.Get<HomePanelController>().Controller.ProductCode);
+            Popup(1153).OnButtonAction(0);
+            App.TMStub_SetConnectedCount(0);
+            Assert.True(App.Until(() => Popups().Contains(1148)));
+            App.TMStub_SetConnectedCount(1);
+            Assert.True(App.Until(() => Popups().Length == 0));
+            App.Frames(5);
+            Assert.Empty(Popups());
+
+            App.TMStub_SwapModule(2, DALDELIOConstants.MODULE_TYPE_FIGHT_BUTTONS);
+            Assert.True(App.Until(() => ProfilesManager.CurrentProfile.Geography.RightModuleType == DALDELIOConstants.MODULE_TYPE_FIGHT_BUTTONS));
+        }
+        // Statics of this run that the next run of the program starts without.
+        PersistentPanelController.firmwareWarningAppearedOnce = SettingsPanelUIManager.cannotReadDevice = false;
+    }
+
+    // J23: losing focus releases the device, regaining it prepares it again; quitting stops the listener.
+    [Fact]
+    public void FocusReleasesAndRetakesTheDeviceAndQuitStopsTheListener()
+    {
+        using (new App().Started())
+        {
+            Assert.True(MappingManager.IsInitialized && DALDELIOWrapper.IsDeviceOpened());
+            PlayerLoopHost.SetFocus(false);
+            App.Frames(2);
+            Assert.False(MappingManager.IsInitialized || DALDELIOWrapper.IsDeviceOpened());
+            PlayerLoopHost.SetFocus(true);
+            App.Frames(2);
+            Assert.True(MappingManager.IsInitialized && DALDELIOWrapper.IsDeviceOpened());
+        }
+        App.TMStub_SetConnectedCount(0);
+        Assert.NotNull(ControllersManager.ConnectedControllers);
+        uint count = 0;
+        Assert.NotEqual(8193u, GarbenixEGMapper.TM_EG_API_GetNumberOfConnectedSupportedDevices(ref count, UIntPtr.Zero, UIntPtr.Zero));
+    }
+
+    // J24: the loading panel is active, and the side bar hidden, from init start to init finish.
+    [Fact]
+    public void TheLoadingPanelShowsFromInitStartToInitFinish()
+    {
+        using (var app = new App(start: false))
+        {
+            app.Start();
+            CanvasUIManager canvas = App.Get<CanvasUIManager>();
+            bool Loading() => canvas.loadingPanelController.gameObject.activeSelf && !canvas.persistentPanelController.gameObject.activeSelf;
+            bool atStart = false, atFinish = false;
+            MasterController.onInitStartedEvent += () => atStart = Loading();
+            MasterController.onInitFinishedEvent = (MasterController.InitFinishedDel)(() => atFinish = Loading()) + MasterController.onInitFinishedEvent;
+            app.Started();
+            Assert.True(atStart && atFinish);
+            Assert.False(Loading());
+        }
+    }
+
+    static CustomPopupHandler[] ActivePopups() => App.Get<PopupsPanelController>().GetComponentsInChildren<CustomPopupHandler>();
+
+    static int[] Popups() => ActivePopups().Select(p => p.Identifier).ToArray();
+
+    static CustomPopupHandler Popup(int id) => ActivePopups().First(p => p.Identifier == id);
 }

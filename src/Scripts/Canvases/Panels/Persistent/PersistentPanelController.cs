@@ -113,6 +113,7 @@ public class PersistentPanelController : MonoBehaviour, IPersistentPanelActions,
     private void ClearAllWatcherWarningPopups()
     {
         PopupsPanelController.HideNoDevicesWarning();
+        PopupsPanelController.HideMultipleDevicesWarning();
         PopupsPanelController.HideReconnectWarning();
         PopupsPanelController.HideErrorPopup((int)TMUtils.ERROR_POPUP_TEXT.POPUP_CONNECT_APPROPRIATE);
 
