@@ -77,7 +77,7 @@ public class StartTests
         }
     }
 
-    // J3: none at start, two controllers, outdated firmware (once), unplug, the controller back, module swap.
+    // J3: none at start, two controllers, outdated firmware (once), unplug, the controller back, module swaps (invalid, valid).
     [Fact]
     public void PluggingControllersShowsAndClearsTheWatcherWarnings()
     {
@@ -100,11 +100,15 @@ public class StartTests
             App.Frames(5);
             Assert.Empty(Popups());
 
+            App.TMStub_SwapModule(2, DALDELIOConstants.MODULE_TYPE_DPAD_4_WAY);
+            Assert.True(App.Until(() => Popups().Contains(1150)));
             App.TMStub_SwapModule(2, DALDELIOConstants.MODULE_TYPE_FIGHT_BUTTONS);
             Assert.True(App.Until(() => ProfilesManager.CurrentProfile.Geography.RightModuleType == DALDELIOConstants.MODULE_TYPE_FIGHT_BUTTONS));
+            Assert.Empty(Popups());
         }
         // Statics of this run that the next run of the program starts without.
-        PersistentPanelController.firmwareWarningAppearedOnce = SettingsPanelUIManager.cannotReadDevice = false;
+        PersistentPanelController.firmwareWarningAppearedOnce = PersistentPanelController.displayedUpdateFWWarning = false;
+        PersistentPanelController.controllerWasDisconnected = SettingsPanelUIManager.cannotReadDevice = false;
     }
 
     // J23: losing focus releases the device, regaining it prepares it again; quitting stops the listener.
