@@ -40,7 +40,8 @@ public static class ExampleScene
         var canvas = (CanvasUIManager)Add(typeof(CanvasUIManager), "Canvas");
         Add(typeof(LoadingPanelController), "LoadingPanel", canvas);
         var persistent = Add(typeof(PersistentPanelController), "PersistentPanel", canvas);
-        Add(typeof(FeatureSpecificPanelController), "FeatureSpecificPanel", persistent);
+        var featureSpecific = (FeatureSpecificPanelController)Add(typeof(FeatureSpecificPanelController), "FeatureSpecificPanel", persistent);
+        featureSpecific.uiManager = featureSpecific.GetComponent<FeatureSpecificPanelUIManager>();
         Add(typeof(NoDriverPanController), "NoDriverPanel", canvas, false);
         canvas.mainScreenControllers = MainScreens.Select(t => (BaseScreenController)Add(t, t.Name, canvas, false)).ToArray();
         var options = Add(typeof(OptionsListController), "OptionsList", canvas);
