@@ -2,6 +2,9 @@
 // controller stand-in, with a fresh persistentDataPath, then runs frames until a condition holds.
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using Xunit;
@@ -20,8 +23,9 @@ public sealed class App : IDisposable
 
     public static readonly string DataPath = Path.Combine(Path.GetTempPath(), "thrustmapper-tests");
 
-    // controllers: how many are plugged at start; keepData: start on the files of the previous run.
-    public App(int controllers = 1, string firmware = "7.41", bool keepData = false, bool start = true)
+    // controllers: how many are plugged at start; keepData: start on the files of the previous run;
+    // proxy: the http_proxy that reaches the update server (none: a closed loopback port).
+    public App(int controllers = 1, string firmware = "7.41", bool keepData = false, bool start = true, string proxy = null)
     {
         if (!keepData && Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
         Directory.CreateDirectory(DataPath);
@@ -32,8 +36,26 @@ public sealed class App : IDisposable
         MasterController.onInitErrorEvent = null;
         MasterController.onInitStartedEvent = null;
         MasterController.onInitFinishedEvent = null;
+        PersistentPanelController.firmwareWarningAppearedOnce = PersistentPanelController.displayedUpdateFWWarning = false;
+        PersistentPanelController.controllerNotDetected = PersistentPanelController.controllerWasDisconnected = false;
+        SettingsPanelUIManager.cannotReadDevice = SettingsPanelUIManager.cannotCheckForUpdates = false;
+        SettingsPanelActionsHandler.isUpdatingFirmware = SettingsPanelActionsHandler.isWaitingReconnection = false;
+        PopupsPanelController.firmwareWarningAppearedOnce = false;
+        typeof(DALDELIOWrapper).GetField("initErrorCode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0u);
+        // Mono reads http_proxy once per process: the default proxy is read again.
+        Environment.SetEnvironmentVariable("http_proxy", proxy ?? "http://127.0.0.1:" + ClosedPort());
+        WebRequest.DefaultWebProxy = WebRequest.GetSystemWebProxy();
         if (GarbenixEGMapper.LibraryExists()) TMStub_Reset();
         if (start) Start();
+    }
+
+    static int ClosedPort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
     }
 
     public void Start() => ExampleScene.Build();

@@ -9,10 +9,9 @@ using Xunit;
 
 // Settings and options: language, theme, help, versions and update checks, updates, popups (J17-J22).
 // The update server is the stand-in stubs/UpdateServer, reached through the http_proxy setting.
-public class SettingsTests : IDisposable
+public class SettingsTests
 {
     static readonly string Manifest = Path.Combine(App.DataPath, "eSwapPS4.xml");
-    static readonly string OriginalProxy = Environment.GetEnvironmentVariable("http_proxy");
     static readonly string Served = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateServerFiles/download/pub/webupdate/eSwap");
 
     [Fact]
@@ -167,34 +166,8 @@ public class SettingsTests : IDisposable
         }
     }
 
-    // A new run of the program: Unity's statics start afresh; http_proxy sends the program's requests
-    // to the server (none: to a closed loopback port). Mono reads http_proxy once per process, so the
-    // default proxy is read again here.
-    static App Start(UpdateServer server, bool keepData = false)
-    {
-        PersistentPanelController.firmwareWarningAppearedOnce = PersistentPanelController.displayedUpdateFWWarning = false;
-        PersistentPanelController.controllerNotDetected = PersistentPanelController.controllerWasDisconnected = false;
-        SettingsPanelUIManager.cannotReadDevice = SettingsPanelUIManager.cannotCheckForUpdates = false;
-        SettingsPanelActionsHandler.isUpdatingFirmware = SettingsPanelActionsHandler.isWaitingReconnection = false;
-        PopupsPanelController.firmwareWarningAppearedOnce = false;
-        SetProxy(server != null ? server.Proxy : "http://127.0.0.1:" + ClosedPort());
-        return new App(keepData: keepData).Started();
-    }
-
-    static void SetProxy(string proxy)
-    {
-        Environment.SetEnvironmentVariable("http_proxy", proxy);
-        WebRequest.DefaultWebProxy = WebRequest.GetSystemWebProxy();
-    }
-
-    static int ClosedPort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
+    // A new run of the program, its requests sent to the server (none: to a closed loopback port).
+    static App Start(UpdateServer server, bool keepData = false) => new App(keepData: keepData, proxy: server?.Proxy).Started();
 
     static Text HomeLabel() => App.Get<PersistentPanelController>().GetComponentInChildren<LocalizedText>().GetComponent<Text>();
 
@@ -215,6 +188,4 @@ public class SettingsTests : IDisposable
 
     static CustomPopupHandler Popup(int id) =>
         PopupsPanelController.instance.GetComponentsInChildren<CustomPopupHandler>().FirstOrDefault(p => p.Identifier == id);
-
-    public void Dispose() => SetProxy(OriginalProxy);
 }

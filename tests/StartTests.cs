@@ -69,19 +69,13 @@ public class StartTests
             using (new App().Started())
                 Assert.Contains((int)GarbenixEGMapper.TMUtils.DISPLAY_POPUP_TEXT.POPUP_CONTINUE_NO_KEYBOARD, Popups());
         }
-        finally
-        {
-            Environment.SetEnvironmentVariable("TM_STUB_INIT_STATUS", null);
-            // The wrapper keeps its init error for the process's life: the next test is a new run of the program.
-            typeof(DALDELIOWrapper).GetField("initErrorCode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0u);
-        }
+        finally { Environment.SetEnvironmentVariable("TM_STUB_INIT_STATUS", null); }
     }
 
     // J3: none at start, two controllers, outdated firmware (once), unplug, the controller back, module swaps (invalid, valid).
     [Fact]
     public void PluggingControllersShowsAndClearsTheWatcherWarnings()
     {
-        PersistentPanelController.firmwareWarningAppearedOnce = false;
         using (new App(controllers: 0).Started())
         {
             Assert.Equal(new[] { 1148 }, Popups());
@@ -106,9 +100,6 @@ public class StartTests
             Assert.True(App.Until(() => ProfilesManager.CurrentProfile.Geography.RightModuleType == DALDELIOConstants.MODULE_TYPE_FIGHT_BUTTONS));
             Assert.Empty(Popups());
         }
-        // Statics of this run that the next run of the program starts without.
-        PersistentPanelController.firmwareWarningAppearedOnce = PersistentPanelController.displayedUpdateFWWarning = false;
-        PersistentPanelController.controllerWasDisconnected = SettingsPanelUIManager.cannotReadDevice = false;
     }
 
     // J23: losing focus releases the device, regaining it prepares it again; quitting stops the listener.
@@ -151,7 +142,8 @@ public class StartTests
 
     static CustomPopupHandler[] ActivePopups() => App.Get<PopupsPanelController>().GetComponentsInChildren<CustomPopupHandler>();
 
-    static int[] Popups() => ActivePopups().Select(p => p.Identifier).ToArray();
+    // The watcher's popups; the no-internet popup (1161) of the update check is not one.
+    static int[] Popups() => ActivePopups().Select(p => p.Identifier).Where(id => id != 1161).ToArray();
 
     static CustomPopupHandler Popup(int id) => ActivePopups().First(p => p.Identifier == id);
 }
