@@ -52,6 +52,7 @@ public static class ExampleScene
         Add(typeof(ThemeManager), "ThemeManager");
         Add(typeof(PrefabReferenceManager), "PrefabReferenceManager");
         SetSprites((ImagesManager)Add(typeof(ImagesManager), "ImagesManager"));
+        AddMappingButtons((MappingPanelController)canvas.mainScreenControllers[1]);
 
         Wire(root, mainObjects);
         root.SetActive(true);
@@ -72,6 +73,34 @@ public static class ExampleScene
     }
 
     static Sprite Blank(string name) => Resources.Load<Sprite>(name);
+
+    // The Mapping screen's profile dropdown (its caption read for the paddles), its pairs (one per
+    // physical button, the M1-M4 paddles optional) and its list of functions to map to (one button
+    // each, on an animated canvas).
+    static void AddMappingButtons(MappingPanelController mapping)
+    {
+        Component Child(Type type, string name, Component parent)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(parent.transform);
+            return go.AddComponent(type);
+        }
+        mapping.panelManager = mapping.GetComponent<MappingPanelUIManager>();
+        mapping.prof = mapping.panelManager.profileDropdown = (ProfileSelectionDropwdown)Child(typeof(ProfileSelectionDropwdown), "ProfileDropdown", mapping);
+        mapping.buttonsHandler = (MappingButtonsPanelHandler)Child(typeof(MappingButtonsPanelHandler), "ButtonsPanel", mapping);
+        mapping.buttonsHandler.buttonsParentTransf = new[] { Child(typeof(RectTransform), "Pairs", mapping.buttonsHandler).transform };
+        mapping.buttonsList = (MapButtonsList)Child(typeof(MapButtonsList), "ButtonsList", mapping);
+        mapping.buttonsList.gameObject.AddComponent<Canvas>();
+        mapping.buttonsList.gameObject.AddComponent<PanelExpandAnimator>();
+        foreach (ControllerButtonType type in Enum.GetValues(typeof(ControllerButtonType)))
+        {
+            if (type <= ControllerButtonType.Disabled) continue;
+            bool paddle = type >= ControllerButtonType.M1 && type <= ControllerButtonType.M4;
+            var pair = (MappingPairHandler)Child(paddle ? typeof(OptionalMappingPairHandler) : typeof(MappingPairHandler), type.ToString(), mapping.buttonsHandler.buttonsParentTransf[0]);
+            pair.physicalButtonType = type;
+            ((MappableButton)Child(typeof(MappableButton), type.ToString(), mapping.buttonsList)).buttonType = type;
+        }
+    }
 
     // Sets every null serialized reference of the objects under root, a few levels deep.
     static void Wire(GameObject root, List<Component> mainObjects)

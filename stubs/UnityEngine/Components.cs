@@ -202,7 +202,7 @@ namespace UnityEngine
         Dictionary<string, float> floats = new Dictionary<string, float>();
         internal Material() { }
         public Color color { get; set; } = Color.white;
-        public Shader shader { get; set; }
+        public Shader shader { get; set; } = new Shader { name = "UI/Default" }; // a material always has one
         public void SetFloat(string name, float value) => floats[name] = value;
         internal override Object CloneAsset()
         {
