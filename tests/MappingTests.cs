@@ -43,6 +43,12 @@ public class MappingTests
         return pairs.First(p => p.physicalType == physical).logicalType;
     }
 
+    static bool InPreview()
+    {
+        DALDELIOWrapper.OpenedDeviceQueryStatus(out bool success, out uint profile, out bool locked, out bool preview);
+        return success && preview;
+    }
+
     [Fact]
     public void SideBarMovesBetweenScreensAndGuardsPendingChanges()
     {
@@ -52,6 +58,7 @@ public class MappingTests
             Go(SideBar.OnButtonsMappingButton);
             Assert.True(Mapping.gameObject.activeSelf);
             Assert.False(App.Get<CanvasUIManager>().mainScreenControllers[0].gameObject.activeSelf);
+            Assert.True(InPreview());
             var options = App.Get<PersistentPanelController>().featureSpecificController.uiManager.position1Handler;
             Assert.True(options.saveButton.gameObject.activeSelf && options.resetButton.gameObject.activeSelf && options.rollbackButton.gameObject.activeSelf);
             Assert.False(options.duplicateButton.gameObject.activeSelf);
@@ -61,6 +68,7 @@ public class MappingTests
             Assert.True(Mapping.gameObject.activeSelf);
             Go(() => Popup(1002).OnButtonAction(0)); // Discard
             Assert.True(App.Get<HomePanelController>().gameObject.activeSelf);
+            Assert.False(Mapping.gameObject.activeSelf || InPreview());
             Assert.Equal(Cross, Mapped(Cross, Preview));
 
             Go(SideBar.OnButtonsMappingButton);
@@ -153,6 +161,36 @@ public class MappingTests
             Go(() => Popup(1302).OnButtonAction((int)PopupButtonType.Right));
             Assert.Equal(Cross, Mapped(Cross, Saved));
             Assert.Equal(Cross, Pair(Cross).logicalButtonType);
+        }
+    }
+
+    [Fact]
+    public void SaveOnACustomProfileWritesItsFile()
+    {
+        using (var app = new App())
+        {
+            app.Started();
+            bool written = false;
+            ProfilesManager.SaveProfile(ProfilesManager.CreateNewProfile("Mine"), ok => written = ok);
+            Assert.True(App.Until(() => written));
+            Go(SideBar.OnButtonsMappingButton);
+            Go(() => Mapping.prof.dropdown.value = 2);
+            Go(() => Mapping.prof.OnDidSelectOption(2));
+            Assert.True(App.Until(() => Mapping.Profile.Name == "Mine"));
+            App.Frames(30);
+            Remap(Cross, Circle);
+            Remap(Circle, Cross);
+            Go(BottomBar.OnSaveButton);
+            Assert.True(App.Until(() => Popup(1202) != null));
+
+            ProfileConfig saved = null;
+            ProfilesManager.LoadProfile("Mine", p => saved = p);
+            Assert.True(App.Until(() => saved != null));
+            var state = saved.MappingState;
+            DALDELIOUtils.GetRelevantButtonMappings(ref state, out var buttons);
+            DALDELIOUtils.ConvertButtonMappings(ref buttons, out ControlPair[] pairs);
+            Assert.Equal(Circle, pairs.First(p => p.physicalType == Cross).logicalType);
+            Assert.Equal(Cross, Mapped(Cross, Saved));
         }
     }
 }
