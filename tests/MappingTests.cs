@@ -1,5 +1,4 @@
 using System.Linq;
-using UnityEngine;
 using Xunit;
 using static GarbenixEGMapper;
 
@@ -25,11 +24,14 @@ public class MappingTests
         App.Frames(30);
     }
 
+    static MappableButton Option(ControllerButtonType logical) =>
+        Mapping.buttonsList.GetComponentsInChildren<MappableButton>(true).First(b => b.buttonType == logical);
+
     // The user taps a physical button's pair, then a function in the list that opens.
     static void Remap(ControllerButtonType physical, ControllerButtonType logical)
     {
         Go(Pair(physical).OnPhysicalButtonTap);
-        Go(() => Mapping.buttonsList.OnButtonAction(Mapping.buttonsList.GetComponentsInChildren<MappableButton>(true).First(b => b.buttonType == logical)));
+        Go(() => Mapping.buttonsList.OnButtonAction(Option(logical)));
     }
 
     // What the physical button gives in the controller's profile (0: Profile 1) of that type.
@@ -38,6 +40,11 @@ public class MappingTests
         var state = new TM_DEVICE_CONTROL_MAPPING_STATE();
         DALDELIOWrapper.OpenedDeviceGetControlsMapping(profile, type, ref state, out bool success);
         Assert.True(success);
+        return Mapped(physical, state);
+    }
+
+    static ControllerButtonType Mapped(ControllerButtonType physical, TM_DEVICE_CONTROL_MAPPING_STATE state)
+    {
         DALDELIOUtils.GetRelevantButtonMappings(ref state, out var buttons);
         DALDELIOUtils.ConvertButtonMappings(ref buttons, out ControlPair[] pairs);
         return pairs.First(p => p.physicalType == physical).logicalType;
@@ -100,7 +107,11 @@ public class MappingTests
         {
             app.Started();
             Go(SideBar.OnButtonsMappingButton);
-            Remap(Cross, Circle);
+            Go(Pair(Cross).OnPhysicalButtonTap);
+            Assert.True(Option(Circle).gameObject.activeInHierarchy);
+            Assert.False(Option(Cross).gameObject.activeSelf || Option(ControllerButtonType.M1).gameObject.activeSelf);
+            Go(() => Mapping.buttonsList.OnButtonAction(Option(Circle)));
+            Assert.False(Mapping.buttonsList.gameObject.activeSelf);
             Assert.Equal(Circle, Mapped(Cross, Preview));
             Assert.Equal(Circle, Pair(Cross).logicalButtonType);
 
@@ -186,11 +197,8 @@ public class MappingTests
             ProfileConfig saved = null;
             ProfilesManager.LoadProfile("Mine", p => saved = p);
             Assert.True(App.Until(() => saved != null));
-            var state = saved.MappingState;
-            DALDELIOUtils.GetRelevantButtonMappings(ref state, out var buttons);
-            DALDELIOUtils.ConvertButtonMappings(ref buttons, out ControlPair[] pairs);
-            Assert.Equal(Circle, pairs.First(p => p.physicalType == Cross).logicalType);
-            Assert.Equal(Cross, Mapped(Cross, Saved));
+            Assert.Equal(Circle, Mapped(Cross, saved.MappingState));
+            Assert.Equal(Cross, Mapped(Cross, Saved)); // the controller's slot is left as it was
         }
     }
 }
