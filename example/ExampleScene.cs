@@ -1,6 +1,6 @@
 // The start: does the Unity host's part for the program's main scene and no more. It creates the
 // scene's objects with the project's components, sets the serialized references the code reads
-// (a reference to one of the scene's main objects or to a component of the same object points at
+// (a reference to one of the scene's main objects or to a script of the same object points at
 // it; every other one gets a new object of its declared type, a prefab for the "prefab" fields),
 // and gives ImagesManager blank sprites named as the code looks them up. Button-to-handler wiring is not rebuilt.
 using System;
@@ -172,7 +172,7 @@ public static class ExampleScene
                 foreach (FieldInfo field in SerializedFields(component.GetType()))
                 {
                     if (field.GetValue(component) != null) continue;
-                    Component main = mainObjects.Concat(component.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == component.gameObject)).FirstOrDefault(m => m != component && field.FieldType.IsInstanceOfType(m));
+                    Component main = mainObjects.Concat(component.GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.gameObject == component.gameObject)).FirstOrDefault(m => m != component && field.FieldType.IsInstanceOfType(m));
                     if (main != null) field.SetValue(component, main);
                     else if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) field.SetValue(component, Prefab(field.FieldType, field.Name, root));
                 }
