@@ -554,7 +554,7 @@ public class ProfilesManager
             uint? profileNumber = GetSlotProfileNumberFromId(profile.Identifier);
             if (profileNumber != null)
             {
-                success = MappingManager.ResetAll(profileNumber.Value);
+                success = MappingManager.ResetAll(profileNumber.Value, true);
                 if (success && setAsCurrent)
                 {
                     success = LoadAndSelectSlot(profileNumber.Value);

@@ -671,7 +671,7 @@ public class HomePanelController : BaseScreenController, IHomePanelActions, IHom
             fileName = Path.GetFileName(paths[0]);
             if (CheckFileValid(paths[0]))
             {
-                File.Copy(paths[0], ProfileUtils.StoreDirectory() + "\\" + fileName);
+                File.Copy(paths[0], Path.Combine(ProfileUtils.StoreDirectory(), fileName));
             }
             else
             {
