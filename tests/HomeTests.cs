@@ -10,6 +10,7 @@ public class HomeTests
 {
     const int Created = 1003, Renamed = 1004, Deleted = 1005, LoadedInSlot = 1006, DeleteConfirm = 1007;
     const int GenericFail = 1101, ResetConfirm = 1302;
+    const uint Square = DALDELIOConstants.CONTROL_ID_BUTTON_SQUARE, Cross = DALDELIOConstants.CONTROL_ID_BUTTON_CROSS;
 
     static HomePanelController Home => App.Get<HomePanelController>();
     static ProfileMenuPanController Menu => Home.profileMenuController;
@@ -79,7 +80,18 @@ public class HomeTests
         Assert.True(MappingManager.MapButtons(ControllerButtonType.Cross, ControllerButtonType.Square));
         Assert.True(MappingManager.ConfirmChanges());
         MappingManager.RefreshOpenedDeviceStates(0, true, false);
-        Assert.Equal(DALDELIOConstants.CONTROL_ID_BUTTON_CROSS, Logical(Buttons(profileNumber), DALDELIOConstants.CONTROL_ID_BUTTON_SQUARE));
+        Assert.Equal(Cross, Logical(Buttons(profileNumber), Square));
+    }
+
+    // Memory slot 1 remapped, then duplicated from its options menu into a custom profile.
+    static void DuplicateRemappedSlot1(string name)
+    {
+        RemapSquareOnSlot(0);
+        OpenOptions("Profile 1");
+        Menu.actionsHandler.DuplicateProfileOpenAction();
+        Menu.uiManager.slotOptionsHandler.nameField.text = name;
+        Menu.actionsHandler.DuplicateProfileCreateAction();
+        Assert.True(App.Until(() => Home.Profile?.Name == name && File.Exists(StoreFile(name)) && Menu.IsMenuOpened()));
     }
 
     static bool Caption(MapCaptionsManager captions, string name) =>
@@ -123,7 +135,7 @@ public class HomeTests
             RemapSquareOnSlot(1);
             Select("Profile 2");
             Assert.True(Home.Profile.IsSlotProfile);
-            Assert.Equal(DALDELIOConstants.CONTROL_ID_BUTTON_CROSS, Logical(Home.Profile.MappingState.ButtonMappingStates, DALDELIOConstants.CONTROL_ID_BUTTON_SQUARE));
+            Assert.Equal(Cross, Logical(Home.Profile.MappingState.ButtonMappingStates, Square));
             Assert.True(List.IsSelected("Profile 2"));
 
             Create("Mine");
@@ -132,7 +144,14 @@ public class HomeTests
             Select("Mine");
             Assert.False(Home.Profile.IsSlotProfile);
             Assert.True(List.IsSelected("Mine"));
-            Assert.Equal(DALDELIOConstants.CONTROL_ID_BUTTON_SQUARE, Logical(Home.Profile.MappingState.ButtonMappingStates, DALDELIOConstants.CONTROL_ID_BUTTON_SQUARE));
+            Assert.Equal(Square, Logical(Home.Profile.MappingState.ButtonMappingStates, Square));
+
+            App.Get<PersistentPanelActionsHandler>().OnVibrationsButton();
+            Assert.True(App.Until(() => App.Get<VibrationsPanController>() != null));
+            VibrationsPanController vibrations = App.Get<VibrationsPanController>();
+            Assert.Equal("Mine", vibrations.Profile.Name);
+            vibrations.panelManager.profileDropdown.OnDidSelectOption(1);
+            Assert.True(App.Until(() => vibrations.Profile?.Name == "Profile 2" && ProfilesManager.CurrentProfile.IsSlotProfile));
         }
     }
 
@@ -164,6 +183,7 @@ public class HomeTests
             app.Started();
             Create("Mine");
             Press(Created);
+            // Handed on past the name field, which keeps only 12 characters.
             foreach (string bad in new[] { "", "ThirteenChars", "Profile 1", "a/b", "Mine" })
             {
                 Home.CreateNewProfileAction(bad);
@@ -219,23 +239,18 @@ public class HomeTests
         using (var app = new App())
         {
             app.Started();
-            RemapSquareOnSlot(0);
-            OpenOptions("Profile 1");
-            Menu.actionsHandler.DuplicateProfileOpenAction();
-            Menu.uiManager.slotOptionsHandler.nameField.text = "Mine";
-            Menu.actionsHandler.DuplicateProfileCreateAction();
-            Assert.True(App.Until(() => Home.Profile?.Name == "Mine" && File.Exists(StoreFile("Mine"))));
+            DuplicateRemappedSlot1("Mine");
 
             Menu.actionsHandler.ResetProfileAction();
             Press(ResetConfirm);
-            Assert.True(App.Until(() => Logical(ProfileUtils.FromJSON(File.ReadAllText(StoreFile("Mine"))).MappingState.ButtonMappingStates, 12) == 12));
+            Assert.True(App.Until(() => Logical(ProfileUtils.FromJSON(File.ReadAllText(StoreFile("Mine"))).MappingState.ButtonMappingStates, Square) == Square));
 
             OpenOptions("Profile 1");
             Menu.actionsHandler.ResetProfileAction();
             Press(ResetConfirm);
-            Assert.True(App.Until(() => Logical(Buttons(0), 12) == 12));
+            Assert.True(App.Until(() => Logical(Buttons(0), Square) == Square));
             Assert.Equal(Factory.Select(b => b.LogicalOutMappingId), Buttons(0).Select(b => b.LogicalOutMappingId));
-            Assert.Equal(12u, Logical(Home.Profile.MappingState.ButtonMappingStates, 12));
+            Assert.Equal(Square, Logical(Home.Profile.MappingState.ButtonMappingStates, Square));
         }
     }
 
@@ -245,16 +260,11 @@ public class HomeTests
         using (var app = new App())
         {
             app.Started();
-            RemapSquareOnSlot(0);
-            OpenOptions("Profile 1");
-            Menu.actionsHandler.DuplicateProfileOpenAction();
-            Menu.uiManager.slotOptionsHandler.nameField.text = "Mine";
-            Menu.actionsHandler.DuplicateProfileCreateAction();
-            Assert.True(App.Until(() => Home.Profile?.Name == "Mine" && Menu.IsMenuOpened()));
+            DuplicateRemappedSlot1("Mine");
 
             Menu.actionsHandler.LoadProfileOnSlot(1);
             Assert.Contains("MINE has been successfully loaded into PROFILE 2", Press(LoadedInSlot));
-            Assert.Equal(DALDELIOConstants.CONTROL_ID_BUTTON_CROSS, Logical(Buttons(1), DALDELIOConstants.CONTROL_ID_BUTTON_SQUARE));
+            Assert.Equal(Cross, Logical(Buttons(1), Square));
             Assert.Equal(ProfileConfig.ConvertToTag("Mine"), Tag(1));
             Assert.Equal("(MINE)", List.slots[1].additionalLabel.text);
             Assert.False(List.slots[0].additionalLabel.gameObject.activeSelf);
