@@ -241,14 +241,17 @@ public class HomeTests
             app.Started();
             DuplicateRemappedSlot1("Mine");
 
+            ProfileConfig before = Home.Profile;
             Menu.actionsHandler.ResetProfileAction();
             Press(ResetConfirm);
-            Assert.True(App.Until(() => Logical(ProfileUtils.FromJSON(File.ReadAllText(StoreFile("Mine"))).MappingState.ButtonMappingStates, Square) == Square));
+            Assert.True(App.Until(() => Home.Profile != before));
+            Assert.Equal(Square, Logical(ProfileUtils.FromJSON(File.ReadAllText(StoreFile("Mine"))).MappingState.ButtonMappingStates, Square));
 
             OpenOptions("Profile 1");
+            before = Home.Profile;
             Menu.actionsHandler.ResetProfileAction();
             Press(ResetConfirm);
-            Assert.True(App.Until(() => Logical(Buttons(0), Square) == Square));
+            Assert.True(App.Until(() => Home.Profile != before));
             Assert.Equal(Factory.Select(b => b.LogicalOutMappingId), Buttons(0).Select(b => b.LogicalOutMappingId));
             Assert.Equal(Square, Logical(Home.Profile.MappingState.ButtonMappingStates, Square));
         }
