@@ -43,7 +43,7 @@ public static class ExampleScene
         Add(typeof(FeatureSpecificPanelController), "FeatureSpecificPanel", persistent);
         Add(typeof(NoDriverPanController), "NoDriverPanel", canvas, false);
         canvas.mainScreenControllers = MainScreens.Select(t => (BaseScreenController)Add(t, t.Name, canvas, false)).ToArray();
-        // Home's profile list and its two memory-slot items (kept out of mainObjects: not a reference target).
+        // Home's profile list with its two memory-slot items; the items are no reference target (e.g. for the prefab field).
         var profilesPan = (ProfilesPanUIManager)Add(typeof(ProfilesPanUIManager), "ProfilesPan", canvas.mainScreenControllers[0]);
         profilesPan.slots = new[] { "Slot1", "Slot2" }.Select(n => (ProfileElementHandler)Add(typeof(ProfileElementHandler), n, profilesPan)).ToArray();
         mainObjects.RemoveAll(c => c is ProfileElementHandler);
