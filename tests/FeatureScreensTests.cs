@@ -132,6 +132,20 @@ public class FeatureScreensTests
     }
 
     [Fact]
+    public void VibrationsTestMotorsStopWhenTheWindowLosesFocus()
+    {
+        using (new App().Started())
+        {
+            Open<VibrationsPanController>(p => p.OnVibrationsAction());
+            App.TMStub_SendTrigger(0, 200);
+            App.TMStub_SendTrigger(1, 200);
+            Assert.True(App.Until(() => Vibration() == (255u, 255u)));
+            PlayerLoopHost.SetFocus(false);
+            Assert.Equal((0u, 0u), Vibration());
+        }
+    }
+
+    [Fact]
     public void MinisticksRollbackAndResetBringBackCurveAndSquareDeadzone()
     {
         using (new App().Started())

@@ -77,6 +77,7 @@ public class SettingsTests
             Assert.Equal(versions.Value.DeviceDriverMajorVersion + "." + versions.Value.DeviceDriverMinorVersion, ui.driverVersionText.text);
             Assert.Equal("NEW VERSION AVAILABLE: 7.50", ui.firmwareVersionUpdateText.text);
             Assert.Equal("NEW VERSION AVAILABLE: 1.1.0", ui.driverAppUpdateText.text);
+            Assert.True(ui.updateDriverButton.gameObject.activeSelf);
             Assert.True(ui.bellImageFirmware.gameObject.activeSelf && ui.updateFWButton.gameObject.activeSelf);
             Assert.True(App.Get<CanvasUIManager>().updateBubble.gameObject.activeSelf);
             Assert.NotNull(Popup(1153));

@@ -15,12 +15,12 @@ public class VibrationsPanController : BaseScreenController, IFeatureSpecificAct
 
     protected override void OnApplicationFocus(bool hasFocus)
     {
-        base.OnApplicationFocus(hasFocus);
-
         if (!hasFocus)
         {
             this.UpdateTestVibrationsIntensity(false, false);
         }
+
+        base.OnApplicationFocus(hasFocus);
     }
     #region
     public override CanvasMainPanelsEnum GetScreenType()

@@ -364,6 +364,7 @@ public class SettingsPanelUIManager : BaseUIManager
             bellImageDriver.gameObject.SetActive(true);
             driverAppUpdateText.text = LocalizationManager.GetLocalizedValue("NEW VERSION AVAILABLE:") + " " + latestAppVersion;
             driverAppUpdateText.color = orangeColor;
+            updateDriverButton.gameObject.SetActive(true);
             numberOfUpdates = 1;
             newAppVersionAvailable = true;
 
