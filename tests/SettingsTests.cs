@@ -108,19 +108,33 @@ public class SettingsTests
         using (var server = new UpdateServer())
         using (Start(server))
         {
-            Assert.True(App.Until(() => File.Exists(Manifest)));
-            OpenSettings();
-            Popup(1153).OnButtonAction(0);
-            App.Get<SettingsPanelActionsHandler>().FirmwareButtonAction();
+            StartFirmwareUpdate();
             Assert.True(App.Until(() => Popup(1157) != null, 30));
-            Assert.Equal(File.ReadAllBytes(Path.Combine(Served, "eSwapPS4_Firmware_7.50.bin")), File.ReadAllBytes(Path.Combine(App.DataPath, "eSwapPS4_Firmware_7.50.bin")));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(Served, "eSwapPS4_Firmware_7.50.bin")), File.ReadAllBytes(FirmwarePackage));
+            App.TMStub_SetConnectedCount(0); // the controller leaves while it is updated
             Assert.True(App.Until(() => Popup(1156) != null, 60));
             Assert.Null(Popup(1157));
-            Input.SetJoystickNames("Controller (eSwap PRO Controller)");
+            App.Frames(600);
+            Assert.Null(Popup(1159));
+            App.TMStub_SetConnectedCount(1); // the user plugs it back
             Assert.True(App.Until(() => Popup(1159) != null, 30));
             Assert.Equal("7.50", App.Get<SettingsPanelUIManager>().firmwareVersionText.text);
             Assert.False(File.Exists(Path.Combine(App.DataPath, "temp")));
             Assert.False(SettingsPanelActionsHandler.isUpdatingFirmware);
+        }
+    }
+
+    [Fact]
+    public void FirmwareUpdateWithoutItsPackageReportsTheFailure()
+    {
+        using (var server = new UpdateServer())
+        using (Start(server))
+        {
+            StartFirmwareUpdate();
+            Assert.True(App.Until(() => File.Exists(FirmwarePackage), 30));
+            File.Delete(FirmwarePackage); // before the updater runs, 3 s after the download
+            Assert.True(App.Until(() => Popup(1160) != null, 60));
+            Assert.Null(Popup(1159));
         }
     }
 
@@ -143,6 +157,9 @@ public class SettingsTests
                 Assert.Equal("Install", App.Get<SettingsPanelUIManager>().appButtonText.text);
                 actions.DriverButtonAction();
                 Assert.Equal("https://www.vendor.example/", Application.LastOpenedUrl);
+                actions.AppButtonAction(); // Install: the program quits and starts the installer
+                Assert.True(PlayerLoopHost.QuitRequested);
+                Assert.True(App.Until(() => File.Exists(Path.Combine(App.DataPath, "AppInstaller.log"))));
             }
         }
     }
@@ -165,6 +182,17 @@ public class SettingsTests
                 Assert.NotNull(App.Get<SettingsPanelController>());
             }
         }
+    }
+
+    static readonly string FirmwarePackage = Path.Combine(App.DataPath, "eSwapPS4_Firmware_7.50.bin");
+
+    // On Settings, the new-firmware popup closed, the user clicks the firmware's update button.
+    static void StartFirmwareUpdate()
+    {
+        Assert.True(App.Until(() => File.Exists(Manifest)));
+        OpenSettings();
+        Popup(1153).OnButtonAction(0);
+        App.Get<SettingsPanelActionsHandler>().FirmwareButtonAction();
     }
 
     // A new run of the program, its requests sent to the server (none: to a closed loopback port).

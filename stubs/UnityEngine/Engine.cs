@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 
@@ -69,10 +70,9 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; private set; }
         public static void SetResolution(int width, int height, bool fullscreen)
         {
-            Screen.width = width; Screen.height = height; fullScreen = fullscreen;
+            Screen.width = width; Screen.height = height;
         }
     }
 
@@ -88,40 +88,30 @@ namespace UnityEngine
 
     public enum KeyCode { None = 0, Return = 13, KeypadEnter = 271 }
 
-    // Input holds what the example or a test sets. Key and mouse button releases and the scroll delta
-    // last one frame (they are cleared at the end of the next frame), as in Unity; axes, joystick names
-    // and the mouse position stay until changed.
+    // No keyboard or axes here: no key is released and every axis rests at 0. The joysticks are the
+    // controllers plugged into the driver stand-in (stubs/native), none without the driver library.
+    // The scroll delta lasts one frame (cleared at the end of the next frame), as in Unity; the mouse
+    // position stays until changed.
     public static class Input
     {
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
-        static readonly HashSet<int> mouseButtonsUp = new HashSet<int>();
-        static string[] joystickNames = new string[0];
+        [DllImport("TmEGThrustmapper")] static extern uint TMStub_GetConnectedCount();
 
-        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
+        public static float GetAxis(string axisName) => 0f;
         public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-        public static string[] GetJoystickNames() => (string[])joystickNames.Clone();
-        public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
-        public static bool GetMouseButtonUp(int button) => mouseButtonsUp.Contains(button);
+        public static string[] GetJoystickNames()
+        {
+            try { return Enumerable.Repeat("Controller (eSwap PRO Controller)", (int)TMStub_GetConnectedCount()).ToArray(); }
+            catch (DllNotFoundException) { return new string[0]; }
+        }
+        public static bool GetKeyUp(KeyCode key) => false;
+        public static bool GetMouseButtonUp(int button) => false;
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta { get; set; }
 
-        public static void SetAxis(string axisName, float value) => axes[axisName] = value;
-        public static void SetJoystickNames(params string[] names) => joystickNames = names ?? new string[0];
-        public static void SetKeyUp(KeyCode key, bool up) { if (up) keysUp.Add(key); else keysUp.Remove(key); }
-        public static void SetMouseButtonUp(int button, bool up) { if (up) mouseButtonsUp.Add(button); else mouseButtonsUp.Remove(button); }
-
-        internal static void EndFrame()
-        {
-            keysUp.Clear();
-            mouseButtonsUp.Clear();
-            mouseScrollDelta = Vector2.zero;
-        }
+        internal static void EndFrame() => mouseScrollDelta = Vector2.zero;
         internal static void Reset()
         {
             EndFrame();
-            axes.Clear();
-            joystickNames = new string[0];
             mousePosition = Vector3.zero;
         }
     }
@@ -161,8 +151,6 @@ namespace UnityEngine
         }
         public static void SetInt(string key, int value) { lock (gate) { Data[key] = value; dirty = true; } }
         public static void SetString(string key, string value) { lock (gate) { Data[key] = value ?? ""; dirty = true; } }
-        public static bool HasKey(string key) { lock (gate) return Data.ContainsKey(key); }
-        public static void DeleteAll() { lock (gate) { Data.Clear(); dirty = true; } }
         public static void Save()
         {
             lock (gate)

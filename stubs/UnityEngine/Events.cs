@@ -13,7 +13,6 @@ namespace UnityEngine.Events
     {
         readonly List<Delegate> calls = new List<Delegate>();
         internal void Add(Delegate call) => calls.Add(call);
-        internal void Remove(Delegate call) => calls.RemoveAll(c => c.Equals(call));
         internal Delegate[] Calls => calls.ToArray();
         public void RemoveAllListeners() => calls.Clear();
     }
@@ -22,7 +21,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() { foreach (UnityAction call in Calls) call(); }
     }
 
@@ -30,7 +28,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in Calls) call(arg0); }
     }
 }

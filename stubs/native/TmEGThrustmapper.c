@@ -118,7 +118,7 @@ enum { /* status codes (DALDELIOConstants: TM_EG_TMAPI_STATUS_BASE 0x2000 + n) *
 };
 enum { MSG_ARRIVAL = 0x8001, MSG_DEPARTURE = 0x8002, MSG_CONTROL_CHANGE = 0x8003, MSG_GEOGRAPHY_CHANGE = 0x8004 };
 enum { PRODUCT_ESWAP_PRO = 1, NUM_BUTTONS = 22, AXIS_FIRST = 22, NUM_AXES = 6, MOTOR_FIRST = 28, NUM_MOTORS = 2 };
-enum { SENS_STANDARD = 1, SENS_HIGH = 2, DS4_ON = 2, TYPE_FACTORY = 1, TYPE_NON_VOLATILE = 2, TYPE_PREVIEW = 3 };
+enum { SENS_STANDARD = 1, DS4_ON = 2, TYPE_FACTORY = 1, TYPE_NON_VOLATILE = 2, TYPE_PREVIEW = 3 };
 #define PADDLE_DISABLED 0x80u  /* PhysicalIn of a paddle mapped to nothing (CONTROL_ID_MASK_BUTTON_INACTIVE) */
 #define NO_TAG 0xFFFFFFFFu
 #define MAX_DEVICES 4
@@ -359,10 +359,6 @@ uint32_t TM_EG_API_GetDeviceControlsMapping(uintptr_t handle, uint32_t p, int32_
     else if (type == TYPE_NON_VOLATILE) *out = d->nv[p].map;
     else if (type == TYPE_PREVIEW) *out = d->locked && d->cur == p ? d->pv.map : d->nv[p].map;
     else return done(ST_INVALID_PARAMETER);
-    if (type != TYPE_FACTORY) {   /* square dead zone = high sensitivity, as the callers read it */
-        out->LeftSquareDeadzone = d->sens[p][0] == SENS_HIGH;
-        out->RightSquareDeadzone = d->sens[p][1] == SENS_HIGH;
-    }
     return done(ST_OK);
 }
 
@@ -618,6 +614,14 @@ void TMStub_SetConnectedCount(uint32_t n) {
     device_cb cb = global_cb; void *ctx = global_ctx;
     pthread_mutex_unlock(&mu);
     for (int i = 0; cb && i < count; i++) cb(&notes[i], ctx);
+}
+
+/* How many controllers are plugged: the stand-in engine lists one joystick for each. */
+uint32_t TMStub_GetConnectedCount(void) {
+    stub_enter();
+    uint32_t n = (uint32_t)plugged;
+    pthread_mutex_unlock(&mu);
+    return n;
 }
 
 void TMStub_SetFirmwareVersion(uint32_t major, uint32_t minor) {
