@@ -21,7 +21,7 @@ public static class ExampleScene
     };
 
     // Builds the main scene under an inactive root, then activates it (Awake, OnEnable). The screens,
-    // the option contents and the no-driver panel start hidden: the code shows them.
+    // the persistent panel, the option contents and the no-driver panel start hidden: the code shows them.
     public static GameObject Build()
     {
         GameObject root = new GameObject("Scene");
@@ -40,7 +40,7 @@ public static class ExampleScene
         Add(typeof(MasterController), "MasterController");
         var canvas = (CanvasUIManager)Add(typeof(CanvasUIManager), "Canvas");
         Add(typeof(LoadingPanelController), "LoadingPanel", canvas);
-        var persistent = Add(typeof(PersistentPanelController), "PersistentPanel", canvas);
+        var persistent = Add(typeof(PersistentPanelController), "PersistentPanel", canvas, false);
         Add(typeof(FeatureSpecificPanelController), "FeatureSpecificPanel", persistent);
         Add(typeof(NoDriverPanController), "NoDriverPanel", canvas, false);
         canvas.mainScreenControllers = MainScreens.Select(t => (BaseScreenController)Add(t, t.Name, canvas, false)).ToArray();

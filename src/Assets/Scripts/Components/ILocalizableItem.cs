@@ -3,8 +3,4 @@
 /// </summary>
 public interface ILocalizableItem
 {
-    LocalizedItemHandler LocalizationHandler();
-    string LocalizedString();
-    void ListenLanguageChangeEvent();
-    void UnlistenLanguageChangeEvent();
 }

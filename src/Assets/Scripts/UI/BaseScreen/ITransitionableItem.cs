@@ -2,5 +2,4 @@
 /// A screen asked whether it may be left (the callback receives true to continue the transition)
 /// </summary>
 public interface ITransitionableItem {
-        void OnTransitionRequest(Utils.DelegateUtils.CallbackBlock<bool> callback);
 }

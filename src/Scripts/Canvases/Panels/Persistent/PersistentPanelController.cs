@@ -38,7 +38,7 @@ public class PersistentPanelController : MonoBehaviour, IPersistentPanelActions,
         if (isXbox)
             StartCoroutine(DownloadXML(xboxXMLURL));
         else
-            ((MasterController)FindObjectOfType(typeof(MasterController))).StartCoroutine(DownloadXML(ps4XMLURL));
+            StartCoroutine(DownloadXML(ps4XMLURL));
 
     }
 

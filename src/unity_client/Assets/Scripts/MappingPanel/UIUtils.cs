@@ -10,11 +10,6 @@ public static class UIUtils
     /// </summary>
     public static void BringToForegroundFocus(GameObject go, int sortingOrder, bool overrideSorting)
     {
-        if (go == null)
-        {
-            return;
-        }
-
         Canvas canvas = go.GetComponent<Canvas>();
         if (canvas == null)
         {
@@ -30,11 +25,6 @@ public static class UIUtils
     /// </summary>
     public static void RemoveFromForegroundFocus(GameObject go)
     {
-        if (go == null)
-        {
-            return;
-        }
-
         Canvas canvas = go.GetComponent<Canvas>();
         if (canvas != null)
         {

@@ -20,11 +20,6 @@ namespace Utils
         /// </summary>
         public static bool DoesRectContainRect(RectTransform container, RectTransform contained)
         {
-            if (container == null || contained == null)
-            {
-                return false;
-            }
-
             Vector2 containerMin, containerMax, containedMin, containedMax;
             GetWorldBounds(container, out containerMin, out containerMax);
             GetWorldBounds(contained, out containedMin, out containedMax);

@@ -3,9 +3,4 @@
 /// </summary>
 public interface IHomePanelNavigation
 {
-    void OnNavigateNextAction();
-    void OnNavigatePreviousAction();
-    bool HasPreviousNavigation();
-    bool HasNextNavigation();
-    void OnSwitchControllerSideAction();
 }
