@@ -5,7 +5,8 @@
  * and its numbers come from src/Assets/script/DALDELIOConstants.cs.
  *
  * Exports the TM_EG_API_* functions the project calls (cdecl, struct layouts of
- * GarbenixEGMapper.cs: Pack 4, UTF-16 strings) and a few TMStub_* functions for tests.
+ * GarbenixEGMapper.cs: Pack 4, UTF-16 strings) and a few TMStub_* functions for tests (and the
+ * engine stand-in's joystick list).
  * Not exported, as nothing reaches them: FWOP_*, the remote package/download functions,
  * QueryRemoteVersions, Send/GetDeviceScaledVibrationData, DeviceReadControlStateESwapPro and
  * Device{Get,Set}ModuleLedBrightnessStateESwapPro.
