@@ -135,6 +135,37 @@ public class SettingsTests
             File.Delete(FirmwarePackage); // before the updater runs, 3 s after the download
             Assert.True(App.Until(() => Popup(1160) != null, 60));
             Assert.Null(Popup(1159));
+            Assert.False(SettingsPanelActionsHandler.isUpdatingFirmware);
+        }
+    }
+
+    [Fact]
+    public void FirmwareUpdateGoesOnToSuccessPastAProgressLineStillBeingWritten()
+    {
+        using (var server = new UpdateServer())
+        using (Start(server))
+        {
+            StartFirmwareUpdate();
+            string temp = Path.Combine(App.DataPath, "temp");
+            Assert.True(App.Until(() => File.Exists(temp) && new FileInfo(temp).Length > 0, 30));
+            File.AppendAllText(temp, "TMFirmwareUpdater: dProgress"); // a line the updater has only begun
+            Assert.True(App.Until(() => Popup(1159) != null, 30));
+        }
+    }
+
+    [Fact]
+    public void FirmwareDownloadThatFailsFreesTheUpdateButtonAndTheNavigation()
+    {
+        using (var server = new UpdateServer())
+        using (Start(server))
+        {
+            Assert.True(App.Until(() => File.Exists(Manifest)));
+            server.Dispose(); // the download fails: no server
+            StartFirmwareUpdate();
+            Assert.True(App.Until(() => App.Get<SettingsPanelUIManager>().updateFWButton.interactable));
+            App.Get<PersistentPanelActionsHandler>().OnHomeButton();
+            App.Frames(5);
+            Assert.NotNull(App.Get<HomePanelController>());
         }
     }
 

@@ -424,7 +424,7 @@ public class PopupsPanelController : MonoBehaviour
 
     public static void FailedFirmwareUpdate(string errorCode)
     {
-        string title = LocalizationManager.GetLocalizedValue("The firmware update process has failed with the following error : \n" + errorCode);
+        string title = LocalizationManager.GetLocalizedValue("The firmware update process has failed with the following error :") + " \n" + errorCode;
         string buttonLeft = "Close";
         Utils.DelegateUtils.CallbackBlock<PopupButtonType, int> callback = delegate (PopupButtonType button, int popupID)
         {

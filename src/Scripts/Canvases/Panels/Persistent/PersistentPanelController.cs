@@ -158,9 +158,9 @@ public class PersistentPanelController : MonoBehaviour, IPersistentPanelActions,
         {
             double firmwareVersion = 0;
 
-            double.TryParse(string.Format("{0}.{1}", deviceVersionInformation.Value.DeviceFirmwareVersionMajor, deviceVersionInformation.Value.DeviceFirmwareVersionMinor), NumberStyles.Any, CultureInfo.InvariantCulture, out firmwareVersion);
+            double.TryParse(string.Format("{0}.{1:000}", deviceVersionInformation.Value.DeviceFirmwareVersionMajor, deviceVersionInformation.Value.DeviceFirmwareVersionMinor), NumberStyles.Any, CultureInfo.InvariantCulture, out firmwareVersion);
 
-            if (firmwareVersion < 7.41)
+            if (firmwareVersion < 7.041)
             {
                 if (!firmwareWarningAppearedOnce)
                 {

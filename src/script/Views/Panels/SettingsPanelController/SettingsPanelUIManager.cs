@@ -101,6 +101,7 @@ public class SettingsPanelUIManager : BaseUIManager
         {
             action(true);
         }
+        www.Dispose();
     }
 
     public void Setup()
@@ -178,6 +179,7 @@ public class SettingsPanelUIManager : BaseUIManager
                 if (joystickVal.Length == 33)
                 {
                     isWaitingReconnection = false;                                   
+                    ExtractVersionNumbers(true);
                     CheckForLatestVersion();                                   
                     isWaitingReconnection = false;
                 }
@@ -237,6 +239,7 @@ public class SettingsPanelUIManager : BaseUIManager
             if (!File.Exists(localXMLPathXbox))
             {
                 Debug.Log("Missing XML file");
+                thrustMapperSW.Dispose();
                 return new Version("0.0.0");
             }
         }
@@ -246,6 +249,7 @@ public class SettingsPanelUIManager : BaseUIManager
             if (!File.Exists(string.Format("{0}/{1}.xml", Application.persistentDataPath, "eSwapPS4")))
             {
                 Debug.Log("Missing XML file");
+                thrustMapperSW.Dispose();
                 return new Version("0.0.0");
             }
         }
@@ -254,6 +258,7 @@ public class SettingsPanelUIManager : BaseUIManager
         XmlDocument doc = new XmlDocument();
         doc.XmlResolver = null;
         string importantData = thrustMapperSW.text;
+        thrustMapperSW.Dispose();
         doc.LoadXml(importantData);
         XmlDocument xmlDoc = new XmlDocument();
         xmlDoc.XmlResolver = null;
@@ -483,6 +488,18 @@ public class SettingsPanelUIManager : BaseUIManager
             if (www.isNetworkError || www.isHttpError)
             {
                 Debug.Log(www.error);
+                if (isFirmware)
+                {
+                    isFirmwareDownload = false;
+                    isDownloadingFirmware = false;
+                    updateFWButton.interactable = true;
+                    SettingsPanelActionsHandler.isUpdatingFirmware = false;
+                }
+                else
+                {
+                    isAppDriverDownload = false;
+                    updateDriverButton.interactable = true;
+                }
             }
             else
             {

@@ -172,6 +172,7 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 				
 			}
 		}
+		_www.Dispose();
 		UnityEngine.Debug.Log("Returning package name to " + package_name);
 		return package_name;
 	}
@@ -181,6 +182,8 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 	{
 
 		bool result = false;
+		if (!File.Exists(string.Format(@"{0}/{1}", Application.persistentDataPath, "temp")))
+			return result;
 		StreamReader reader = new StreamReader(string.Format(@"{0}/{1}", Application.persistentDataPath, "temp"));
 		while (!reader.EndOfStream) {
 
@@ -296,6 +299,10 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 
 				} catch (IOException ioexcep) {
 
+				} catch (IndexOutOfRangeException) {
+
+				} catch (FormatException) {
+
 				} finally {
 					if (reader != null)
 						reader.Close ();
@@ -379,6 +386,10 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 						isUpdatingFirmware = false;
 
 
+					}
+					else
+					{
+						CleanupTempFile();
 					}
 				   
 

@@ -108,6 +108,8 @@ public class SettingsPanelController : BaseScreenController, ISettingsPanelActio
 			break;
 			
 		case SettingsVersionType.App:
+			getButtonLink();
+			UnityEngine.Application.OpenURL(kAppLink);
 			break;
 		}
 	}
