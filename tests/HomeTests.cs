@@ -112,6 +112,8 @@ public class HomeTests
             Assert.True(App.Until(() => Caption(Home.inFrontMapCaptionsManager, "Square-Cross")));
             Assert.True(Caption(Home.inFrontMapCaptionsManager, "Cross-Square"));
             Assert.False(Caption(Home.inFrontMapCaptionsManager, "Circle-Circle"));
+            Home.inFrontMapCaptionsManager.HighlightControls(new[] { ControllerButtonType.Cross });
+            Assert.True(Home.inFrontMapCaptionsManager.captionsParent.GetComponentsInChildren<MapElementCaptionHandler>().First(c => c.name == "Square-Cross").highlightGO.activeSelf);
 
             Home.GetComponent<HomePanelActionsHandler>().OnSwitchControllerSideAction();
             Assert.Equal("1_back_big", ui.mainControllerImage.sprite.name);
@@ -123,6 +125,31 @@ public class HomeTests
             Assert.NotEqual(first, Home.Controller.SerialNumber);
             Home.GetComponent<HomePanelActionsHandler>().OnNavigatePreviousButton();
             Assert.Equal(first, Home.Controller.SerialNumber);
+        }
+    }
+
+    // A module swapped in whose picture map can't be read: the picture is finished without it, and
+    // the module that was there before is no longer shown.
+    [Fact]
+    public void J5_AModuleWithAnUnreadableMapLeavesNoStalePicture()
+    {
+        string map = Path.Combine(Application.streamingAssetsPath, "ImageMaps", "module_3_map.json");
+        File.WriteAllText(map, "{\"elements\": [");
+        try
+        {
+            using (var app = new App())
+            {
+                app.Started();
+                MappedImageComposer front = Home.inFrontMappedImageComposer;
+                Assert.Equal(3, front.modulesParent.GetComponentsInChildren<MappedImage>().Length);
+                App.TMStub_SwapModule(2, DALDELIOConstants.MODULE_TYPE_FIGHT_BUTTONS);
+                Assert.True(App.Until(() => !front.IsLoading() && front.SubMappedImages[(int)TM_ESWAP_PRO_SIDE.ESWAPPRO_SIDE_RIGHT] == null));
+                Assert.Equal(2, front.modulesParent.GetComponentsInChildren<MappedImage>().Length);
+            }
+        }
+        finally
+        {
+            File.Delete(map);
         }
     }
 
@@ -295,6 +322,9 @@ public class HomeTests
             Home.profilesController.ImportProfileButtonAction();
             SFB.StandaloneFileBrowser.SetNextAnswer(notAProfile);
             Home.profilesController.ImportProfileButtonAction();
+            SFB.StandaloneFileBrowser.SetNextAnswer(exported);
+            Home.profilesController.ImportProfileButtonAction();
+            Assert.Contains("Name already used", Press(GenericFail));
             Assert.True(File.Exists(StoreFile("Shared")));
             Assert.False(File.Exists(StoreFile("Notes")));
         }

@@ -89,6 +89,29 @@ public class MappingTests
     }
 
     [Fact]
+    public void PendingChangesWhoseSaveFailsKeepTheScreenAndSayIt()
+    {
+        using (var app = new App())
+        {
+            app.Started();
+            bool written = false;
+            ProfilesManager.SaveProfile(ProfilesManager.CreateNewProfile("Mine"), ok => written = ok);
+            Assert.True(App.Until(() => written));
+            Go(SideBar.OnButtonsMappingButton);
+            Go(() => Mapping.prof.OnDidSelectOption(2));
+            Assert.True(App.Until(() => Mapping.Profile.Name == "Mine"));
+            Remap(Cross, Circle);
+            Remap(Circle, Cross);
+            System.IO.Directory.Delete(System.IO.Path.Combine(App.DataPath, "Profiles"), true);
+            Go(SideBar.OnHomeButton);
+            Go(() => Popup(1002).OnButtonAction((int)PopupButtonType.Right)); // Save
+            Assert.True(App.Until(() => Popup(1102) != null));
+            Assert.True(Mapping.gameObject.activeSelf);
+            Assert.Equal(Circle, Mapped(Cross, Preview));
+        }
+    }
+
+    [Fact]
     public void FeatureScreenIsRefusedWithoutController()
     {
         using (var app = new App(controllers: 0))

@@ -121,7 +121,7 @@ public class MappedImage : MonoBehaviour
             if (RectAspect > aspect)
             {
                 // Width has been affected by aspect correction. Compute it back and apply it to x position.
-                w = RectTransf.rect.height * (1f / aspect);
+                w = RectTransf.rect.height * aspect;
                 x = -w / 2f + (w * outX);
             }
             else

@@ -406,7 +406,7 @@ public class MappedImageComposer : MonoBehaviour {
         SubMappedImages = new MappedImage[numberOfModules];
 
         MainMappedImage.Setup(productCode.ToString(), -1, -1, mainMap, false, mainSprite);
-        DisableUnusedMappedImages(numberOfModules);
+        DisableUnusedMappedImages(0);
         for (int i = 0; i < numberOfModules; i++)
         {
             // get submap

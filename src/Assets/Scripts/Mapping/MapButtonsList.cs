@@ -48,7 +48,7 @@ public class MapButtonsList : MonoBehaviour
     public void ShowOptions(ControllerButtonType[] buttonTypeOptions, RectTransform callerRTransf, DelegateUtils.CallbackBlock completion = null)
     {
 
-        bool show = buttonOptions != null && buttonOptions.Length != 0;
+        bool show = buttonOptions != null && buttonOptions.Length != 0 && buttonTypeOptions != null && buttonTypeOptions.Length != 0;
 
         gridLayoutComponent.gameObject.SetActive(show);
         canvasComponent.overrideSorting = show;
@@ -58,7 +58,7 @@ public class MapButtonsList : MonoBehaviour
         if (show)
         {
 
-            gridLayoutComponent.constraintCount = buttonOptions.Length == 1 ? 1 : 2;
+            gridLayoutComponent.constraintCount = buttonTypeOptions.Length == 1 ? 1 : 2;
 
             RefreshAvailableOptions(buttonTypeOptions);
             RefreshPosition(callerRTransf);
@@ -70,7 +70,10 @@ public class MapButtonsList : MonoBehaviour
 
         RefreshPivot();
 
-        panelAnimator?.StartAnimateIn(true, completion);
+        if (show)
+        {
+            panelAnimator?.StartAnimateIn(true, completion);
+        }
 
     }
 

@@ -32,6 +32,7 @@ public class TriggerFeedbackHandler : MonoBehaviour
         {
             gameObject.SetActive (false);
             enabled = false;
+            return;
         }
 
         lastPressVal = 0;

@@ -117,8 +117,8 @@ public class MapElementCaptionHandler : MonoBehaviour
         Vector2 destination = Vector2.zero;
         bool isMoveDirectionX = Mathf.Abs((destination.x - moveSource.x)) > Mathf.Abs((destination.y - moveSource.y));
 
-        float firstXGap = hasYCloseValues ? 0f : vdyGap * xGapDirection;
-        float firstYGap = hasYCloseValues ? vdxGap * yGapDirection : displayPosition.y - originPosition.y;
+        float firstXGap = hasYCloseValues ? 0f : vdxGap * xGapDirection;
+        float firstYGap = hasYCloseValues ? vdyGap * yGapDirection : displayPosition.y - originPosition.y;
         moveSource = new Vector2(moveSource.x + firstXGap, moveSource.y + firstYGap);
         if (isMoveDirectionX)
         {

@@ -139,15 +139,16 @@ public class VibrationsPanController : BaseScreenController, IFeatureSpecificAct
     }
 
     #region
-    private void UpdateSDKVibrationIntensity(uint intensityValue, bool isLeftVibration)
+    private bool UpdateSDKVibrationIntensity(uint intensityValue, bool isLeftVibration)
     {
         if (!MappingManager.MapVibrations(intensityValue, isLeftVibration))
         {
             BaseScreenPopupUtils.ShowMappingError();
-            return;
+            return false;
         }
 
         UpdateIntensityVisualizer(intensityValue, isLeftVibration);
+        return true;
     }
 
     private void UpdateIntensityVisualizer(uint intensityValue, bool isLeftVibration)
@@ -196,7 +197,11 @@ public class VibrationsPanController : BaseScreenController, IFeatureSpecificAct
         bool leftIsActive;
         this.panelManager.GetActiveVibrationValue(out activeVibrationValue, out leftIsActive);
 								// Update SDK vibrations
-        UpdateSDKVibrationIntensity(activeVibrationValue, !leftIsActive);
+        if (!UpdateSDKVibrationIntensity(activeVibrationValue, !leftIsActive))
+        {
+            this.lockTesting = false;
+            return;
+        }
 								// Refresh panel
         uint[] initValues = new uint[2] { activeVibrationValue, activeVibrationValue };
         this.panelManager.Load(vibrationRanges, initValues, false);

@@ -434,7 +434,10 @@ public abstract class BaseScreenController : MonoBehaviour, IMappingManager, ITr
 
         private void DidPerformAction(bool success, FeatureOption featureOption) {
                 Profile.left = Profile.right = false;
-                ReturnActionRequestResponse(true);
+                if (!success && featureOption == FeatureOption.Save) {
+                        BaseScreenPopupUtils.ShowMappingError();
+                }
+                ReturnActionRequestResponse(success || featureOption != FeatureOption.Save);
         }
 
         #endregion

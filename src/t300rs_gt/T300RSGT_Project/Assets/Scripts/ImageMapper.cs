@@ -102,7 +102,7 @@ public class ImageMapper {
     private void OnLoadCompleted(object sender, RunWorkerCompletedEventArgs e) {
         worker.Dispose();
         if (loadCompletedEvent != null) {
-            ImageMap map = e.Result == null ? new ImageMap() : (ImageMap) e.Result;
+            ImageMap map = e.Error != null || e.Result == null ? new ImageMap() : (ImageMap) e.Result;
             loadCompletedEvent(id, ref map);
             loadCompletedEvent = null;
         }

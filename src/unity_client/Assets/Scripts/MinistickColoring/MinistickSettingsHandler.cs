@@ -102,7 +102,8 @@ public class MinistickSettingsHandler : MonoBehaviour, IGraphControls, IGraphPan
     //--------------------------------------------------------------------------
     static void OnSelect(MinistickSettingsHandler handler)
     {
-        activeHandler?.UpdateSelectedState(false);
+        if (activeHandler != null)
+            activeHandler.UpdateSelectedState(false);
         activeHandler = handler;
         activeHandler?.UpdateSelectedState(true);
     }

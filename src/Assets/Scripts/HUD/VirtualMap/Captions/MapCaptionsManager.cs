@@ -47,6 +47,8 @@ public class MapCaptionsManager : MonoBehaviour
     {
         for (int q = 0; q < captions?.Length; q++)
         {
+            if (captions[q] == null)
+                continue;
             bool found = false;
             for (int i = 0; i < logicalControlTypes?.Length; ++i)
             {
@@ -125,7 +127,7 @@ public class MapCaptionsManager : MonoBehaviour
             if (skip)
             {
                 captionHandler?.gameObject.SetActive(false);
-                captions[q] = null;
+                captions[q] = captionHandler;
                 controlOriginPositions[q] = new Vector2(kInvalidPos, kInvalidPos);
             }
             else
@@ -164,7 +166,7 @@ public class MapCaptionsManager : MonoBehaviour
     {
         for (int i = 0; i < captions.Length; ++i)
         {
-            // check if skipped
+            // check if skipped without a handler
             if (captions[i] != null)
             {
                 if (IsPositionInvalid(ref originPositions[i]))

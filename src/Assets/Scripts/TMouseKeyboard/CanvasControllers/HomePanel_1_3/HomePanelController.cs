@@ -669,7 +669,11 @@ public class HomePanelController : BaseScreenController, IHomePanelActions, IHom
             }
 
             fileName = Path.GetFileName(paths[0]);
-            if (CheckFileValid(paths[0]))
+            if (File.Exists(Path.Combine(ProfileUtils.StoreDirectory(), fileName)))
+            {
+                HomePanelPopupUtils.ShowProfileNameError(ProfilesManager.ProfileError.ProfileNameExists);
+            }
+            else if (CheckFileValid(paths[0]))
             {
                 File.Copy(paths[0], Path.Combine(ProfileUtils.StoreDirectory(), fileName));
             }
@@ -677,8 +681,8 @@ public class HomePanelController : BaseScreenController, IHomePanelActions, IHom
             {
                 Debug.Log("Invalid profile");
             }
+            RefreshPanel();
         });
-        RefreshPanel();
     }
 
     private bool CheckFileValid(string fullFilePath)
