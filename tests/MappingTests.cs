@@ -135,6 +135,28 @@ public class MappingTests
     }
 
     [Fact]
+    public void AFunctionsLabelThatGrowsOnHoverGetsItsSizeBack()
+    {
+        using (var app = new App())
+        {
+            app.Started();
+            Go(SideBar.OnButtonsMappingButton);
+            Go(Pair(Cross).OnPhysicalButtonTap);
+            MappableButton option = Option(Circle);
+            var label = new UnityEngine.GameObject("Label").AddComponent<UnityEngine.UI.Text>();
+            label.transform.SetParent(option.transform);
+            option.targetGraphics = new UnityEngine.UI.Graphic[] { label };   // as the scene sets the label up
+            option.hoveredBehaviour = new[] { GraphicStateBehaviour.Scale };
+            option.hoveredScaleFactor = 1.5f;
+            int size = label.fontSize;
+            option.OnPointerEnter(null);
+            Assert.Equal((int)(size * 1.5f), label.fontSize);
+            option.OnPointerExit(null);
+            Assert.Equal(size, label.fontSize);
+        }
+    }
+
+    [Fact]
     public void InvalidMappingIsHighlightedAndRefusedAtSave()
     {
         using (var app = new App())

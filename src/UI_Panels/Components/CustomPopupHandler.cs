@@ -177,6 +177,7 @@ public class CustomPopupHandler : MonoBehaviour
         PopupButtonType type = System.Enum.IsDefined(typeof(PopupButtonType), buttonIndex) ? (PopupButtonType)buttonIndex : PopupButtonType.NONE;
 
         int popupID = Identifier;
+        CallbackBlock<PopupButtonType, int> callback = this.callback;
 
         if (autoHide)
         {

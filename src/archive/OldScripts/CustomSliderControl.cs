@@ -23,9 +23,9 @@ public class CustomSliderControl : MonoBehaviour {
 	{
 		this.actionsDelegate = actionsDelegate;
 
-		slider.value = currentValue;
 		slider.minValue = minimumValue;
 		slider.maxValue = maximumValue;
+		slider.value = currentValue;
 		slider.wholeNumbers = wholeNumbers;
 		RefreshText ();
 	}

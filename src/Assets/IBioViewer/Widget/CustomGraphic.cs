@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
+using System.Collections.Generic;
 
 public class CustomGraphic : MonoBehaviour {
 
@@ -30,6 +31,7 @@ public class CustomGraphic : MonoBehaviour {
     public float selectedScaleFactor = 1f;
 
     protected GraphicState previousState;
+    Dictionary<Graphic, int> baseFontSizes = new Dictionary<Graphic, int> ();
 
     // UNITY 
 
@@ -133,7 +135,11 @@ public class CustomGraphic : MonoBehaviour {
         float factor = GetScaleForState (state);
         if (graphic is Text)
         {
-            (graphic as Text).fontSize = (int)((graphic as Text).fontSize * factor);
+            if (!baseFontSizes.ContainsKey (graphic))
+            {
+                baseFontSizes [graphic] = (graphic as Text).fontSize;
+            }
+            (graphic as Text).fontSize = (int)(baseFontSizes [graphic] * factor);
         }
         else
         {

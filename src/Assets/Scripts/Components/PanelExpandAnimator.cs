@@ -97,6 +97,11 @@ public class PanelExpandAnimator : MonoBehaviour
 
             UpdateActiveState();
         }
+        else
+        {
+            UpdateActiveState();
+            OnAnimationDone();
+        }
     }
     
     private void UpdateUIToActive()

@@ -63,6 +63,10 @@ public class LanguageManager
 
     static void OnLoadCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
+        if (e.Error != null)
+        {
+            Debug.LogError(e.Error.Message);
+        }
         _finishedLoading = true;
         worker.Dispose();
     }

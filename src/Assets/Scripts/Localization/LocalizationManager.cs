@@ -53,6 +53,14 @@ public class LocalizationManager
 
     static void OnLoadCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
+        if (sender != worker)
+        {
+            return;
+        }
+        if (e.Error != null)
+        {
+            Debug.LogError(e.Error.Message);
+        }
         _finishedLoading = true;
         worker.Dispose();
 

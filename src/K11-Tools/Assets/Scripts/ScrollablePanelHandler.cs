@@ -90,7 +90,7 @@ public class ScrollablePanelHandler : MonoBehaviour
         Vector3 currentPosition = scrollTransf.anchoredPosition3D;
         Vector3 futurePosition = currentPosition + deltaDistance;
 
-        float clampedX = Mathf.Clamp(futurePosition.x, RightLimit, LeftLimit);
+        float clampedX = Mathf.Clamp(futurePosition.x, LeftLimit, RightLimit);
         float clampedY = Mathf.Clamp(futurePosition.y, TopLimit, BottomLimit);
         Vector3 clampedPosition = new Vector3(clampedX, clampedY, futurePosition.z);
 

@@ -76,8 +76,8 @@ public class RangeSliderHandler : MonoBehaviour, IRangeSliderHandle
 
     private void Setup()
     {
-        float initStart = initialStart == 0 ? 0 : initialStart / (maximumValue - minimumValue) * 100;
-        float initEnd = initialEnd == 0 ? 0 : initialEnd / (maximumValue - minimumValue) * 100;
+        float initStart = initialStart == minimumValue ? 0 : (initialStart - minimumValue) / (maximumValue - minimumValue) * 100;
+        float initEnd = initialEnd == minimumValue ? 0 : (initialEnd - minimumValue) / (maximumValue - minimumValue) * 100;
         
         leftHandleHandler.Initialize(this, MinSelectionPercent, initStart);
         rightHandleHandler.Initialize(this, MinSelectionPercent, initEnd);

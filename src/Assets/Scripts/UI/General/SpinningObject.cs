@@ -17,6 +17,7 @@ public class SpinningObject : MonoBehaviour
     {
         sideSpinFix = clockwiseSpin ? -1 : 1;
         animationEnabled = true;
+        StopCoroutine("Spinner");
         StartCoroutine("Spinner");
     }
 
