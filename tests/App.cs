@@ -16,6 +16,7 @@ public sealed class App : IDisposable
     [DllImport("TmEGThrustmapper")] public static extern void TMStub_Reset();
     [DllImport("TmEGThrustmapper")] public static extern void TMStub_SetConnectedCount(uint n);
     [DllImport("TmEGThrustmapper")] public static extern void TMStub_SetFirmwareVersion(uint major, uint minor);
+    [DllImport("TmEGThrustmapper")] public static extern void TMStub_FailCapsQuery(int index);
     [DllImport("TmEGThrustmapper")] public static extern void TMStub_SendStick(int side, int x, int y);
     [DllImport("TmEGThrustmapper")] public static extern void TMStub_SendTrigger(int side, int value);
     [DllImport("TmEGThrustmapper")] public static extern void TMStub_SwapModule(int side, uint moduleType);

@@ -36,6 +36,33 @@ public class DevToolsTests
         }
     }
 
+    // A key or value holding a double quote or a backslash is found as written.
+    [Fact]
+    public void ConvertToJSONKeepsQuotesAndBackslashes()
+    {
+        using (new App(start: false))
+        {
+            var util = new GameObject("DevJSONConvertUtil").AddComponent<DevJSONConvertUtil>();
+            util.workingPath = Path.Combine(Application.streamingAssetsPath, "Localization") + "/";
+            util.keysFileName = "devtest_keys.txt";
+            util.valuesFileName = new[] { "devtest_english.txt" };
+            util.outputFileName = new[] { "devtest_english.json" };
+            try
+            {
+                File.WriteAllLines(util.workingPath + util.keysFileName, new[] { "Press \"Save\"" });
+                File.WriteAllLines(util.workingPath + util.valuesFileName[0], new[] { "Saved in C:\\Profiles" });
+
+                util.ConvertToJSON();
+
+                Assert.Equal("Saved in C:\\Profiles", Load(util.outputFileName[0], "Press \"Save\""));
+            }
+            finally
+            {
+                foreach (string file in new[] { util.keysFileName, util.valuesFileName[0], util.outputFileName[0] }) File.Delete(util.workingPath + file);
+            }
+        }
+    }
+
     static string Load(string fileName, string key)
     {
         LocalizationManager.Load(new LanguageItem("devtest", "Dev test", fileName));

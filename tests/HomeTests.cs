@@ -156,6 +156,25 @@ public class HomeTests
     }
 
     [Fact]
+    public void J6_OfTwoQuickSelectionsTheLastIsShown()
+    {
+        using (var app = new App())
+        {
+            app.Started();
+            Create("First");
+            Press(Created);
+            Create("Second");
+            Press(Created);
+            Item("First").OnMainButton();
+            Item("Second").OnMainButton();
+            System.Threading.Thread.Sleep(500);
+            App.Frames(5);
+            Assert.Equal("Second", Home.Profile?.Name);
+            Assert.Equal("Second", ProfilesManager.CurrentProfile?.Name);
+        }
+    }
+
+    [Fact]
     public void J7_CreatingAProfileWritesTheFactoryDefaultAndSelectsIt()
     {
         using (var app = new App())

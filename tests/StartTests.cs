@@ -86,6 +86,20 @@ public class StartTests
         }
     }
 
+    // J3: a controller counted but whose caps query fails is left out of the list, not listed empty.
+    [Fact]
+    public void AControllerWhoseCapsQueryFailsIsNotListed()
+    {
+        using (var app = new App(controllers: 2, start: false))
+        {
+            App.TMStub_FailCapsQuery(1);
+            app.Start();
+            app.Started();
+            Assert.Single(ControllersManager.ConnectedControllers);
+            Assert.Empty(Popups());
+        }
+    }
+
     // J23: losing focus releases the device, regaining it prepares it again; quitting stops the listener.
     [Fact]
     public void FocusReleasesAndRetakesTheDeviceAndQuitStopsTheListener()

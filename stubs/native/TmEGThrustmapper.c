@@ -135,7 +135,7 @@ typedef struct {
 } device_t;
 
 static pthread_mutex_t mu = PTHREAD_MUTEX_INITIALIZER;
-static int configured, initialized, plugged;
+static int configured, initialized, plugged, caps_failing;
 static uint32_t init_status, fw_major, fw_minor, last_vib[2];
 static uintptr_t next_handle = 0x1000;
 static device_cb global_cb; static void *global_ctx;
@@ -215,7 +215,7 @@ static void configure(void) {
         }
         d->geo.UpperLeftModuleType = 0; d->geo.LeftModuleType = 1; d->geo.RightModuleType = 0;  /* stick, d-pad, stick */
     }
-    initialized = 0; global_cb = NULL; global_ctx = NULL; last_vib[0] = last_vib[1] = 0;
+    initialized = 0; global_cb = NULL; global_ctx = NULL; last_vib[0] = last_vib[1] = 0; caps_failing = -1;
     configured = 1;
 }
 
@@ -298,7 +298,7 @@ uint32_t TM_EG_API_GetNumberOfConnectedSupportedDevices(uint32_t *count, uintptr
 
 uint32_t TM_EG_API_GetBasicDeviceCapsViaIndex(uint32_t index, TM_DEVICE_BASIC_CAPS *out, uintptr_t r1, uintptr_t r2) {
     ENTER;
-    if (index >= (uint32_t)plugged) return done(ST_INVALID_INDEX);
+    if (index >= (uint32_t)plugged || (int)index == caps_failing) return done(ST_INVALID_INDEX);
     memset(out, 0, sizeof *out);
     out->Version = 1; out->Size = sizeof *out; out->ProductCode = PRODUCT_ESWAP_PRO;
     out->SerialNumber = devs[index].serial; utf16(out->FriendlyName, "eSwap PRO Controller");
@@ -625,6 +625,14 @@ uint32_t TMStub_GetConnectedCount(void) {
     return n;
 }
 
+/* The caps query of the controller at index fails from now on (-1: none), as for a controller
+   unplugged between the count and the query. */
+void TMStub_FailCapsQuery(int index) {
+    stub_enter();
+    caps_failing = index;
+    pthread_mutex_unlock(&mu);
+}
+
 void TMStub_SetFirmwareVersion(uint32_t major, uint32_t minor) {
     stub_enter();
     fw_major = major; fw_minor = minor;
@@ -659,10 +667,10 @@ static void send_control(int geography) {
 }
 
 /* x, y in -32767..32767; sent as MappingManager.ConvertMinistickNotificationValues reads them
-   back (a negative v travels as 65535 + v). */
+   back (a negative v travels as 65536 + v). */
 static uint16_t stick_raw(int v) {
     v = v < -32767 ? -32767 : v > 32767 ? 32767 : v;
-    return (uint16_t)(v < 0 ? 65535 + v : v);
+    return (uint16_t)(v < 0 ? 65536 + v : v);
 }
 
 void TMStub_SendStick(int side, int x, int y) {

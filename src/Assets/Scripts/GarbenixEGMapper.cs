@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using UnityEngine;
 using System.Runtime.InteropServices;
 
@@ -146,18 +147,18 @@ public class GarbenixEGMapper {
 	public static extern UInt32 TM_EG_API_FWOP_InitializeDeviceForFirmwareOperations(UIntPtr DeviceHandle, UIntPtr reserved1, UIntPtr reserved2);
 
 	[DllImport(kThrustmapperDLLName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
-	public static extern UInt32 TM_EG_API_FWOP_GetDeviceString(UIntPtr DeviceHandle, TM_FW_OP_DEVICE_STRING_TYPE StringType, ref String StringBuffer,
+	public static extern UInt32 TM_EG_API_FWOP_GetDeviceString(UIntPtr DeviceHandle, TM_FW_OP_DEVICE_STRING_TYPE StringType, StringBuilder StringBuffer,
 		UInt32 StringBufferLen, ref UInt32 RequiredStringBufferLen, UIntPtr reserved1, UIntPtr reserved2);
 
 	[DllImport(kThrustmapperDLLName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
-	public static extern UInt32 TM_EG_API_FWOP_GetDeviceUpperVersionUpgradeInfo(UIntPtr DeviceHandle, ref String LocalFirmwarePath,
+	public static extern UInt32 TM_EG_API_FWOP_GetDeviceUpperVersionUpgradeInfo(UIntPtr DeviceHandle, String LocalFirmwarePath,
 		UInt32 LocalFirmwarePathLen, ref UInt32 CurrentDeviceFirmwareVersion, ref UInt32 MaxLocallyAvailableFirmwareVersion,
 		ref UInt32 MaxLocallyAvailableFirmwareVersionIndex, ref UInt32 MinLocallyAvailableFirmwareVersion,
 		ref UInt32 MinLocallyAvailableFirmwareVersionIndex, ref UInt32 NumAvailableFirmwareImagesAtPath, UIntPtr reserved1, UIntPtr reserved2);
 
 	[DllImport(kThrustmapperDLLName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
-	public static extern UInt32 TM_EG_API_FWOP_GetDeviceFirmwareFilePathAndVersion(UIntPtr DeviceHandle, ref String LocalFirmwarePath,
-		UInt32 LocalFirmwarePathLen, UInt32 FirmwareIndex, ref String FullPathToFile, UInt32 FullPathToFileLen, ref UInt32 FullPathToFileRequiredLen,
+	public static extern UInt32 TM_EG_API_FWOP_GetDeviceFirmwareFilePathAndVersion(UIntPtr DeviceHandle, String LocalFirmwarePath,
+		UInt32 LocalFirmwarePathLen, UInt32 FirmwareIndex, StringBuilder FullPathToFile, UInt32 FullPathToFileLen, ref UInt32 FullPathToFileRequiredLen,
 		ref UInt32 FirmwareImageVersion, UIntPtr reserved1, UIntPtr reserved2);
 
 	[DllImport(kThrustmapperDLLName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
@@ -173,7 +174,7 @@ public class GarbenixEGMapper {
 	public static extern UInt32 TM_EG_API_FWOP_GetDeviceMode(UIntPtr DeviceHandle, ref UInt32 DeviceMode, UIntPtr reserved1, UIntPtr reserved2);
 
 	[DllImport(kThrustmapperDLLName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
-	public static extern UInt32 TM_EG_API_FWOP_UpdateDeviceFirmware(UIntPtr DeviceHandle, ref String PathToFirmwareImage, UInt32 Flags, UIntPtr reserved1, UIntPtr reserved2);
+	public static extern UInt32 TM_EG_API_FWOP_UpdateDeviceFirmware(UIntPtr DeviceHandle, String PathToFirmwareImage, UInt32 Flags, UIntPtr reserved1, UIntPtr reserved2);
 
 	[DllImport(kThrustmapperDLLName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
 	public static extern UInt32 TM_EG_API_FWOP_GetCurrentUpdateResults(UIntPtr DeviceHandle, ref TM_UPDATE_RESULTS UpdateResults, UIntPtr reserved1, UIntPtr reserved2);
@@ -545,12 +546,12 @@ public class GarbenixEGMapper {
 
 	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
 	public delegate void ControlChange(
-		ref TM_NOTIFICATION_CONTROL_CHANGE DeviceData,
+		IntPtr DeviceData,
 		IntPtr Context);
 
 	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
 	public delegate void DeviceChange(
-		ref TM_NOTIFICATION_DEVICE_CHANGE DeviceData,
+		IntPtr DeviceData,
 		IntPtr Context);
 
 	[StructLayout(LayoutKind.Sequential, Pack = 4)]
@@ -631,7 +632,7 @@ public class GarbenixEGMapper {
 		public UInt32 TotalNumReadErrors;
 	}
 
-	[StructLayout(LayoutKind.Sequential, Pack = 4)]
+	[StructLayout(LayoutKind.Sequential, Pack = 4, CharSet = CharSet.Unicode)]
 	public struct TM_NOTIFICATION_EXEC_MODULE_STATUS
 	{
 		public UInt32 Version;
@@ -691,35 +692,27 @@ public class GarbenixEGMapper {
     // Strings are always UTF16 encoded
 
 	#region Public API CLASS
-    private ControlChange MyControlChangeCallback = delegate(ref TM_NOTIFICATION_CONTROL_CHANGE DeviceNotification, IntPtr Context) {
+    private ControlChange MyControlChangeCallback = delegate(IntPtr pnt, IntPtr Context) {
+		TM_NOTIFICATION_BASE DeviceNotification = (TM_NOTIFICATION_BASE)Marshal.PtrToStructure(pnt, typeof(TM_NOTIFICATION_BASE));
 		if(DeviceNotification.NotificationMessage == (uint)AuxControlCallbackMessages.TM_EG_CALLBACK_CONTROL_CHANGE)
 		{
-			IntPtr pnt = Marshal.AllocHGlobal(Marshal.SizeOf(DeviceNotification));
-			Marshal.StructureToPtr(DeviceNotification, pnt, true);
-			Marshal.FreeHGlobal(pnt);
-			pnt = IntPtr.Zero;
+			TM_NOTIFICATION_CONTROL_CHANGE ControlChangeData = 
+				(TM_NOTIFICATION_CONTROL_CHANGE)Marshal.PtrToStructure(pnt, typeof(TM_NOTIFICATION_CONTROL_CHANGE));
 		}
 		else if(DeviceNotification.NotificationMessage == (uint)AuxControlCallbackMessages.TM_EG_CALLBACK_MODULE_GEOGRAPHY_CHANGE)
 		{
-			IntPtr pnt = Marshal.AllocHGlobal(Marshal.SizeOf(DeviceNotification));
-			Marshal.StructureToPtr(DeviceNotification, pnt, true);
 			TM_NOTIFICATION_MODULE_GEOGRAPHY_CHANGE ModuleGeography = 
 				(TM_NOTIFICATION_MODULE_GEOGRAPHY_CHANGE)Marshal.PtrToStructure(pnt, typeof(TM_NOTIFICATION_MODULE_GEOGRAPHY_CHANGE));
-			Marshal.FreeHGlobal(pnt);
-			pnt = IntPtr.Zero;
 		}
 		else if(DeviceNotification.NotificationMessage == (uint)AuxControlCallbackMessages.TM_EG_CALLBACK_EXEC_MODULE_STATUS)
 		{
-			IntPtr pnt = Marshal.AllocHGlobal(Marshal.SizeOf(DeviceNotification));
-			Marshal.StructureToPtr(DeviceNotification, pnt, true);
 			TM_NOTIFICATION_EXEC_MODULE_STATUS DownloadModuleStatus = 
 				(TM_NOTIFICATION_EXEC_MODULE_STATUS)Marshal.PtrToStructure(pnt, typeof(TM_NOTIFICATION_EXEC_MODULE_STATUS));
-			Marshal.FreeHGlobal(pnt);
-			pnt = IntPtr.Zero;
 		}
 	};
 
-    private DeviceChange MyRegGlobalCallback = delegate(ref TM_NOTIFICATION_DEVICE_CHANGE DeviceData, IntPtr Context) {
+    private DeviceChange MyRegGlobalCallback = delegate(IntPtr pnt, IntPtr Context) {
+        TM_NOTIFICATION_DEVICE_CHANGE DeviceData = (TM_NOTIFICATION_DEVICE_CHANGE)Marshal.PtrToStructure(pnt, typeof(TM_NOTIFICATION_DEVICE_CHANGE));
         if (DeviceData.NotificationMessage == (uint)AuxDeviceChangeCallbackMessages.TM_EG_CALLBACK_DEVICE_ARRIVAL)
 		{
 		}
@@ -728,12 +721,8 @@ public class GarbenixEGMapper {
 		}
 		else if (DeviceData.NotificationMessage == (uint)AuxDeviceChangeCallbackMessages.TM_EG_CALLBACK_DEVICE_FW_UPDATE_PROGRESS)
 		{
-			IntPtr pnt = Marshal.AllocHGlobal(Marshal.SizeOf(DeviceData));
-			Marshal.StructureToPtr(DeviceData, pnt, true);
 			TM_NOTIFICATION_DEVICE_FW_UPDATE_PROGRESS FwUpdateData = 
 				(TM_NOTIFICATION_DEVICE_FW_UPDATE_PROGRESS)Marshal.PtrToStructure(pnt, typeof(TM_NOTIFICATION_DEVICE_FW_UPDATE_PROGRESS));
-			Marshal.FreeHGlobal(pnt);
-			pnt = IntPtr.Zero;
 		}
 	};
 

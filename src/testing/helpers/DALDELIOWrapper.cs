@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using Utils;
 using UnityEngine;
 
@@ -117,11 +118,12 @@ public class DALDELIOWrapper
             return success;
         }
 
-        private static void GlobalNotifCallback(ref GarbenixEGMapper.TM_NOTIFICATION_DEVICE_CHANGE notification, IntPtr Context)
+        private static void GlobalNotifCallback(IntPtr notificationPtr, IntPtr Context)
         {
+            var notification = (GarbenixEGMapper.TM_NOTIFICATION_DEVICE_CHANGE)Marshal.PtrToStructure(notificationPtr, typeof(GarbenixEGMapper.TM_NOTIFICATION_DEVICE_CHANGE));
             if (IsMessageArrivalOrDeparture(ref notification.NotificationMessage))
             {
-                OnGlobalDevicesChange();
+                OnGlobalDevicesChange?.Invoke();
                 return;
             }
 
@@ -160,7 +162,6 @@ public class DALDELIOWrapper
         {
             if(openedDeviceHandle == UIntPtr.Zero) return true;
 
-            controlChangeCallback = null;
             UIntPtr nullPtr = UIntPtr.Zero;
             uint closeCode = GarbenixEGMapper.TM_EG_API_CloseDeviceViaHandle(openedDeviceHandle, nullPtr, nullPtr);
             openedDeviceHandle = UIntPtr.Zero; //Always set it to 0 regardless of what happens with the call
@@ -169,6 +170,10 @@ public class DALDELIOWrapper
             if(!success) 
             {
                 Debug.Log("DALDELIOWrapper FAILED TO CLOSE OPENED DEVICE USING CURRENT HANDLE, CODE : "+closeCode);
+            }
+            else
+            {
+                controlChangeCallback = null;
             }
 
             OnOpenedDeviceChanges = null;
@@ -182,11 +187,13 @@ public class DALDELIOWrapper
             OnOpenedDeviceGeometryChanges = listener;
         }
 
-        public static void DeviceNotifCallback(ref GarbenixEGMapper.TM_NOTIFICATION_CONTROL_CHANGE notification, IntPtr contextPtr)
+        public static void DeviceNotifCallback(IntPtr notificationPtr, IntPtr contextPtr)
         {
+            var notification = (GarbenixEGMapper.TM_NOTIFICATION_BASE)Marshal.PtrToStructure(notificationPtr, typeof(GarbenixEGMapper.TM_NOTIFICATION_BASE));
             if(IsMessageControlChange(ref notification.NotificationMessage))
             {
-                OnOpenedDeviceChanges?.Invoke(ref notification);
+                var controlChange = (GarbenixEGMapper.TM_NOTIFICATION_CONTROL_CHANGE)Marshal.PtrToStructure(notificationPtr, typeof(GarbenixEGMapper.TM_NOTIFICATION_CONTROL_CHANGE));
+                OnOpenedDeviceChanges?.Invoke(ref controlChange);
                 return; 
             }
 
@@ -308,6 +315,7 @@ public class DALDELIOWrapper
             if(queryCode != kNoError) 
             {
                 Debug.Log("DeviceBasicCapabilitiesByIndex FAILED, product : "+productCode+", code : "+queryCode);
+                caps = new GarbenixEGMapper.TM_DEVICE_CONTROL_MAPPING_CAPS();
             }
             
             return caps;
@@ -487,7 +495,7 @@ public class DALDELIOWrapper
                 Debug.Log("UnlockOpenedDeviceProfile FAILED, profile number : "+profileNumber+", code : "+queryCode);
             }
 
-            return notAvailable == 0;
+            return queryCode == kNoError && notAvailable == 0;
         }
 
         public static bool OpenedDeviceEnterMappingPreview(uint profileNumber)

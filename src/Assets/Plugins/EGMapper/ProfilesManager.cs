@@ -401,6 +401,11 @@ public class ProfilesManager
         };
         workerLoad.RunWorkerCompleted += (sender, e) =>
         {
+            if (sender != workerLoad)
+            {
+                return;
+            }
+
             var model = (ProfileConfig)e.Result;
 
             if (model.MappingState.RightSquareDeadzone == 0)

@@ -111,8 +111,9 @@ public class DALDELIOTest : MonoBehaviour
         Log("UnregisterSDKGlobalNotifs -> " + status);
     }
 
-    public void GlobalNotifCallback(ref GarbenixEGMapper.TM_NOTIFICATION_DEVICE_CHANGE notification, System.IntPtr Context)
+    public void GlobalNotifCallback(System.IntPtr notificationPtr, System.IntPtr Context)
     {
+        var notification = (GarbenixEGMapper.TM_NOTIFICATION_DEVICE_CHANGE)System.Runtime.InteropServices.Marshal.PtrToStructure(notificationPtr, typeof(GarbenixEGMapper.TM_NOTIFICATION_DEVICE_CHANGE));
         Log("GlobalNotifCallback callback, context: " + Context.ToString() +
                        "\nNotification buffer base " + 
                        "\nInfo size:" + notification.Size +
@@ -160,8 +161,9 @@ public class DALDELIOTest : MonoBehaviour
     }
 
  
-    public void DeviceNotifCallback(ref GarbenixEGMapper.TM_NOTIFICATION_CONTROL_CHANGE notification, System.IntPtr contextPtr)
+    public void DeviceNotifCallback(System.IntPtr notificationPtr, System.IntPtr contextPtr)
     {
+        var notification = (GarbenixEGMapper.TM_NOTIFICATION_CONTROL_CHANGE)System.Runtime.InteropServices.Marshal.PtrToStructure(notificationPtr, typeof(GarbenixEGMapper.TM_NOTIFICATION_CONTROL_CHANGE));
         Debug.Log("TM_NOTIFICATION_CONTROL_CHANGE callback, context:" + contextPtr.ToString());
         Debug.Log("Notification buffer base " +
                        "\nSize: " + notification.Size +

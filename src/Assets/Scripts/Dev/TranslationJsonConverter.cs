@@ -22,11 +22,12 @@ public class TranslationJsonConverter
         StringBuilder mystring = new StringBuilder();
         mystring.Append("{\"items\": [");
 
-        for (int i = 0; i < lineKeysArray.Length; i++)
+        int count = System.Math.Min(lineKeysArray.Length, lineValuesArray.Length);
+        for (int i = 0; i < count; i++)
         {
-            string item = string.Format("{{\"key\":\"{0}\",\"value\":\"{1}\"}}", lineKeysArray[i], lineValuesArray[i]);
+            string item = string.Format("{{\"key\":\"{0}\",\"value\":\"{1}\"}}", Escape(lineKeysArray[i]), Escape(lineValuesArray[i]));
             mystring.Append(item);
-            if(i < lineKeysArray.Length - 1)
+            if(i < count - 1)
             {
                 mystring.Append(",");
             }
@@ -36,5 +37,10 @@ public class TranslationJsonConverter
         StreamWriter writer = File.CreateText(outputFilePath);
         writer.Write(mystring.ToString());
         writer.Dispose();
+    }
+
+    private static string Escape(string text)
+    {
+        return text.Replace("\\", "\\\\").Replace("\"", "\\\"");
     }
 }

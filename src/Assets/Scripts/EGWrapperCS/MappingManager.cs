@@ -318,8 +318,8 @@ public class MappingManager
             //Reset the satate
             isProfileLocked = false;
             isPreviewOn = false;
-            MappingManager.ProfileNumber = profileNumber;
         }
+        MappingManager.ProfileNumber = profileNumber;
 
         bool success = ((locked && isProfileLocked) || (!locked && !isProfileLocked));
         bool successPreview = ((preview && isPreviewOn) || (!preview && !isPreviewOn));
@@ -1157,7 +1157,7 @@ public class MappingManager
     {
         if (notificationX > kMaxMinistickPositiveHalfValue)
         {
-            convertedX = (notificationX - kMaxMinistickNegativeHalfValue);
+            convertedX = (notificationX - kMaxMinistickNegativeHalfValue - 1);
         }
         else
         {
@@ -1166,7 +1166,7 @@ public class MappingManager
 
         if (notificationY > kMaxMinistickPositiveHalfValue)
         {
-            convertedY = (notificationY - kMaxMinistickNegativeHalfValue);
+            convertedY = (notificationY - kMaxMinistickNegativeHalfValue - 1);
         }
         else
         {

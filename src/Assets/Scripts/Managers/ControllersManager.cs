@@ -71,7 +71,8 @@ public class ControllersManager
             }
         }
 
-        ConnectedControllers = deviceCount > 0 ? refreshedDevicesList : null;
+        refreshedDevicesList = Array.FindAll(refreshedDevicesList, device => device != null);
+        ConnectedControllers = refreshedDevicesList.Length > 0 ? refreshedDevicesList : null;
     }
 
     public static BaseDeviceModel ConvertToModel(GarbenixEGMapper.TM_DEVICE_BASIC_CAPS basicCaps)

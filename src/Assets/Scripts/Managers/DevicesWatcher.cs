@@ -17,8 +17,8 @@ public class DevicesWatcher
 
     public void StopWatcher()
     {
-        mainThreadDispatcher = null;
         UnlistenDeviceEvents();
+        mainThreadDispatcher = null;
     }
 
     public bool HasConnectedDevices
