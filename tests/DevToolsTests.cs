@@ -19,46 +19,20 @@ public class DevToolsTests
             string[] files = { util.keysFileName, util.valuesFileName[0], util.valuesFileName[1], util.outputFileName[0], util.outputFileName[1] };
             try
             {
-                File.WriteAllLines(util.workingPath + util.keysFileName, new[] { "all settings have been saved on", "Close" });
-                File.WriteAllLines(util.workingPath + util.valuesFileName[0], new[] { "All settings have been saved on", "Close" });
-                File.WriteAllLines(util.workingPath + util.valuesFileName[1], new[] { "Tous les réglages ont été enregistrés sur", "Fermer" });
+                File.WriteAllLines(util.workingPath + util.keysFileName, new[] { "all settings have been saved on", "Close", "Press \"Save\"" });
+                File.WriteAllLines(util.workingPath + util.valuesFileName[0], new[] { "All settings have been saved on", "Close", "Saved in C:\\Profiles" });
+                File.WriteAllLines(util.workingPath + util.valuesFileName[1], new[] { "Tous les réglages ont été enregistrés sur", "Fermer", "Appuyez sur \"Enregistrer\"" });
 
                 util.ConvertToJSON();
 
                 Assert.Equal("All settings have been saved on", Load(util.outputFileName[0], "all settings have been saved on"));
+                Assert.Equal("Saved in C:\\Profiles", LocalizationManager.GetLocalizedValue("Press \"Save\""));
                 Assert.Equal("Fermer", Load(util.outputFileName[1], "Close"));
                 Assert.Equal("Tous les réglages ont été enregistrés sur", LocalizationManager.GetLocalizedValue("all settings have been saved on"));
             }
             finally
             {
                 foreach (string file in files) File.Delete(util.workingPath + file);
-            }
-        }
-    }
-
-    // A key or value holding a double quote or a backslash is found as written.
-    [Fact]
-    public void ConvertToJSONKeepsQuotesAndBackslashes()
-    {
-        using (new App(start: false))
-        {
-            var util = new GameObject("DevJSONConvertUtil").AddComponent<DevJSONConvertUtil>();
-            util.workingPath = Path.Combine(Application.streamingAssetsPath, "Localization") + "/";
-            util.keysFileName = "devtest_keys.txt";
-            util.valuesFileName = new[] { "devtest_english.txt" };
-            util.outputFileName = new[] { "devtest_english.json" };
-            try
-            {
-                File.WriteAllLines(util.workingPath + util.keysFileName, new[] { "Press \"Save\"" });
-                File.WriteAllLines(util.workingPath + util.valuesFileName[0], new[] { "Saved in C:\\Profiles" });
-
-                util.ConvertToJSON();
-
-                Assert.Equal("Saved in C:\\Profiles", Load(util.outputFileName[0], "Press \"Save\""));
-            }
-            finally
-            {
-                foreach (string file in new[] { util.keysFileName, util.valuesFileName[0], util.outputFileName[0] }) File.Delete(util.workingPath + file);
             }
         }
     }
