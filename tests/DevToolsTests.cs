@@ -19,13 +19,14 @@ public class DevToolsTests
             string[] files = { util.keysFileName, util.valuesFileName[0], util.valuesFileName[1], util.outputFileName[0], util.outputFileName[1] };
             try
             {
-                File.WriteAllLines(util.workingPath + util.keysFileName, new[] { "all settings have been saved on", "Close" });
-                File.WriteAllLines(util.workingPath + util.valuesFileName[0], new[] { "All settings have been saved on", "Close" });
-                File.WriteAllLines(util.workingPath + util.valuesFileName[1], new[] { "Tous les réglages ont été enregistrés sur", "Fermer" });
+                File.WriteAllLines(util.workingPath + util.keysFileName, new[] { "all settings have been saved on", "Close", "Press \"Save\"" });
+                File.WriteAllLines(util.workingPath + util.valuesFileName[0], new[] { "All settings have been saved on", "Close", "Saved in C:\\Profiles" });
+                File.WriteAllLines(util.workingPath + util.valuesFileName[1], new[] { "Tous les réglages ont été enregistrés sur", "Fermer", "Appuyez sur \"Enregistrer\"" });
 
                 util.ConvertToJSON();
 
                 Assert.Equal("All settings have been saved on", Load(util.outputFileName[0], "all settings have been saved on"));
+                Assert.Equal("Saved in C:\\Profiles", LocalizationManager.GetLocalizedValue("Press \"Save\""));
                 Assert.Equal("Fermer", Load(util.outputFileName[1], "Close"));
                 Assert.Equal("Tous les réglages ont été enregistrés sur", LocalizationManager.GetLocalizedValue("all settings have been saved on"));
             }
