@@ -34,6 +34,21 @@ public class MappingTests
         Go(() => Mapping.buttonsList.OnButtonAction(Option(logical)));
     }
 
+    // A custom profile "Mine" created, picked in the Mapping screen's dropdown, Cross and Circle swapped.
+    static void SwapCrossAndCircleOnACustomProfile()
+    {
+        bool written = false;
+        ProfilesManager.SaveProfile(ProfilesManager.CreateNewProfile("Mine"), ok => written = ok);
+        Assert.True(App.Until(() => written));
+        Go(SideBar.OnButtonsMappingButton);
+        Go(() => Mapping.prof.dropdown.value = 2);
+        Go(() => Mapping.prof.OnDidSelectOption(2));
+        Assert.True(App.Until(() => Mapping.Profile.Name == "Mine"));
+        App.Frames(30);
+        Remap(Cross, Circle);
+        Remap(Circle, Cross);
+    }
+
     // What the physical button gives in the controller's profile (0: Profile 1) of that type.
     static ControllerButtonType Mapped(ControllerButtonType physical, TM_MAPPING_PROFILE_TYPE type, uint profile = 0)
     {
@@ -94,14 +109,7 @@ public class MappingTests
         using (var app = new App())
         {
             app.Started();
-            bool written = false;
-            ProfilesManager.SaveProfile(ProfilesManager.CreateNewProfile("Mine"), ok => written = ok);
-            Assert.True(App.Until(() => written));
-            Go(SideBar.OnButtonsMappingButton);
-            Go(() => Mapping.prof.OnDidSelectOption(2));
-            Assert.True(App.Until(() => Mapping.Profile.Name == "Mine"));
-            Remap(Cross, Circle);
-            Remap(Circle, Cross);
+            SwapCrossAndCircleOnACustomProfile();
             System.IO.Directory.Delete(System.IO.Path.Combine(App.DataPath, "Profiles"), true);
             Go(SideBar.OnHomeButton);
             Go(() => Popup(1002).OnButtonAction((int)PopupButtonType.Right)); // Save
@@ -226,16 +234,7 @@ public class MappingTests
         using (var app = new App())
         {
             app.Started();
-            bool written = false;
-            ProfilesManager.SaveProfile(ProfilesManager.CreateNewProfile("Mine"), ok => written = ok);
-            Assert.True(App.Until(() => written));
-            Go(SideBar.OnButtonsMappingButton);
-            Go(() => Mapping.prof.dropdown.value = 2);
-            Go(() => Mapping.prof.OnDidSelectOption(2));
-            Assert.True(App.Until(() => Mapping.Profile.Name == "Mine"));
-            App.Frames(30);
-            Remap(Cross, Circle);
-            Remap(Circle, Cross);
+            SwapCrossAndCircleOnACustomProfile();
             Go(BottomBar.OnSaveButton);
             Assert.True(App.Until(() => Popup(1202) != null));
 
