@@ -23,7 +23,7 @@ public class StartTests
         }
     }
 
-    // J2: started without the driver library, the no-driver panel shows its driver-not-found popup.
+    // Started without the driver library, the no-driver panel shows its driver-not-found popup.
     [Fact]
     public void WithoutTheDriverLibraryTheDriverNotFoundPopupShows()
     {
@@ -43,7 +43,7 @@ public class StartTests
         finally { File.Move(lib + ".away", lib); }
     }
 
-    // J2: a driver that answers its init with the incompatible-version status gives the incompatible-library popup.
+    // A driver that answers its init with the incompatible-version status gives the incompatible-library popup.
     [Fact]
     public void AnIncompatibleDriverGivesTheIncompatibleLibraryPopup()
     {
@@ -56,7 +56,7 @@ public class StartTests
         finally { Environment.SetEnvironmentVariable("TM_STUB_INIT_STATUS", null); }
     }
 
-    // J3: none at start, two controllers, outdated firmware (once), unplug, the controller back, module swaps (invalid, valid).
+    // None at start, two controllers, outdated firmware (once), unplug, the controller back, module swaps (invalid, valid).
     [Fact]
     public void PluggingControllersShowsAndClearsTheWatcherWarnings()
     {
@@ -86,7 +86,7 @@ public class StartTests
         }
     }
 
-    // J3: a controller counted but whose caps query fails is left out of the list, not listed empty.
+    // A controller counted but whose caps query fails is left out of the list, not listed empty.
     [Fact]
     public void AControllerWhoseCapsQueryFailsIsNotListed()
     {
@@ -100,7 +100,7 @@ public class StartTests
         }
     }
 
-    // J23: losing focus releases the device, regaining it prepares it again; quitting stops the listener.
+    // Losing focus releases the device, regaining it prepares it again; quitting stops the listener.
     [Fact]
     public void FocusReleasesAndRetakesTheDeviceAndQuitStopsTheListener()
     {
@@ -120,7 +120,7 @@ public class StartTests
         Assert.NotEqual(8193u, GarbenixEGMapper.TM_EG_API_GetNumberOfConnectedSupportedDevices(ref count, UIntPtr.Zero, UIntPtr.Zero));
     }
 
-    // J24: the loading panel is active, and the side bar hidden, from init start to init finish.
+    // The loading panel is active, and the side bar hidden, from init start to init finish.
     [Fact]
     public void TheLoadingPanelShowsFromInitStartToInitFinish()
     {
