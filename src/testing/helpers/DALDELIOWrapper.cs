@@ -20,7 +20,7 @@ public class DALDELIOWrapper
     private const uint kDeviceDeparture = DALDELIOConstants.NOTIFICATION_MESSAGE_DEVICE_DEPARTURE;
     private const uint kControlChange = DALDELIOConstants.NOTIFICATION_MESSAGE_CONTROL_CHANGE;
     private const uint kModuleGeographyChange = DALDELIOConstants.NOTIFICATION_MESSAGE_MODULE_GEOGRAPHY_CHANGE;
-    private const uint kSwitchProProductCode = DALDELIOConstants.PRODUCT_CODE_ESWAP_PRO;
+    private const uint kESwapProProductCode = DALDELIOConstants.PRODUCT_CODE_ESWAP_PRO;
     private static GlobalDevicesChangeDel OnGlobalDevicesChange;
     private static OpenedDeviceChangesDel OnOpenedDeviceChanges;
     private static DelegateUtils.CallbackBlock OnOpenedDeviceGeometryChanges;
@@ -395,14 +395,14 @@ public class DALDELIOWrapper
 
         public static uint[] ProductProfileNumbers(uint productCode)
         {
-            if(productCode == kSwitchProProductCode) return new uint[] {0, 1};
+            if(productCode == kESwapProProductCode) return new uint[] {0, 1};
             
             return null;
         }
 
         public static bool IsProfileNumberValid(uint profileNumber)
         {
-            uint[] profileNumbers = ProductProfileNumbers(kSwitchProProductCode);
+            uint[] profileNumbers = ProductProfileNumbers(kESwapProProductCode);
             if(profileNumbers != null)
             {
                 for (int i = 0; i < profileNumbers.Length; i++)
