@@ -419,9 +419,9 @@ public class DALDELIOWrapper
             success = false; lockStatus = false; previewStatus = false;
 
             uint profileNumber = 0;
-            bool queryCode = false;
-            OpenedDeviceQueryStatus(out queryCode, out profileNumber, out lockStatus, out previewStatus);
-            success = queryCode && refProfileNumber == profileNumber;
+            bool querySuccess = false;
+            OpenedDeviceQueryStatus(out querySuccess, out profileNumber, out lockStatus, out previewStatus);
+            success = querySuccess && refProfileNumber == profileNumber;
         }
 
         public static void OpenedDeviceQueryStatus(out bool success, out uint profileNumber, out bool lockStatus, out bool previewStatus)
@@ -470,14 +470,14 @@ public class DALDELIOWrapper
 
             UIntPtr nullPtr = UIntPtr.Zero;
 
-            uint notAvailable = 0;
-            uint queryCode = GarbenixEGMapper.TM_EG_API_LockDeviceProfileForMapping(openedDeviceHandle, profileNumber, ref notAvailable, nullPtr, nullPtr);
+            uint lockStatus = 0;
+            uint queryCode = GarbenixEGMapper.TM_EG_API_LockDeviceProfileForMapping(openedDeviceHandle, profileNumber, ref lockStatus, nullPtr, nullPtr);
             if(queryCode != kNoError) 
             {
                 Debug.Log("LockOpenedDeviceProfile FAILED, profile number : "+profileNumber+", code : "+queryCode);
             }
 
-            return notAvailable != 0;
+            return lockStatus != 0;
         }
 
         //Unlocking the profile will cause rollback to last mapping state
@@ -488,14 +488,14 @@ public class DALDELIOWrapper
 
             UIntPtr nullPtr = UIntPtr.Zero;
 
-            uint notAvailable = 0;
-            uint queryCode = GarbenixEGMapper.TM_EG_API_UnlockDeviceProfile(openedDeviceHandle, profileNumber, ref notAvailable, nullPtr, nullPtr);
+            uint lockStatus = 0;
+            uint queryCode = GarbenixEGMapper.TM_EG_API_UnlockDeviceProfile(openedDeviceHandle, profileNumber, ref lockStatus, nullPtr, nullPtr);
             if(queryCode != kNoError) 
             {
                 Debug.Log("UnlockOpenedDeviceProfile FAILED, profile number : "+profileNumber+", code : "+queryCode);
             }
 
-            return queryCode == kNoError && notAvailable == 0;
+            return queryCode == kNoError && lockStatus == 0;
         }
 
         public static bool OpenedDeviceEnterMappingPreview(uint profileNumber)
@@ -534,14 +534,14 @@ public class DALDELIOWrapper
 
             UIntPtr nullPtr = UIntPtr.Zero;
 
-            uint initMode = 0;
-            uint queryCode = GarbenixEGMapper.TM_EG_API_AreTherePendingMappingChanges(openedDeviceHandle, profileNumber, ref initMode, nullPtr, nullPtr);
+            uint pendingChanges = 0;
+            uint queryCode = GarbenixEGMapper.TM_EG_API_AreTherePendingMappingChanges(openedDeviceHandle, profileNumber, ref pendingChanges, nullPtr, nullPtr);
             if(queryCode != kNoError) 
             {
                 Debug.Log("OpenedDevicePreviewHasPendingChanges FAILED, profile number : "+profileNumber+", code : "+queryCode);
             }
 
-            return queryCode == kNoError && initMode != 0;
+            return queryCode == kNoError && pendingChanges != 0;
         }
 
         public static bool OpenedDeviceMappingPreviewIsValid(uint profileNumber)
