@@ -31,16 +31,16 @@ public class DALDELIOUtils
         // x axis
         GarbenixEGMapper.TM_DEVICE_CONTROL_AXIS_MAPPING_REQUEST xAxisRequest;
         xAxisRequest = default(GarbenixEGMapper.TM_DEVICE_CONTROL_AXIS_MAPPING_REQUEST);
-        xAxisRequest.ControlId = (isLeftMinistick ? 22u : 24u);
-        xAxisRequest.AxisMapRequestBitMask |= 1u;
-        xAxisRequest.AxisMapRequestBitMask |= 2u;
+        xAxisRequest.ControlId = (isLeftMinistick ? DALDELIOConstants.CONTROL_ID_AXIS_LEFT_MINISTICK_X : DALDELIOConstants.CONTROL_ID_AXIS_RIGHT_MINISTICK_X);
+        xAxisRequest.AxisMapRequestBitMask |= DALDELIOConstants.AXIS_MAP_REQUEST_FIRST_HALF_AXIS;
+        xAxisRequest.AxisMapRequestBitMask |= DALDELIOConstants.AXIS_MAP_REQUEST_SECOND_HALF_AXIS;
         xAxisRequest.AxisMappingState = new GarbenixEGMapper.TM_AXIS_MAPPING_STATE[] { state, state };
         // y axis
         GarbenixEGMapper.TM_DEVICE_CONTROL_AXIS_MAPPING_REQUEST yAxisRequest;
         yAxisRequest = default(GarbenixEGMapper.TM_DEVICE_CONTROL_AXIS_MAPPING_REQUEST);
-        yAxisRequest.ControlId = (isLeftMinistick ? 23u : 25u);
-        yAxisRequest.AxisMapRequestBitMask |= 1u;
-        yAxisRequest.AxisMapRequestBitMask |= 2u;
+        yAxisRequest.ControlId = (isLeftMinistick ? DALDELIOConstants.CONTROL_ID_AXIS_LEFT_MINISTICK_Y : DALDELIOConstants.CONTROL_ID_AXIS_RIGHT_MINISTICK_Y);
+        yAxisRequest.AxisMapRequestBitMask |= DALDELIOConstants.AXIS_MAP_REQUEST_FIRST_HALF_AXIS;
+        yAxisRequest.AxisMapRequestBitMask |= DALDELIOConstants.AXIS_MAP_REQUEST_SECOND_HALF_AXIS;
         yAxisRequest.AxisMappingState = new GarbenixEGMapper.TM_AXIS_MAPPING_STATE[] { state, state };
         requests = new GarbenixEGMapper.TM_DEVICE_CONTROL_AXIS_MAPPING_REQUEST[2];
         requests[0] = xAxisRequest;
@@ -51,8 +51,8 @@ public class DALDELIOUtils
     {
         request = default(GarbenixEGMapper.TM_DEVICE_CONTROL_AXIS_MAPPING_REQUEST);
         request.ControlId = state.ControlId;
-        request.AxisMapRequestBitMask |= 1u;
-        request.AxisMapRequestBitMask |= 2u;
+        request.AxisMapRequestBitMask |= DALDELIOConstants.AXIS_MAP_REQUEST_FIRST_HALF_AXIS;
+        request.AxisMapRequestBitMask |= DALDELIOConstants.AXIS_MAP_REQUEST_SECOND_HALF_AXIS;
         request.AxisMappingState = new GarbenixEGMapper.TM_AXIS_MAPPING_STATE[] { state.AxisMappingState[0], state.AxisMappingState[1] };
     }
 
@@ -61,8 +61,8 @@ public class DALDELIOUtils
         GarbenixEGMapper.TM_AXIS_MAPPING_STATE state = default(GarbenixEGMapper.TM_AXIS_MAPPING_STATE);
         PopulateAxisStatePoints(ref points, ref state);
         request = default(GarbenixEGMapper.TM_DEVICE_CONTROL_AXIS_MAPPING_REQUEST);
-        request.ControlId = (isLeftTrriger ? 26u : 27u);
-        request.AxisMapRequestBitMask = 1u;
+        request.ControlId = (isLeftTrriger ? DALDELIOConstants.CONTROL_ID_AXIS_LEFT_TRIGGER : DALDELIOConstants.CONTROL_ID_AXIS_RIGHT_TRIGGER);
+        request.AxisMapRequestBitMask = DALDELIOConstants.AXIS_MAP_REQUEST_TRIGGER_AXIS;
         request.AxisMappingState = new GarbenixEGMapper.TM_AXIS_MAPPING_STATE[] { state };
     }
 
@@ -70,7 +70,7 @@ public class DALDELIOUtils
     {
         mapping = default(GarbenixEGMapper.TM_DEVICE_CONTROL_AXIS_MAPPING_REQUEST);
         mapping.ControlId = state.ControlId;
-        mapping.AxisMapRequestBitMask = 1u;
+        mapping.AxisMapRequestBitMask = DALDELIOConstants.AXIS_MAP_REQUEST_TRIGGER_AXIS;
         mapping.AxisMappingState = state.AxisMappingState;
     }
 
@@ -250,9 +250,9 @@ public class DALDELIOUtils
 
     public static bool IsControlOnlyAssignable(uint controlID)
     {
-        if (controlID >= 16)
+        if (controlID >= DALDELIOConstants.CONTROL_ID_BUTTON_M1)
         {
-            return controlID <= 21;
+            return controlID <= DALDELIOConstants.CONTROL_ID_BUTTON_F2;
         }
         return false;
     }
@@ -261,41 +261,41 @@ public class DALDELIOUtils
     {
         if (!IsControlOnlyAssignable(controlID) && !IsControlUnchangeable(controlID))
         {
-            return controlID < 22;
+            return controlID < DALDELIOConstants.CONTROL_ID_BUTTON_MAX;
         }
         return false;
     }
 
     public static bool IsControlUnchangeable(uint controlID)
     {
-        if (controlID != 5)
+        if (controlID != DALDELIOConstants.CONTROL_ID_BUTTON_OPTIONS)
         {
-            return controlID == 4;
+            return controlID == DALDELIOConstants.CONTROL_ID_BUTTON_SHARE;
         }
         return true;
     }
 
     public static bool IsControlMotor(uint controlID)
     {
-        if (controlID != 28)
+        if (controlID != DALDELIOConstants.CONTROL_ID_MOTOR_LEFT)
         {
-            return controlID == 29;
+            return controlID == DALDELIOConstants.CONTROL_ID_MOTOR_RIGHT;
         }
         return true;
     }
 
     public static bool IsControlTrigger(uint controlID)
     {
-        if (controlID != 26)
+        if (controlID != DALDELIOConstants.CONTROL_ID_AXIS_LEFT_TRIGGER)
         {
-            return controlID == 27;
+            return controlID == DALDELIOConstants.CONTROL_ID_AXIS_RIGHT_TRIGGER;
         }
         return true;
     }
 
     public static bool IsControlMinistick(uint controlID)
     {
-        if ((controlID == 22 || controlID == 23 || controlID == 24) || controlID == 25)
+        if ((controlID == DALDELIOConstants.CONTROL_ID_AXIS_LEFT_MINISTICK_X || controlID == DALDELIOConstants.CONTROL_ID_AXIS_LEFT_MINISTICK_Y || controlID == DALDELIOConstants.CONTROL_ID_AXIS_RIGHT_MINISTICK_X) || controlID == DALDELIOConstants.CONTROL_ID_AXIS_RIGHT_MINISTICK_Y)
         {
             return true;
         }
@@ -304,7 +304,7 @@ public class DALDELIOUtils
 
     public static bool IsControlDpad(uint controlID)
     {
-        if ((controlID == 9 || controlID == 10 || controlID == 8) || controlID == 11)
+        if ((controlID == DALDELIOConstants.CONTROL_ID_BUTTON_DPAD_DOWN || controlID == DALDELIOConstants.CONTROL_ID_BUTTON_DPAD_LEFT || controlID == DALDELIOConstants.CONTROL_ID_BUTTON_DPAD_UP) || controlID == DALDELIOConstants.CONTROL_ID_BUTTON_DPAD_RIGHT)
         {
             return true;
         }
@@ -517,20 +517,20 @@ public class DALDELIOUtils
 
     public static bool IsGeographySupported(ref GarbenixEGMapper.TM_ESWAP_PRO_MODULE_GEOGRAPHY geography)
     {
-        return IsGeographyComplete(ref geography) && GeographyMeetsCountRestriction(ref geography, 1, 1) && GeographyMeetsCountRestriction(ref geography, 3, 1) && GeographyMeetsCountRestriction(ref geography, 0, 2);
+        return IsGeographyComplete(ref geography) && GeographyMeetsCountRestriction(ref geography, DALDELIOConstants.MODULE_TYPE_DPAD_4_WAY, kMaxDpadModulesAllowed) && GeographyMeetsCountRestriction(ref geography, DALDELIOConstants.MODULE_TYPE_FIGHT_BUTTONS, kMaxFightingModulesAllowed) && GeographyMeetsCountRestriction(ref geography, DALDELIOConstants.MODULE_TYPE_ANALOG_THUMBSTICK_AND_PUSHBUTTON, kMaxMinisticksAllowed);
     }
 
     public static bool HasFightingModuleConnected(ref GarbenixEGMapper.TM_ESWAP_PRO_MODULE_GEOGRAPHY geography)
     {
-        if (geography.UpperLeftModuleType == 3)
+        if (geography.UpperLeftModuleType == DALDELIOConstants.MODULE_TYPE_FIGHT_BUTTONS)
         {
             return true;
         }
-        if (geography.LeftModuleType == 3)
+        if (geography.LeftModuleType == DALDELIOConstants.MODULE_TYPE_FIGHT_BUTTONS)
         {
             return true;
         }
-        if (geography.RightModuleType == 3)
+        if (geography.RightModuleType == DALDELIOConstants.MODULE_TYPE_FIGHT_BUTTONS)
         {
             return true;
         }
@@ -539,16 +539,16 @@ public class DALDELIOUtils
 
     public static bool HasLeftMinistickModuleConnected(ref GarbenixEGMapper.TM_ESWAP_PRO_MODULE_GEOGRAPHY geography)
     {
-        if (geography.UpperLeftModuleType != 0)
+        if (geography.UpperLeftModuleType != DALDELIOConstants.MODULE_TYPE_ANALOG_THUMBSTICK_AND_PUSHBUTTON)
         {
-            return geography.LeftModuleType == 0;
+            return geography.LeftModuleType == DALDELIOConstants.MODULE_TYPE_ANALOG_THUMBSTICK_AND_PUSHBUTTON;
         }
         return true;
     }
 
     public static bool HasRightMinistickModuleConnected(ref GarbenixEGMapper.TM_ESWAP_PRO_MODULE_GEOGRAPHY geography)
     {
-        if (geography.RightModuleType != 0 && (geography.UpperLeftModuleType != 0 || geography.LeftModuleType != 0))
+        if (geography.RightModuleType != DALDELIOConstants.MODULE_TYPE_ANALOG_THUMBSTICK_AND_PUSHBUTTON && (geography.UpperLeftModuleType != DALDELIOConstants.MODULE_TYPE_ANALOG_THUMBSTICK_AND_PUSHBUTTON || geography.LeftModuleType != DALDELIOConstants.MODULE_TYPE_ANALOG_THUMBSTICK_AND_PUSHBUTTON))
         {
             return false;
         }
@@ -557,15 +557,15 @@ public class DALDELIOUtils
 
     public static bool HasDpadModuleConnected(ref GarbenixEGMapper.TM_ESWAP_PRO_MODULE_GEOGRAPHY geography)
     {
-        if (geography.UpperLeftModuleType == 1)
+        if (geography.UpperLeftModuleType == DALDELIOConstants.MODULE_TYPE_DPAD_4_WAY)
         {
             return true;
         }
-        if (geography.LeftModuleType == 1)
+        if (geography.LeftModuleType == DALDELIOConstants.MODULE_TYPE_DPAD_4_WAY)
         {
             return true;
         }
-        if (geography.RightModuleType == 1)
+        if (geography.RightModuleType == DALDELIOConstants.MODULE_TYPE_DPAD_4_WAY)
         {
             return true;
         }
@@ -574,19 +574,19 @@ public class DALDELIOUtils
 
     public static bool IsModuleOfPhysicalIDDisconnected(uint physicalID, ref GarbenixEGMapper.TM_ESWAP_PRO_MODULE_GEOGRAPHY geography)
     {
-        if (physicalID == 6 && !HasLeftMinistickModuleConnected(ref geography))
+        if (physicalID == DALDELIOConstants.CONTROL_ID_BUTTON_L3 && !HasLeftMinistickModuleConnected(ref geography))
         {
             return true;
         }
-        if (physicalID == 7 && !HasRightMinistickModuleConnected(ref geography))
+        if (physicalID == DALDELIOConstants.CONTROL_ID_BUTTON_R3 && !HasRightMinistickModuleConnected(ref geography))
         {
             return true;
         }
-        if ((physicalID == 20 || physicalID == 21) && !HasFightingModuleConnected(ref geography))
+        if ((physicalID == DALDELIOConstants.CONTROL_ID_BUTTON_F1 || physicalID == DALDELIOConstants.CONTROL_ID_BUTTON_F2) && !HasFightingModuleConnected(ref geography))
         {
             return true;
         }
-        if (((physicalID == 9 || physicalID == 10 || physicalID == 11) || physicalID == 8) && !HasDpadModuleConnected(ref geography))
+        if (((physicalID == DALDELIOConstants.CONTROL_ID_BUTTON_DPAD_DOWN || physicalID == DALDELIOConstants.CONTROL_ID_BUTTON_DPAD_LEFT || physicalID == DALDELIOConstants.CONTROL_ID_BUTTON_DPAD_RIGHT) || physicalID == DALDELIOConstants.CONTROL_ID_BUTTON_DPAD_UP) && !HasDpadModuleConnected(ref geography))
         {
             return true;
         }
@@ -595,9 +595,9 @@ public class DALDELIOUtils
 
     private static bool IsGeographyComplete(ref GarbenixEGMapper.TM_ESWAP_PRO_MODULE_GEOGRAPHY geography)
     {
-        if (geography.RightModuleType != 16 && geography.RightModuleType != 255 && geography.LeftModuleType != 16 && geography.LeftModuleType != 255 && geography.UpperLeftModuleType != 16)
+        if (geography.RightModuleType != DALDELIOConstants.MODULE_TYPE_UNIDENTIFIED && geography.RightModuleType != DALDELIOConstants.MODULE_TYPE_EMPTY && geography.LeftModuleType != DALDELIOConstants.MODULE_TYPE_UNIDENTIFIED && geography.LeftModuleType != DALDELIOConstants.MODULE_TYPE_EMPTY && geography.UpperLeftModuleType != DALDELIOConstants.MODULE_TYPE_UNIDENTIFIED)
         {
-            return geography.UpperLeftModuleType != 255;
+            return geography.UpperLeftModuleType != DALDELIOConstants.MODULE_TYPE_EMPTY;
         }
         return false;
     }
