@@ -80,7 +80,7 @@ public class DALDELIOUtils
         pointA = default(GarbenixEGMapper.TM_POINT_2D);
         pointA.xValue = 0;
         pointA.yValue = 0;
-        uint vibrationClamped = (uint)Mathf.Clamp((float)vibration, 0f, 255f);
+        uint vibrationClamped = (uint)Mathf.Clamp(vibration, 0f, 255f);
         GarbenixEGMapper.TM_POINT_2D pointB;
         pointB = default(GarbenixEGMapper.TM_POINT_2D);
         pointB.xValue = vibrationClamped;
