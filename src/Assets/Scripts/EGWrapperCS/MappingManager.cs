@@ -297,12 +297,12 @@ public class MappingManager
 
         bool isProfileLocked = false;
         bool isPreviewOn = false;
-        bool isPending = false;
+        bool querySuccess = false;
 
-        DALDELIOWrapper.OpenedDeviceQueryStatus(out isPending, out currentProfileNumber, out isProfileLocked, out isPreviewOn);
+        DALDELIOWrapper.OpenedDeviceQueryStatus(out querySuccess, out currentProfileNumber, out isProfileLocked, out isPreviewOn);
 
         //Check error states
-        if (!isPending)
+        if (!querySuccess)
             return false;
 
         //Exit conditions
@@ -1269,12 +1269,12 @@ public class MappingManager
         if (success)
         {
             TM_DEVICE_CONTROL_MAPPING_STATE validStates = profile.MappingState;
-            TM_DEVICE_CONTROL_MAPPING_BUTTON[] dummy;
-            DALDELIOUtils.GetMappableButtonMappings(ref validStates, out dummy);
+            TM_DEVICE_CONTROL_MAPPING_BUTTON[] mappableButtons;
+            DALDELIOUtils.GetMappableButtonMappings(ref validStates, out mappableButtons);
 
-            if (dummy != null)
+            if (mappableButtons != null)
             {
-                success = DALDELIOWrapper.OpenedDeviceButtonMappingPreview(ProfileNumber, dummy);
+                success = DALDELIOWrapper.OpenedDeviceButtonMappingPreview(ProfileNumber, mappableButtons);
             }
 
             if (!success)
@@ -1318,12 +1318,12 @@ public class MappingManager
     {
         DropMappings();
 
-        bool isLocked, previewStatus, isPending;
+        bool isLocked, previewStatus, querySuccess;
         uint currentProfile = MappingManager.ProfileNumber;
 
-        DALDELIOWrapper.OpenedDeviceQueryStatus(currentProfile, out isPending, out isLocked, out previewStatus);
+        DALDELIOWrapper.OpenedDeviceQueryStatus(currentProfile, out querySuccess, out isLocked, out previewStatus);
 
-        if (!isPending)
+        if (!querySuccess)
             return false;
 
         bool status = false;
