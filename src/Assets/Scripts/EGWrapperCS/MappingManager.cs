@@ -114,7 +114,7 @@ public class MappingManager
     /// <param name="previewMode">Set if you also wish to start the preview mode for the said profile (lock will be done as well).</param>
     /// <param name="mappingDelegate">The IMappingManager interface instance from where callbacks will be sent.</param>
     /// <param name="productCode">A product code used to check for additional device capabilities. This is needed only when connecting to a Racing Wheel Ferrari Edition.</param>
-    public static void InitializeMapping(uint deviceIndex, uint profileNumber, bool previewMode, IMappingManager mappingDelegate, uint productCode = 0x0001)
+    public static void InitializeMapping(uint deviceIndex, uint profileNumber, bool previewMode, IMappingManager mappingDelegate, uint productCode = DALDELIOConstants.PRODUCT_CODE_ESWAP_PRO)
     {
         //Initialize only if there's something to initialize
         if (!DALDELIOWrapper.IsInitialized || _isInitialized)
