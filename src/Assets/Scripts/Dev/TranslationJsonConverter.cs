@@ -19,23 +19,23 @@ public class TranslationJsonConverter
         string[] lineKeysArray = File.ReadAllLines(keysFilePath);
         string[] lineValuesArray = File.ReadAllLines(valuesFilePath);
 
-        StringBuilder mystring = new StringBuilder();
-        mystring.Append("{\"items\": [");
+        StringBuilder jsonBuilder = new StringBuilder();
+        jsonBuilder.Append("{\"items\": [");
 
         int count = System.Math.Min(lineKeysArray.Length, lineValuesArray.Length);
         for (int i = 0; i < count; i++)
         {
             string item = string.Format("{{\"key\":\"{0}\",\"value\":\"{1}\"}}", Escape(lineKeysArray[i]), Escape(lineValuesArray[i]));
-            mystring.Append(item);
+            jsonBuilder.Append(item);
             if(i < count - 1)
             {
-                mystring.Append(",");
+                jsonBuilder.Append(",");
             }
         }
 
-        mystring.Append("]}");
+        jsonBuilder.Append("]}");
         StreamWriter writer = File.CreateText(outputFilePath);
-        writer.Write(mystring.ToString());
+        writer.Write(jsonBuilder.ToString());
         writer.Dispose();
     }
 
