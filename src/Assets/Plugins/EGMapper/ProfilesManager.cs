@@ -383,8 +383,8 @@ public class ProfilesManager
         CancelProfileLoad();
         string path = ProfileUtils.StorePath(name);
 
-        FilesManager.CodeFile checkNewFile = FilesManager.CheckFileAtPath(path);
-        if (checkNewFile == FilesManager.CodeFile.FileNotFound)
+        FilesManager.CodeFile checkFile = FilesManager.CheckFileAtPath(path);
+        if (checkFile == FilesManager.CodeFile.FileNotFound)
         {
             completion?.Invoke(null);
             return;
