@@ -2,8 +2,8 @@ using static Utils.DelegateUtils;
 
 public class DevUISceneController : UnityEngine.MonoBehaviour
 {
-    private const int SavePopupId = 1202;
-    private const int ResetPopupId = 1302;
+    private const int SavePopupId = PopupConstants.kSaveSettings;
+    private const int ResetPopupId = PopupConstants.kResetSettings;
 
     public void ShowSave()
     {
