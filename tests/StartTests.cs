@@ -62,24 +62,24 @@ public class StartTests
     {
         using (new App(controllers: 0).Started())
         {
-            Assert.Equal(new[] { 1148 }, Popups());
+            Assert.Equal(new[] { PopupConstants.kErrorNoDevices }, Popups());
             App.TMStub_SetConnectedCount(2);
-            Assert.True(App.Until(() => Popups().Contains(1149)));
+            Assert.True(App.Until(() => Popups().Contains(PopupConstants.kErrorMultipleDevices)));
             App.TMStub_SetFirmwareVersion(7, 30);
             App.TMStub_SetConnectedCount(1);
-            Assert.True(App.Until(() => Popups().Contains(1153)));
-            Assert.Equal(new[] { 1153 }, Popups());
+            Assert.True(App.Until(() => Popups().Contains(PopupConstants.kOldFirmwareWarning)));
+            Assert.Equal(new[] { PopupConstants.kOldFirmwareWarning }, Popups());
             Assert.Equal(1u, App.Get<HomePanelController>().Controller.ProductCode);
-            Popup(1153).OnButtonAction(0);
+            Popup(PopupConstants.kOldFirmwareWarning).OnButtonAction(0);
             App.TMStub_SetConnectedCount(0);
-            Assert.True(App.Until(() => Popups().Contains(1148)));
+            Assert.True(App.Until(() => Popups().Contains(PopupConstants.kErrorNoDevices)));
             App.TMStub_SetConnectedCount(1);
             Assert.True(App.Until(() => Popups().Length == 0));
             App.Frames(5);
             Assert.Empty(Popups());
 
             App.TMStub_SwapModule(2, DALDELIOConstants.MODULE_TYPE_DPAD_4_WAY);
-            Assert.True(App.Until(() => Popups().Contains(1150)));
+            Assert.True(App.Until(() => Popups().Contains(PopupConstants.kErrorInvalidGeography)));
             App.TMStub_SwapModule(2, DALDELIOConstants.MODULE_TYPE_FIGHT_BUTTONS);
             Assert.True(App.Until(() => ProfilesManager.CurrentProfile.Geography.RightModuleType == DALDELIOConstants.MODULE_TYPE_FIGHT_BUTTONS));
             Assert.Empty(Popups());
@@ -117,7 +117,7 @@ public class StartTests
         App.TMStub_SetConnectedCount(0);
         Assert.NotNull(ControllersManager.ConnectedControllers);
         uint count = 0;
-        Assert.NotEqual(8193u, GarbenixEGMapper.TM_EG_API_GetNumberOfConnectedSupportedDevices(ref count, UIntPtr.Zero, UIntPtr.Zero));
+        Assert.NotEqual(DALDELIOConstants.TM_EG_TMAPI_STATUS_SUCCESS, GarbenixEGMapper.TM_EG_API_GetNumberOfConnectedSupportedDevices(ref count, UIntPtr.Zero, UIntPtr.Zero));
     }
 
     // The loading panel is active, and the side bar hidden, from init start to init finish.
@@ -141,7 +141,7 @@ public class StartTests
     static CustomPopupHandler[] ActivePopups() => App.Get<PopupsPanelController>().GetComponentsInChildren<CustomPopupHandler>();
 
     // The watcher's popups; the no-internet popup (1161) of the update check is not one.
-    static int[] Popups() => ActivePopups().Select(p => p.Identifier).Where(id => id != 1161).ToArray();
+    static int[] Popups() => ActivePopups().Select(p => p.Identifier).Where(id => id != PopupConstants.kNoInternetConnection).ToArray();
 
     static CustomPopupHandler Popup(int id) => ActivePopups().First(p => p.Identifier == id);
 }
