@@ -121,7 +121,7 @@ public class DALDELIOUtils
     public static void ConvertButtonMappings(ref GarbenixEGMapper.TM_DEVICE_CONTROL_MAPPING_BUTTON[] buttonMappingStates, out ControlPair[] pairs)
     {
         pairs = null;
-        List<ControlPair> ret = new List<ControlPair>();
+        List<ControlPair> pairList = new List<ControlPair>();
         for (int i = 0; i < buttonMappingStates.Length; i++)
         {
             GarbenixEGMapper.TM_DEVICE_CONTROL_MAPPING_BUTTON buttonState = buttonMappingStates[i];
@@ -138,9 +138,9 @@ public class DALDELIOUtils
                         physicalButton = controlType;
                     }
                     bool found = false;
-                    for (int c = 0; c < ret.Count; c++)
+                    for (int c = 0; c < pairList.Count; c++)
                     {
-                        if (ret[c].physicalType == physicalButton && ret[c].logicalType == logicalButton)
+                        if (pairList[c].physicalType == physicalButton && pairList[c].logicalType == logicalButton)
                         {
                             found = true;
                             break;
@@ -148,12 +148,12 @@ public class DALDELIOUtils
                     }
                     if (!found)
                     {
-                        ret.Add(new ControlPair(physicalButton, logicalButton));
+                        pairList.Add(new ControlPair(physicalButton, logicalButton));
                     }
                 }
             }
         }
-        pairs = ret?.ToArray();
+        pairs = pairList?.ToArray();
     }
 
 
@@ -171,13 +171,13 @@ public class DALDELIOUtils
             GarbenixEGMapper.TM_DEVICE_CONTROL_MAPPING_STATE state = profileConfig.MappingState;
             GarbenixEGMapper.TM_DEVICE_CONTROL_MOTOR_MAPPING_STATE[] motorMappingStates;
             GetRelevantMotorMappings(ref state, out motorMappingStates);
-            for (int i2 = 0; i2 < motorMappingStates.Length; i2++)
+            for (int i = 0; i < motorMappingStates.Length; i++)
             {
-                GarbenixEGMapper.TM_DEVICE_CONTROL_MOTOR_MAPPING_STATE state2 = motorMappingStates[i2];
-                if (state2.MotorMappingStates.Length > 0 && IsControlMotor(state2.ControlId))
+                GarbenixEGMapper.TM_DEVICE_CONTROL_MOTOR_MAPPING_STATE motorState = motorMappingStates[i];
+                if (motorState.MotorMappingStates.Length > 0 && IsControlMotor(motorState.ControlId))
                 {
                     GarbenixEGMapper.TM_DEVICE_CONTROL_MOTOR_MAPPING_REQUEST request;
-                    PopulateMotorMappingRequest(ref state2, out request);
+                    PopulateMotorMappingRequest(ref motorState, out request);
                     requestList.Add(request);
                 }
             }
@@ -203,11 +203,11 @@ public class DALDELIOUtils
             GetRelevantAxisMappings(ref state, out axisMappingStates);
             for (int i = 0; i < ((axisMappingStates != null) ? axisMappingStates.Length : 0); i++)
             {
-                GarbenixEGMapper.TM_DEVICE_CONTROL_AXIS_MAPPING_STATE state2 = axisMappingStates[i];
-                if (state2.AxisMappingState.Length > 0 && IsControlTrigger(state2.ControlId))
+                GarbenixEGMapper.TM_DEVICE_CONTROL_AXIS_MAPPING_STATE axisState = axisMappingStates[i];
+                if (axisState.AxisMappingState.Length > 0 && IsControlTrigger(axisState.ControlId))
                 {
                     GarbenixEGMapper.TM_DEVICE_CONTROL_AXIS_MAPPING_REQUEST request;
-                    PopulateTriggerAxisMappingRequest(ref state2, out request);
+                    PopulateTriggerAxisMappingRequest(ref axisState, out request);
                     requestList.Add(request);
                 }
             }
@@ -233,11 +233,11 @@ public class DALDELIOUtils
             GetRelevantAxisMappings(ref state, out axisMappingStates);
             for (int i = 0; i < ((axisMappingStates != null) ? axisMappingStates.Length : 0); i++)
             {
-                GarbenixEGMapper.TM_DEVICE_CONTROL_AXIS_MAPPING_STATE state2 = axisMappingStates[i];
-                if (state2.AxisMappingState.Length > 0 && IsControlMinistick(state2.ControlId))
+                GarbenixEGMapper.TM_DEVICE_CONTROL_AXIS_MAPPING_STATE axisState = axisMappingStates[i];
+                if (axisState.AxisMappingState.Length > 0 && IsControlMinistick(axisState.ControlId))
                 {
                     GarbenixEGMapper.TM_DEVICE_CONTROL_AXIS_MAPPING_REQUEST request;
-                    PopulateMinistickAxisMappingRequest(ref state2, out request);
+                    PopulateMinistickAxisMappingRequest(ref axisState, out request);
                     requestList.Add(request);
                 }
             }
