@@ -23,7 +23,7 @@ public class StartTests
         }
     }
 
-    // J2: started without the driver library, the no-driver panel shows its driver-not-found popup.
+    // Started without the driver library, the no-driver panel shows its driver-not-found popup.
     [Fact]
     public void WithoutTheDriverLibraryTheDriverNotFoundPopupShows()
     {
@@ -43,7 +43,7 @@ public class StartTests
         finally { File.Move(lib + ".away", lib); }
     }
 
-    // J2: a driver that answers its init with the incompatible-version status gives the incompatible-library popup.
+    // A driver that answers its init with the incompatible-version status gives the incompatible-library popup.
     [Fact]
     public void AnIncompatibleDriverGivesTheIncompatibleLibraryPopup()
     {
@@ -56,37 +56,37 @@ public class StartTests
         finally { Environment.SetEnvironmentVariable("TM_STUB_INIT_STATUS", null); }
     }
 
-    // J3: none at start, two controllers, outdated firmware (once), unplug, the controller back, module swaps (invalid, valid).
+    // None at start, two controllers, outdated firmware (once), unplug, the controller back, module swaps (invalid, valid).
     [Fact]
     public void PluggingControllersShowsAndClearsTheWatcherWarnings()
     {
         using (new App(controllers: 0).Started())
         {
-            Assert.Equal(new[] { 1148 }, Popups());
+            Assert.Equal(new[] { PopupConstants.kErrorNoDevices }, Popups());
             App.TMStub_SetConnectedCount(2);
-            Assert.True(App.Until(() => Popups().Contains(1149)));
+            Assert.True(App.Until(() => Popups().Contains(PopupConstants.kErrorMultipleDevices)));
             App.TMStub_SetFirmwareVersion(7, 30);
             App.TMStub_SetConnectedCount(1);
-            Assert.True(App.Until(() => Popups().Contains(1153)));
-            Assert.Equal(new[] { 1153 }, Popups());
+            Assert.True(App.Until(() => Popups().Contains(PopupConstants.kOldFirmwareWarning)));
+            Assert.Equal(new[] { PopupConstants.kOldFirmwareWarning }, Popups());
             Assert.Equal(1u, App.Get<HomePanelController>().Controller.ProductCode);
-            Popup(1153).OnButtonAction(0);
+            Popup(PopupConstants.kOldFirmwareWarning).OnButtonAction(0);
             App.TMStub_SetConnectedCount(0);
-            Assert.True(App.Until(() => Popups().Contains(1148)));
+            Assert.True(App.Until(() => Popups().Contains(PopupConstants.kErrorNoDevices)));
             App.TMStub_SetConnectedCount(1);
             Assert.True(App.Until(() => Popups().Length == 0));
             App.Frames(5);
             Assert.Empty(Popups());
 
             App.TMStub_SwapModule(2, DALDELIOConstants.MODULE_TYPE_DPAD_4_WAY);
-            Assert.True(App.Until(() => Popups().Contains(1150)));
+            Assert.True(App.Until(() => Popups().Contains(PopupConstants.kErrorInvalidGeography)));
             App.TMStub_SwapModule(2, DALDELIOConstants.MODULE_TYPE_FIGHT_BUTTONS);
             Assert.True(App.Until(() => ProfilesManager.CurrentProfile.Geography.RightModuleType == DALDELIOConstants.MODULE_TYPE_FIGHT_BUTTONS));
             Assert.Empty(Popups());
         }
     }
 
-    // J3: a controller counted but whose caps query fails is left out of the list, not listed empty.
+    // A controller counted but whose caps query fails is left out of the list, not listed empty.
     [Fact]
     public void AControllerWhoseCapsQueryFailsIsNotListed()
     {
@@ -100,7 +100,7 @@ public class StartTests
         }
     }
 
-    // J23: losing focus releases the device, regaining it prepares it again; quitting stops the listener.
+    // Losing focus releases the device, regaining it prepares it again; quitting stops the listener.
     [Fact]
     public void FocusReleasesAndRetakesTheDeviceAndQuitStopsTheListener()
     {
@@ -117,10 +117,10 @@ public class StartTests
         App.TMStub_SetConnectedCount(0);
         Assert.NotNull(ControllersManager.ConnectedControllers);
         uint count = 0;
-        Assert.NotEqual(8193u, GarbenixEGMapper.TM_EG_API_GetNumberOfConnectedSupportedDevices(ref count, UIntPtr.Zero, UIntPtr.Zero));
+        Assert.NotEqual(DALDELIOConstants.TM_EG_TMAPI_STATUS_SUCCESS, GarbenixEGMapper.TM_EG_API_GetNumberOfConnectedSupportedDevices(ref count, UIntPtr.Zero, UIntPtr.Zero));
     }
 
-    // J24: the loading panel is active, and the side bar hidden, from init start to init finish.
+    // The loading panel is active, and the side bar hidden, from init start to init finish.
     [Fact]
     public void TheLoadingPanelShowsFromInitStartToInitFinish()
     {
@@ -141,7 +141,7 @@ public class StartTests
     static CustomPopupHandler[] ActivePopups() => App.Get<PopupsPanelController>().GetComponentsInChildren<CustomPopupHandler>();
 
     // The watcher's popups; the no-internet popup (1161) of the update check is not one.
-    static int[] Popups() => ActivePopups().Select(p => p.Identifier).Where(id => id != 1161).ToArray();
+    static int[] Popups() => ActivePopups().Select(p => p.Identifier).Where(id => id != PopupConstants.kNoInternetConnection).ToArray();
 
     static CustomPopupHandler Popup(int id) => ActivePopups().First(p => p.Identifier == id);
 }

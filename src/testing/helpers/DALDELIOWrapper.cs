@@ -13,14 +13,14 @@ public class DALDELIOWrapper
     private const uint kDeviceNotifsContext = 101;
     private const uint kInterfaceVersion = 2;
     private const uint kInterfaceRevision = 2;
-    private const uint kNoError = 8193;
-    private const uint kIncompatibleLibraryVersion = 8204;
-    private const uint kInvalidHandle = 8229;
-    private const uint kDeviceArrival = 32769;
-    private const uint kDeviceDeparture = 32770;
-    private const uint kControlChange = 32771;
-    private const uint kModuleGeographyChange = 32772;
-    private const uint kSwitchProProductCode = 1;
+    private const uint kNoError = DALDELIOConstants.TM_EG_TMAPI_STATUS_SUCCESS;
+    private const uint kIncompatibleLibraryVersion = DALDELIOConstants.TM_EG_TMAPI_STATUS_ERROR_INCOMPATIBLE_LIB_VERSION;
+    private const uint kInvalidHandle = DALDELIOConstants.TM_EG_TMAPI_STATUS_ERROR_INVALID_HANDLE;
+    private const uint kDeviceArrival = DALDELIOConstants.NOTIFICATION_MESSAGE_DEVICE_ARRIVAL;
+    private const uint kDeviceDeparture = DALDELIOConstants.NOTIFICATION_MESSAGE_DEVICE_DEPARTURE;
+    private const uint kControlChange = DALDELIOConstants.NOTIFICATION_MESSAGE_CONTROL_CHANGE;
+    private const uint kModuleGeographyChange = DALDELIOConstants.NOTIFICATION_MESSAGE_MODULE_GEOGRAPHY_CHANGE;
+    private const uint kESwapProProductCode = DALDELIOConstants.PRODUCT_CODE_ESWAP_PRO;
     private static GlobalDevicesChangeDel OnGlobalDevicesChange;
     private static OpenedDeviceChangesDel OnOpenedDeviceChanges;
     private static DelegateUtils.CallbackBlock OnOpenedDeviceGeometryChanges;
@@ -395,14 +395,14 @@ public class DALDELIOWrapper
 
         public static uint[] ProductProfileNumbers(uint productCode)
         {
-            if(productCode == kSwitchProProductCode) return new uint[] {0, 1};
+            if(productCode == kESwapProProductCode) return new uint[] {0, 1};
             
             return null;
         }
 
         public static bool IsProfileNumberValid(uint profileNumber)
         {
-            uint[] profileNumbers = ProductProfileNumbers(kSwitchProProductCode);
+            uint[] profileNumbers = ProductProfileNumbers(kESwapProProductCode);
             if(profileNumbers != null)
             {
                 for (int i = 0; i < profileNumbers.Length; i++)
@@ -419,9 +419,9 @@ public class DALDELIOWrapper
             success = false; lockStatus = false; previewStatus = false;
 
             uint profileNumber = 0;
-            bool queryCode = false;
-            OpenedDeviceQueryStatus(out queryCode, out profileNumber, out lockStatus, out previewStatus);
-            success = queryCode && refProfileNumber == profileNumber;
+            bool querySuccess = false;
+            OpenedDeviceQueryStatus(out querySuccess, out profileNumber, out lockStatus, out previewStatus);
+            success = querySuccess && refProfileNumber == profileNumber;
         }
 
         public static void OpenedDeviceQueryStatus(out bool success, out uint profileNumber, out bool lockStatus, out bool previewStatus)
@@ -470,14 +470,14 @@ public class DALDELIOWrapper
 
             UIntPtr nullPtr = UIntPtr.Zero;
 
-            uint notAvailable = 0;
-            uint queryCode = GarbenixEGMapper.TM_EG_API_LockDeviceProfileForMapping(openedDeviceHandle, profileNumber, ref notAvailable, nullPtr, nullPtr);
+            uint lockStatus = 0;
+            uint queryCode = GarbenixEGMapper.TM_EG_API_LockDeviceProfileForMapping(openedDeviceHandle, profileNumber, ref lockStatus, nullPtr, nullPtr);
             if(queryCode != kNoError) 
             {
                 Debug.Log("LockOpenedDeviceProfile FAILED, profile number : "+profileNumber+", code : "+queryCode);
             }
 
-            return notAvailable != 0;
+            return lockStatus != 0;
         }
 
         //Unlocking the profile will cause rollback to last mapping state
@@ -488,14 +488,14 @@ public class DALDELIOWrapper
 
             UIntPtr nullPtr = UIntPtr.Zero;
 
-            uint notAvailable = 0;
-            uint queryCode = GarbenixEGMapper.TM_EG_API_UnlockDeviceProfile(openedDeviceHandle, profileNumber, ref notAvailable, nullPtr, nullPtr);
+            uint lockStatus = 0;
+            uint queryCode = GarbenixEGMapper.TM_EG_API_UnlockDeviceProfile(openedDeviceHandle, profileNumber, ref lockStatus, nullPtr, nullPtr);
             if(queryCode != kNoError) 
             {
                 Debug.Log("UnlockOpenedDeviceProfile FAILED, profile number : "+profileNumber+", code : "+queryCode);
             }
 
-            return queryCode == kNoError && notAvailable == 0;
+            return queryCode == kNoError && lockStatus == 0;
         }
 
         public static bool OpenedDeviceEnterMappingPreview(uint profileNumber)
@@ -534,14 +534,14 @@ public class DALDELIOWrapper
 
             UIntPtr nullPtr = UIntPtr.Zero;
 
-            uint initMode = 0;
-            uint queryCode = GarbenixEGMapper.TM_EG_API_AreTherePendingMappingChanges(openedDeviceHandle, profileNumber, ref initMode, nullPtr, nullPtr);
+            uint pendingChanges = 0;
+            uint queryCode = GarbenixEGMapper.TM_EG_API_AreTherePendingMappingChanges(openedDeviceHandle, profileNumber, ref pendingChanges, nullPtr, nullPtr);
             if(queryCode != kNoError) 
             {
                 Debug.Log("OpenedDevicePreviewHasPendingChanges FAILED, profile number : "+profileNumber+", code : "+queryCode);
             }
 
-            return queryCode == kNoError && initMode != 0;
+            return queryCode == kNoError && pendingChanges != 0;
         }
 
         public static bool OpenedDeviceMappingPreviewIsValid(uint profileNumber)

@@ -114,7 +114,7 @@ public class MappingManager
     /// <param name="previewMode">Set if you also wish to start the preview mode for the said profile (lock will be done as well).</param>
     /// <param name="mappingDelegate">The IMappingManager interface instance from where callbacks will be sent.</param>
     /// <param name="productCode">A product code used to check for additional device capabilities. This is needed only when connecting to a Racing Wheel Ferrari Edition.</param>
-    public static void InitializeMapping(uint deviceIndex, uint profileNumber, bool previewMode, IMappingManager mappingDelegate, uint productCode = 0x0001)
+    public static void InitializeMapping(uint deviceIndex, uint profileNumber, bool previewMode, IMappingManager mappingDelegate, uint productCode = DALDELIOConstants.PRODUCT_CODE_ESWAP_PRO)
     {
         //Initialize only if there's something to initialize
         if (!DALDELIOWrapper.IsInitialized || _isInitialized)
@@ -297,12 +297,12 @@ public class MappingManager
 
         bool isProfileLocked = false;
         bool isPreviewOn = false;
-        bool isPending = false;
+        bool querySuccess = false;
 
-        DALDELIOWrapper.OpenedDeviceQueryStatus(out isPending, out currentProfileNumber, out isProfileLocked, out isPreviewOn);
+        DALDELIOWrapper.OpenedDeviceQueryStatus(out querySuccess, out currentProfileNumber, out isProfileLocked, out isPreviewOn);
 
         //Check error states
-        if (!isPending)
+        if (!querySuccess)
             return false;
 
         //Exit conditions
@@ -1269,12 +1269,12 @@ public class MappingManager
         if (success)
         {
             TM_DEVICE_CONTROL_MAPPING_STATE validStates = profile.MappingState;
-            TM_DEVICE_CONTROL_MAPPING_BUTTON[] dummy;
-            DALDELIOUtils.GetMappableButtonMappings(ref validStates, out dummy);
+            TM_DEVICE_CONTROL_MAPPING_BUTTON[] mappableButtons;
+            DALDELIOUtils.GetMappableButtonMappings(ref validStates, out mappableButtons);
 
-            if (dummy != null)
+            if (mappableButtons != null)
             {
-                success = DALDELIOWrapper.OpenedDeviceButtonMappingPreview(ProfileNumber, dummy);
+                success = DALDELIOWrapper.OpenedDeviceButtonMappingPreview(ProfileNumber, mappableButtons);
             }
 
             if (!success)
@@ -1318,12 +1318,12 @@ public class MappingManager
     {
         DropMappings();
 
-        bool isLocked, previewStatus, isPending;
+        bool isLocked, previewStatus, querySuccess;
         uint currentProfile = MappingManager.ProfileNumber;
 
-        DALDELIOWrapper.OpenedDeviceQueryStatus(currentProfile, out isPending, out isLocked, out previewStatus);
+        DALDELIOWrapper.OpenedDeviceQueryStatus(currentProfile, out querySuccess, out isLocked, out previewStatus);
 
-        if (!isPending)
+        if (!querySuccess)
             return false;
 
         bool status = false;
