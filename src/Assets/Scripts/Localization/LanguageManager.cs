@@ -141,8 +141,8 @@ public class LanguageManager
             case SystemLanguage.ChineseTraditional:
                 return "chinese_traditional";
             case SystemLanguage.Chinese:
-                CultureInfo currecultureltCulture = CultureInfo.CurrentCulture;
-                if (currecultureltCulture.Name == "zh-CN" || currecultureltCulture.Name == "zh-SG")
+                CultureInfo currentCulture = CultureInfo.CurrentCulture;
+                if (currentCulture.Name == "zh-CN" || currentCulture.Name == "zh-SG")
                 {
                     return "chinese_simplified";
                 }
