@@ -152,17 +152,17 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 
 			XmlDocument doc1 = new XmlDocument ();
 			doc1.XmlResolver = null;
-			string strSearch1 = _www.text;
-			doc1.LoadXml(strSearch1);
+			string manifestText = _www.text;
+			doc1.LoadXml(manifestText);
 
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
-			doc.LoadXml(strSearch1);
+			doc.LoadXml(manifestText);
 
-			foreach (XmlNode item2 in doc.SelectNodes("Apps/Garbenix/eSwap/ThrustmapperPS4"))
+			foreach (XmlNode appNode in doc.SelectNodes("Apps/Garbenix/eSwap/ThrustmapperPS4"))
 			{
-				XmlNode node = item2.FirstChild.NextSibling;
-				UnityEngine.Debug.Log("Local name " + item2.LocalName);
+				XmlNode node = appNode.FirstChild.NextSibling;
+				UnityEngine.Debug.Log("Local name " + appNode.LocalName);
 
 				if(node != null) {
 					UnityEngine.Debug.Log("NAMe " + node.InnerText);
@@ -187,19 +187,19 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 		StreamReader reader = new StreamReader(string.Format(@"{0}/{1}", Application.persistentDataPath, "temp"));
 		while (!reader.EndOfStream) {
 
-			var _version = reader.ReadLine ();
+			var line = reader.ReadLine ();
 
-			if (_version == "This eSwap PRO Controller has been successfully updated.") {
+			if (line == "This eSwap PRO Controller has been successfully updated.") {
 				
 				UnityEngine.Debug.Log ("Firmware write successfull");
 				PopupsPanelController.FirmwareUpdateSuccessful();
 
 				result = true;
-			} else if(_version.Contains("error"))
+			} else if(line.Contains("error"))
 			{
-				PopupsPanelController.FailedFirmwareUpdate(_version);
+				PopupsPanelController.FailedFirmwareUpdate(line);
 
-			} else if(_version.Contains("1.000000") && xboxControllerDetected){ //100% on progress but no success or error
+			} else if(line.Contains("1.000000") && xboxControllerDetected){ //100% on progress but no success or error
 
 				PopupsPanelController.FirmwareUpdateSuccessful();
 				result = true;
@@ -410,9 +410,9 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 	{
 		var file_path = string.Format(@"{0}/{1}", Application.persistentDataPath, "temp");
 
-		FileInfo file_name = new FileInfo(file_path);
+		FileInfo file = new FileInfo(file_path);
 
-		if (file_name.Exists)
+		if (file.Exists)
 		{
 			File.Delete(file_path);
 			UnityEngine.Debug.Log("File was deleted");
