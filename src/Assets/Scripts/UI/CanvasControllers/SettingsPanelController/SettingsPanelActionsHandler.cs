@@ -330,7 +330,7 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 
 			}
 		}
-		PopupsPanelController.HideCustomPopup (1157);
+		PopupsPanelController.HideCustomPopup (PopupConstants.kUpdatingFirmware);
 		
 		UnityEngine.Debug.Log ("MYPLAY - Countdown complete");
 		
@@ -369,7 +369,7 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 				if (names [x] == "Controller (eSwap PRO Controller)")
 				{
 
-					PopupsPanelController.HideCustomPopup(1156); //Hide custom popup or 'pull' out the plug (if still appear due to slow device reconnection time)
+					PopupsPanelController.HideCustomPopup(PopupConstants.kReconnectController); //Hide custom popup or 'pull' out the plug (if still appear due to slow device reconnection time)
 					isWaitingReconnection = false;
 
 					yield return new WaitForSeconds(5f);
