@@ -108,7 +108,7 @@ public class SettingsPanelController : BaseScreenController, ISettingsPanelActio
 			break;
 			
 		case SettingsVersionType.App:
-			getButtonLink();
+			UpdateAppLinkForLanguage();
 			UnityEngine.Application.OpenURL(kAppLink);
 			break;
 		}
@@ -118,7 +118,7 @@ public class SettingsPanelController : BaseScreenController, ISettingsPanelActio
 		OpenLink(type);
 	}
 	
-	private void getButtonLink () {
+	private void UpdateAppLinkForLanguage () {
 		SystemLanguage language = Application.systemLanguage;
 		
 		switch (language)
