@@ -229,27 +229,27 @@ public class SettingsPanelUIManager : BaseUIManager
 
     string localXMLpathPS4;
     string localXMLPathXbox;
-    public Version ExtractVersion(string input)
+    public Version ExtractVersion(string nodePath)
     {
-        WWW thrustMapperSW;
+        WWW manifestRequest;
 
         if (isXbox)
         {
-            thrustMapperSW = new WWW(localXMLPathXbox);
+            manifestRequest = new WWW(localXMLPathXbox);
             if (!File.Exists(localXMLPathXbox))
             {
                 Debug.Log("Missing XML file");
-                thrustMapperSW.Dispose();
+                manifestRequest.Dispose();
                 return new Version("0.0.0");
             }
         }
         else
         {
-            thrustMapperSW = new WWW(string.Format("{0}/{1}.xml", Application.persistentDataPath, "eSwapPS4"));
+            manifestRequest = new WWW(string.Format("{0}/{1}.xml", Application.persistentDataPath, "eSwapPS4"));
             if (!File.Exists(string.Format("{0}/{1}.xml", Application.persistentDataPath, "eSwapPS4")))
             {
                 Debug.Log("Missing XML file");
-                thrustMapperSW.Dispose();
+                manifestRequest.Dispose();
                 return new Version("0.0.0");
             }
         }
@@ -257,13 +257,13 @@ public class SettingsPanelUIManager : BaseUIManager
 
         XmlDocument doc = new XmlDocument();
         doc.XmlResolver = null;
-        string importantData = thrustMapperSW.text;
-        thrustMapperSW.Dispose();
-        doc.LoadXml(importantData);
+        string manifestText = manifestRequest.text;
+        manifestRequest.Dispose();
+        doc.LoadXml(manifestText);
         XmlDocument xmlDoc = new XmlDocument();
         xmlDoc.XmlResolver = null;
-        xmlDoc.LoadXml(importantData);
-        XmlNodeList filesList = xmlDoc.SelectNodes(input);
+        xmlDoc.LoadXml(manifestText);
+        XmlNodeList filesList = xmlDoc.SelectNodes(nodePath);
         string versionString = "";
         foreach (XmlNode xNode in filesList)
         {
