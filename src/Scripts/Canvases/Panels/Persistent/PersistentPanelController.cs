@@ -140,9 +140,7 @@ public class PersistentPanelController : MonoBehaviour, IPersistentPanelActions,
     {
         DALDELIOWrapper.GetOpenedDeviceLocalVersions(out GarbenixEGMapper.TM_DEVICE_INSTANCE_VERSION_INFORMATION? deviceVersionInformation);
 
-        var is_in_driver_error = DALDELIOWrapper.IsInLibraryIncompatibilityError;
-
-        if (is_in_driver_error)
+        if (DALDELIOWrapper.IsInLibraryIncompatibilityError)
         {
             return PersistentState.IncompatibleLibraryError;
         }

@@ -255,11 +255,8 @@ public class SettingsPanelUIManager : BaseUIManager
         }
 
 
-        XmlDocument doc = new XmlDocument();
-        doc.XmlResolver = null;
         string manifestText = manifestRequest.text;
         manifestRequest.Dispose();
-        doc.LoadXml(manifestText);
         XmlDocument xmlDoc = new XmlDocument();
         xmlDoc.XmlResolver = null;
         xmlDoc.LoadXml(manifestText);

@@ -112,8 +112,6 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 		
 		Application.Quit();
 
-		bool exists = File.Exists(Application.persistentDataPath + "/eSwapPS4.xml");
-
 		UnityEngine.Debug.Log("Xml exists at this point");
 
 		Process process = new Process();
@@ -150,10 +148,7 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 			UnityEngine.Debug.Log("XML files does not exist at this point");
 		} else {
 
-			XmlDocument doc1 = new XmlDocument ();
-			doc1.XmlResolver = null;
 			string manifestText = _www.text;
-			doc1.LoadXml(manifestText);
 
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
@@ -297,7 +292,7 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 						
 					} 
 
-				} catch (IOException ioexcep) {
+				} catch (IOException) {
 
 				} catch (IndexOutOfRangeException) {
 
