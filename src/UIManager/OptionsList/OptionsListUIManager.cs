@@ -74,7 +74,7 @@ public class OptionsListUIManager : MonoBehaviour
             handler.Deselect();
         }
 
-        HoverActivator hoverActivator = (handler.gameObject.GetComponent<HoverActivator>());
+        HoverActivator hoverActivator = handler.gameObject.GetComponent<HoverActivator>();
         hoverActivator.UpdateLockState(select);
         hoverActivator.ForceUpdateState(select);
     }
