@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Settings and options: language, theme, help, versions and update checks, updates, popups (J17-J22).
+// Settings and options: language, theme, help, versions and update checks, updates, popups.
 // The update server is the stand-in stubs/UpdateServer, reached through the http_proxy setting.
 public class SettingsTests
 {
