@@ -112,8 +112,6 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 		
 		Application.Quit();
 
-		bool exists = File.Exists(Application.persistentDataPath + "/eSwapPS4.xml");
-
 		UnityEngine.Debug.Log("Xml exists at this point");
 
 		Process process = new Process();
@@ -150,19 +148,16 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 			UnityEngine.Debug.Log("XML files does not exist at this point");
 		} else {
 
-			XmlDocument doc1 = new XmlDocument ();
-			doc1.XmlResolver = null;
-			string strSearch1 = _www.text;
-			doc1.LoadXml(strSearch1);
+			string manifestText = _www.text;
 
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
-			doc.LoadXml(strSearch1);
+			doc.LoadXml(manifestText);
 
-			foreach (XmlNode item2 in doc.SelectNodes("Apps/Garbenix/eSwap/ThrustmapperPS4"))
+			foreach (XmlNode appNode in doc.SelectNodes("Apps/Garbenix/eSwap/ThrustmapperPS4"))
 			{
-				XmlNode node = item2.FirstChild.NextSibling;
-				UnityEngine.Debug.Log("Local name " + item2.LocalName);
+				XmlNode node = appNode.FirstChild.NextSibling;
+				UnityEngine.Debug.Log("Local name " + appNode.LocalName);
 
 				if(node != null) {
 					UnityEngine.Debug.Log("NAMe " + node.InnerText);
@@ -187,19 +182,19 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 		StreamReader reader = new StreamReader(string.Format(@"{0}/{1}", Application.persistentDataPath, "temp"));
 		while (!reader.EndOfStream) {
 
-			var _version = reader.ReadLine ();
+			var line = reader.ReadLine ();
 
-			if (_version == "This eSwap PRO Controller has been successfully updated.") {
+			if (line == "This eSwap PRO Controller has been successfully updated.") {
 				
 				UnityEngine.Debug.Log ("Firmware write successfull");
 				PopupsPanelController.FirmwareUpdateSuccessful();
 
 				result = true;
-			} else if(_version.Contains("error"))
+			} else if(line.Contains("error"))
 			{
-				PopupsPanelController.FailedFirmwareUpdate(_version);
+				PopupsPanelController.FailedFirmwareUpdate(line);
 
-			} else if(_version.Contains("1.000000") && xboxControllerDetected){ //100% on progress but no success or error
+			} else if(line.Contains("1.000000") && xboxControllerDetected){ //100% on progress but no success or error
 
 				PopupsPanelController.FirmwareUpdateSuccessful();
 				result = true;
@@ -297,7 +292,7 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 						
 					} 
 
-				} catch (IOException ioexcep) {
+				} catch (IOException) {
 
 				} catch (IndexOutOfRangeException) {
 
@@ -330,7 +325,7 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 
 			}
 		}
-		PopupsPanelController.HideCustomPopup (1157);
+		PopupsPanelController.HideCustomPopup (PopupConstants.kUpdatingFirmware);
 		
 		UnityEngine.Debug.Log ("MYPLAY - Countdown complete");
 		
@@ -369,7 +364,7 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 				if (names [x] == "Controller (eSwap PRO Controller)")
 				{
 
-					PopupsPanelController.HideCustomPopup(1156); //Hide custom popup or 'pull' out the plug (if still appear due to slow device reconnection time)
+					PopupsPanelController.HideCustomPopup(PopupConstants.kReconnectController); //Hide custom popup or 'pull' out the plug (if still appear due to slow device reconnection time)
 					isWaitingReconnection = false;
 
 					yield return new WaitForSeconds(5f);
@@ -410,9 +405,9 @@ public class SettingsPanelActionsHandler : MonoBehaviour {
 	{
 		var file_path = string.Format(@"{0}/{1}", Application.persistentDataPath, "temp");
 
-		FileInfo file_name = new FileInfo(file_path);
+		FileInfo file = new FileInfo(file_path);
 
-		if (file_name.Exists)
+		if (file.Exists)
 		{
 			File.Delete(file_path);
 			UnityEngine.Debug.Log("File was deleted");
