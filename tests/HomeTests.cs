@@ -1,4 +1,4 @@
-// The Home screen's jobs (jobs.md J5-J11): the controller shown and its captions, and every profile
+// The Home screen's jobs: the controller shown and its captions, and every profile
 // job, acting as the user on the example's scene and the controller stand-in.
 using System.IO;
 using System.Linq;
@@ -98,7 +98,7 @@ public class HomeTests
         captions.captionsParent.GetComponentsInChildren<MapElementCaptionHandler>().Any(c => c.name == name);
 
     [Fact]
-    public void J5_HomeShowsThePictureSwitchesSidesCyclesControllersAndCaptionsRemaps()
+    public void HomeShowsThePictureSwitchesSidesCyclesControllersAndCaptionsRemaps()
     {
         using (var app = new App(controllers: 2))
         {
@@ -131,7 +131,7 @@ public class HomeTests
     // A module swapped in whose picture map can't be read: the picture is finished without it, and
     // the module that was there before is no longer shown.
     [Fact]
-    public void J5_AModuleWithAnUnreadableMapLeavesNoStalePicture()
+    public void AModuleWithAnUnreadableMapLeavesNoStalePicture()
     {
         string map = Path.Combine(Application.streamingAssetsPath, "ImageMaps", "module_3_map.json");
         File.WriteAllText(map, "{\"elements\": [");
@@ -154,7 +154,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void J6_SelectingASlotOrACustomProfileLoadsIt()
+    public void SelectingASlotOrACustomProfileLoadsIt()
     {
         using (var app = new App())
         {
@@ -183,7 +183,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void J6_OfTwoQuickSelectionsTheLastIsShown()
+    public void OfTwoQuickSelectionsTheLastIsShown()
     {
         using (var app = new App())
         {
@@ -202,7 +202,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void J7_CreatingAProfileWritesTheFactoryDefaultAndSelectsIt()
+    public void CreatingAProfileWritesTheFactoryDefaultAndSelectsIt()
     {
         using (var app = new App())
         {
@@ -222,7 +222,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void J7_NewProfileNamesAreRefusedByTheNameRules()
+    public void NewProfileNamesAreRefusedByTheNameRules()
     {
         using (var app = new App())
         {
@@ -242,7 +242,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void J8_DuplicateRenameAndDeleteACustomProfile()
+    public void DuplicateRenameAndDeleteACustomProfile()
     {
         using (var app = new App())
         {
@@ -280,7 +280,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void J9_ResetRestoresTheFactoryDefaultOnASlotAndInACustomProfile()
+    public void ResetRestoresTheFactoryDefaultOnASlotAndInACustomProfile()
     {
         using (var app = new App())
         {
@@ -304,7 +304,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void J10_LoadingACustomProfileOnSlot2WritesItAndTagsTheSlot()
+    public void LoadingACustomProfileOnSlot2WritesItAndTagsTheSlot()
     {
         using (var app = new App())
         {
@@ -321,7 +321,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void J11_ExportedAndImportedProfileIsFoundAfterRestart()
+    public void ExportedAndImportedProfileIsFoundAfterRestart()
     {
         string exported = Path.Combine(Path.GetTempPath(), "thrustmapper-export", "Shared.txt");
         string notAProfile = Path.Combine(Path.GetDirectoryName(exported), "Notes.txt");
