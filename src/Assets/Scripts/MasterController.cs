@@ -24,7 +24,7 @@ public class MasterController : MonoBehaviour
     private void Awake()
     {
         gameObject.AddComponent<MainThreadDispatcher>();
-        Screen.SetResolution(kDefaultWidth, kDefaultHeight, false);
+        Screen.SetResolution(kDefaultWidth, kDefaultHeight, kDefaultIsFullScreen);
     }
 
     // Use this for initialization

@@ -132,7 +132,7 @@ public abstract class BaseScreenController : MonoBehaviour, IMappingManager, ITr
 
                         PerformReconnectCheck();
                 } else {
-                        PopupsPanelController.HideCustomPopup(1008);
+                        PopupsPanelController.HideCustomPopup(PopupConstants.kCustomReconnectDeviceOrGoHome);
                 }
         }
 
@@ -229,7 +229,7 @@ public abstract class BaseScreenController : MonoBehaviour, IMappingManager, ITr
                         MappingManager.DeinitializeManagerState();
                         return;
                 }
-                MappingManager.UpdateManagerState(MasterController.DevicesWatcher.GetDeviceIndex(Controller.SerialNumber), 0, false, this);
+                MappingManager.UpdateManagerState(MasterController.DevicesWatcher.GetDeviceIndex(Controller.SerialNumber), defaultPreviewProfileNumber, false, this);
         }
 
         public void UpdateDeviceState(bool reset) {
@@ -374,7 +374,7 @@ public abstract class BaseScreenController : MonoBehaviour, IMappingManager, ITr
                 if (ShouldShowReconnect()) {
                         BaseScreenPopupUtils.ShowReconnectOrGoHomeWarning(OnGoHomeAction);
                 } else {
-                        PopupsPanelController.HideCustomPopup(1008);
+                        PopupsPanelController.HideCustomPopup(PopupConstants.kCustomReconnectDeviceOrGoHome);
                 }
         }
 

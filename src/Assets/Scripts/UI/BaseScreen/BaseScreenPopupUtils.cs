@@ -13,12 +13,12 @@ public class BaseScreenPopupUtils {
 
         string message_button_label = LocalizationManager.GetLocalizedValue("home", true);
         var popupResponse = new Utils.DelegateUtils.CallbackBlock<PopupButtonType, int>((PopupButtonType buttonType, int popupID) => {
-            PopupsPanelController.HideCustomPopup(1008);
+            PopupsPanelController.HideCustomPopup(PopupConstants.kCustomReconnectDeviceOrGoHome);
 
             callback?.Invoke();
         });
 
-        var popupModel = new OneOptionPopupModel(null, message_title, message_description, 1008,
+        var popupModel = new OneOptionPopupModel(null, message_title, message_description, PopupConstants.kCustomReconnectDeviceOrGoHome,
             message_button_label, false, popupResponse);
 
         PopupsPanelController.ShowCustomPopup(popupModel, true);
@@ -66,13 +66,13 @@ public class BaseScreenPopupUtils {
         string button_label2 = LocalizationManager.GetLocalizedValue("Save", true);
 
         var popupResponse = new Utils.DelegateUtils.CallbackBlock<PopupButtonType, int>((PopupButtonType buttonType, int popupID) => {
-            PopupsPanelController.HideCustomPopup(1002);
+            PopupsPanelController.HideCustomPopup(PopupConstants.kCustomPendingChanges);
 
             callback?.Invoke(buttonType == PopupButtonType.Right);
 
         });
 
-        var popupModel = new TwoOptionPopupModel(null, message_title, message_description, 1002,
+        var popupModel = new TwoOptionPopupModel(null, message_title, message_description, PopupConstants.kCustomPendingChanges,
             button_label, button_label2, false, popupResponse);
 
         PopupsPanelController.ShowCustomPopup(popupModel, true);
