@@ -85,8 +85,8 @@ public class ImagesManager : MonoBehaviour
         string imageName = GetControllerImageName(productCode, side, size, isZoomed);
         for (int i = 0; i < controllerSprites.Length; i++)
         {
-            string test = controllerSprites[i].name.ToLower();
-            if (imageName.Equals(test))
+            string spriteName = controllerSprites[i].name.ToLower();
+            if (imageName.Equals(spriteName))
             {
                 return controllerSprites[i];
             }
@@ -132,8 +132,8 @@ public class ImagesManager : MonoBehaviour
         string imageName = GetControllerModuleImageName(moduleID);
         for (int i = 0; i < moduleSprites.Length; i++)
         {
-            string test = moduleSprites[i].name.ToLower();
-            if (imageName.Equals(test))
+            string spriteName = moduleSprites[i].name.ToLower();
+            if (imageName.Equals(spriteName))
             {
                 return moduleSprites[i];
             }

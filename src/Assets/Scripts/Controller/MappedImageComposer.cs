@@ -472,10 +472,10 @@ public class MappedImageComposer : MonoBehaviour {
     {
         for (int i = 0; i < this.modulesParent.childCount; i++)
         {
-            MappedImage mI = this.modulesParent.GetChild(i).GetComponent<MappedImage>();
-            if (mI != null && mI.Index == index)
+            MappedImage mappedImage = this.modulesParent.GetChild(i).GetComponent<MappedImage>();
+            if (mappedImage != null && mappedImage.Index == index)
             {
-                return mI;
+                return mappedImage;
             }
         }
         return null;

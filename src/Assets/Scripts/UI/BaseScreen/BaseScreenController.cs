@@ -312,8 +312,8 @@ public abstract class BaseScreenController : MonoBehaviour, IMappingManager, ITr
         }
 
         protected void OnProfileSelectedFromDropdown(string selectedProfileName) {
-                RequestScreenStateChangeAction((Bool) => {
-                        if (Bool) {
+                RequestScreenStateChangeAction((continueTransition) => {
+                        if (continueTransition) {
                                 MappingManager.DropMappings();
 
                                 OnProfileSelected(selectedProfileName);

@@ -62,8 +62,8 @@ public class BaseScreenPopupUtils {
         string message_title = LocalizationManager.GetLocalizedValue("Warning", true);
         string message_description = LocalizationManager.GetLocalizedValue("Exiting this page will lose all unsaved changes", true);
 
-        string button_label = LocalizationManager.GetLocalizedValue("Discard", true);
-        string button_label2 = LocalizationManager.GetLocalizedValue("Save", true);
+        string discard_button_label = LocalizationManager.GetLocalizedValue("Discard", true);
+        string save_button_label = LocalizationManager.GetLocalizedValue("Save", true);
 
         var popupResponse = new Utils.DelegateUtils.CallbackBlock<PopupButtonType, int>((PopupButtonType buttonType, int popupID) => {
             PopupsPanelController.HideCustomPopup(PopupConstants.kCustomPendingChanges);
@@ -73,7 +73,7 @@ public class BaseScreenPopupUtils {
         });
 
         var popupModel = new TwoOptionPopupModel(null, message_title, message_description, PopupConstants.kCustomPendingChanges,
-            button_label, button_label2, false, popupResponse);
+            discard_button_label, save_button_label, false, popupResponse);
 
         PopupsPanelController.ShowCustomPopup(popupModel, true);
     }

@@ -95,8 +95,8 @@ public class HomePanelPopupUtils
     {
         customConfirmationBlock = confirmationBlock;
         string title = LocalizationManager.GetLocalizedValue("Profile created");
-        string msg1 = LocalizationManager.GetLocalizedValue("has been successfully created");
-        string msg = string.Format("{0} {1}.", profileName.ToUpper(), msg1);
+        string successMsg = LocalizationManager.GetLocalizedValue("has been successfully created");
+        string msg = string.Format("{0} {1}.", profileName.ToUpper(), successMsg);
         string button = LocalizationManager.GetLocalizedValue("Ok");
         OneOptionPopupModel popupModel = new OneOptionPopupModel(null, title, msg, (int)PopupType.ProfileCreatedSuccess, button, false, CustomPopupCallback);
         PopupsPanelController.ShowCustomPopup(popupModel);
@@ -106,8 +106,8 @@ public class HomePanelPopupUtils
     {
         customConfirmationBlock = confirmationBlock;
         string title = LocalizationManager.GetLocalizedValue("Profile renamed");
-        string msg1 = LocalizationManager.GetLocalizedValue("has been successfully renamed to");
-        string msg = string.Format("{0} {1} {2}.", oldProfileName.ToUpper(), msg1, newProfileName.ToUpper());
+        string successMsg = LocalizationManager.GetLocalizedValue("has been successfully renamed to");
+        string msg = string.Format("{0} {1} {2}.", oldProfileName.ToUpper(), successMsg, newProfileName.ToUpper());
         string button = LocalizationManager.GetLocalizedValue("Ok");
         OneOptionPopupModel popupModel = new OneOptionPopupModel(null, title, msg, (int)PopupType.ProfileRenamedSuccess, button, false, CustomPopupCallback);
         PopupsPanelController.ShowCustomPopup(popupModel);
@@ -117,8 +117,8 @@ public class HomePanelPopupUtils
     {
         customConfirmationBlock = confirmationBlock;
         string title = LocalizationManager.GetLocalizedValue("Preset deleted");
-        string msg1 = LocalizationManager.GetLocalizedValue("has been successfully deleted");
-        string msg = string.Format("{0} {1}.", profileName.ToUpper(), msg1);
+        string successMsg = LocalizationManager.GetLocalizedValue("has been successfully deleted");
+        string msg = string.Format("{0} {1}.", profileName.ToUpper(), successMsg);
         string button = LocalizationManager.GetLocalizedValue("Ok");
         OneOptionPopupModel popupModel = new OneOptionPopupModel(null, title, msg, (int)PopupType.ProfileDeletedSuccess, button, false, CustomPopupCallback);
         PopupsPanelController.ShowCustomPopup(popupModel);
@@ -127,8 +127,8 @@ public class HomePanelPopupUtils
     public static void ShowLoadProfileOnSlotSuccess(string profileName, string slotProfileName)
     {
         string title = LocalizationManager.GetLocalizedValue("Profile loaded");
-        string msg1 = LocalizationManager.GetLocalizedValue("has been successfully loaded into");
-        string msg = string.Format("{0} {1} {2}.", profileName.ToUpper(), msg1, slotProfileName.ToUpper());
+        string successMsg = LocalizationManager.GetLocalizedValue("has been successfully loaded into");
+        string msg = string.Format("{0} {1} {2}.", profileName.ToUpper(), successMsg, slotProfileName.ToUpper());
         string button = LocalizationManager.GetLocalizedValue("Ok");
         OneOptionPopupModel popupModel = new OneOptionPopupModel(null, title, msg, (int)PopupType.ProfileLoadedInSlotSuccess, button, false, CustomPopupCallback);
         PopupsPanelController.ShowCustomPopup(popupModel);
@@ -146,8 +146,8 @@ public class HomePanelPopupUtils
     
     public static void ShowDeleteProfileConfirmation(string profileName, DelegateUtils.CallbackBlock<bool> confirmationBlock)
     {
-        string msg1 = LocalizationManager.GetLocalizedValue("Are you sure you want to delete");
-        string msg = string.Format("{0} {1}?", msg1, profileName.ToUpper());
+        string questionMsg = LocalizationManager.GetLocalizedValue("Are you sure you want to delete");
+        string msg = string.Format("{0} {1}?", questionMsg, profileName.ToUpper());
         string warning = LocalizationManager.GetLocalizedValue("This action is irreversible.");
         string no = LocalizationManager.GetLocalizedValue("No");
         string yes = LocalizationManager.GetLocalizedValue("Yes");
