@@ -4,7 +4,7 @@ public class ThemeUtilities
 {
     public static void DefaultThemes(out ThemeModel[] colorThemes, out ThemeModel[] imageThemes)
     {
-        ThemeModel[] ct = new ThemeModel[5]
+        colorThemes = new ThemeModel[5]
         {
             GetThemeForType(ThemeTypeEnum.Color0),
             GetThemeForType(ThemeTypeEnum.Color1),
@@ -13,7 +13,7 @@ public class ThemeUtilities
             GetThemeForType(ThemeTypeEnum.Color4)
         };
 
-        ThemeModel[] it = new ThemeModel[6]
+        imageThemes = new ThemeModel[6]
         {
             GetDefaultTheme(),
             GetThemeForType(ThemeTypeEnum.Image1),
@@ -22,9 +22,6 @@ public class ThemeUtilities
             GetThemeForType(ThemeTypeEnum.Image4),
             GetThemeForType(ThemeTypeEnum.Image5)
         };
-
-        colorThemes = ct;
-        imageThemes = it;
     }
 
     // PROJECT SPECIFIC
