@@ -149,7 +149,7 @@ public static class ExampleScene
             return go.AddComponent(type);
         }
         mapping.panelManager = mapping.GetComponent<MappingPanelUIManager>();
-        mapping.prof = mapping.panelManager.profileDropdown = (ProfileSelectionDropwdown)Child(typeof(ProfileSelectionDropwdown), "ProfileDropdown", mapping);
+        mapping.profileDropdown = mapping.panelManager.profileDropdown = (ProfileSelectionDropwdown)Child(typeof(ProfileSelectionDropwdown), "ProfileDropdown", mapping);
         mapping.buttonsHandler = (MappingButtonsPanelHandler)Child(typeof(MappingButtonsPanelHandler), "ButtonsPanel", mapping);
         mapping.buttonsHandler.buttonsParentTransf = new[] { Child(typeof(RectTransform), "Pairs", mapping.buttonsHandler).transform };
         mapping.buttonsList = (MapButtonsList)Child(typeof(MapButtonsList), "ButtonsList", mapping);

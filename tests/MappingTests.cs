@@ -41,8 +41,8 @@ public class MappingTests
         ProfilesManager.SaveProfile(ProfilesManager.CreateNewProfile("Mine"), ok => written = ok);
         Assert.True(App.Until(() => written));
         Go(SideBar.OnButtonsMappingButton);
-        Go(() => Mapping.prof.dropdown.value = 2);
-        Go(() => Mapping.prof.OnDidSelectOption(2));
+        Go(() => Mapping.profileDropdown.dropdown.value = 2);
+        Go(() => Mapping.profileDropdown.OnDidSelectOption(2));
         Assert.True(App.Until(() => Mapping.Profile.Name == "Mine"));
         App.Frames(30);
         Remap(Cross, Circle);
@@ -156,8 +156,8 @@ public class MappingTests
             Assert.Equal(ControllerButtonType.Unknown, Mapped(ControllerButtonType.M1, Preview));
 
             // On Profile 2 (chosen in the screen's dropdown) the paddles start on the shoulder buttons.
-            Go(() => Mapping.prof.dropdown.value = 1);
-            Go(() => Mapping.prof.OnDidSelectOption(1));
+            Go(() => Mapping.profileDropdown.dropdown.value = 1);
+            Go(() => Mapping.profileDropdown.OnDidSelectOption(1));
             Go(() => Popup(1002).OnButtonAction(0)); // Discard
             Go(() => m1.optionalToggle.isOn = true);
             Go(m1.OnToggleValueChange);

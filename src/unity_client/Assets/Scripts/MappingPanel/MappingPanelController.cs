@@ -15,7 +15,7 @@ public class MappingPanelController : BaseScreenController, IMappingPanelActions
     public MappedImageComposer backMappedImageComposer;
     public MapButtonsList buttonsList;
     public GameObject selectionOverlay;
-    public ProfileSelectionDropwdown prof;
+    public ProfileSelectionDropwdown profileDropdown;
     //==========================================================================
     #region BaseScreenController Overrides
     public override CanvasMainPanelsEnum GetScreenType()
@@ -358,7 +358,7 @@ public class MappingPanelController : BaseScreenController, IMappingPanelActions
     public void OnDidChangeOptionalState(ControllerButtonType optionalType, bool selectionState)
     {
         // Unmap logical button
-        string selection = prof.dropdown.captionText.text.ToString();
+        string selection = profileDropdown.dropdown.captionText.text.ToString();
         if (selectionState == false)
         {
             PerformMapping(optionalType, ControllerButtonType.Disabled);
