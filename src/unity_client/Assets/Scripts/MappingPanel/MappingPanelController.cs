@@ -214,7 +214,7 @@ public class MappingPanelController : BaseScreenController, IMappingPanelActions
         // Show Invalid Popup
         PopupsPanelController.ShowInvalidMappingPreviewError(new Utils.DelegateUtils.CallbackBlock<PopupButtonType, int>((button, popupID) =>
         {
-            if (popupID == 1152)
+            if (popupID == PopupConstants.kErrorInvalidMappingPreview)
             {
                 PopupsPanelController.HideInvalidMappingPreviewError();
             }
@@ -315,7 +315,7 @@ public class MappingPanelController : BaseScreenController, IMappingPanelActions
         string message = LocalizationManager.GetLocalizedValue("", false);
 
         PopupsPanelController.ShowErrorPopup(new Utils.DelegateUtils.CallbackBlock<PopupButtonType, int>(PopupCallback),
-           title, message, true, 1102);
+           title, message, true, PopupConstants.kErrorSettings);
     }
 
     //--------------------------------------------------------------------------
@@ -323,7 +323,7 @@ public class MappingPanelController : BaseScreenController, IMappingPanelActions
     {
         if (PopupUtils.IsErrorID(id))
         {
-            PopupsPanelController.HideErrorPopup(1102);
+            PopupsPanelController.HideErrorPopup(PopupConstants.kErrorSettings);
         }
     }
     #endregion // end Private Functions
