@@ -7,10 +7,10 @@ public class FeatureScreensResetManager
 {
     #region Constants
 
-    private const ulong MappingStateButtons = 2;
-    private const ulong MappingStateMinisticks = 4;
-    private const ulong MappingStateTriggers = 2048;
-    private const ulong MappingStateVibrations = 16384;
+    private const ulong MappingStateButtons = DALDELIOConstants.CONTROL_GROUP_ALL_BUTTONS;
+    private const ulong MappingStateMinisticks = DALDELIOConstants.CONTROL_GROUP_ALL_MINISTICKS;
+    private const ulong MappingStateTriggers = DALDELIOConstants.CONTROL_GROUP_ALL_TRIGGERS;
+    private const ulong MappingStateVibrations = DALDELIOConstants.CONTROL_GROUP_ALL_MOTORS;
     private const ulong MappingStatePovCoolie = 262144;
     private const ulong MappingStatePovCoolieAsPov = 524288;
 
