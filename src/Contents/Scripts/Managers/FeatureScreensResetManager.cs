@@ -14,8 +14,8 @@ public class FeatureScreensResetManager
     private const ulong MappingStatePovCoolie = 262144;
     private const ulong MappingStatePovCoolieAsPov = 524288;
 
-    private const int PopupMappingResetCategory = 1302;
-    private const int PopupErrorResetCategory = 1102;
+    private const int PopupMappingResetCategory = PopupConstants.kResetSettings;
+    private const int PopupErrorResetCategory = PopupConstants.kErrorSettings;
 
     #endregion
 
