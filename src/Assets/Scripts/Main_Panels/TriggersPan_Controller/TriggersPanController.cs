@@ -218,8 +218,8 @@ public class TriggersPanController : BaseScreenController, ITriggersPanActions, 
 
     public override void OnControlDidChange(GarbenixEGMapper.TM_NOTIFICATION_CONTROL_CHANGE notification)
     {
-        uint leftTriggerValue = (uint)System.Convert.ToUInt16(notification.bLeftTrigger);
-        uint rightTriggerValue = (uint)System.Convert.ToUInt16(notification.bRightTrigger);
+        uint leftTriggerValue = System.Convert.ToUInt16(notification.bLeftTrigger);
+        uint rightTriggerValue = System.Convert.ToUInt16(notification.bRightTrigger);
 
         panelManager.RefreshGaugePress(leftTriggerValue, rightTriggerValue);
     }

@@ -358,7 +358,7 @@ public class MappingPanelController : BaseScreenController, IMappingPanelActions
     public void OnDidChangeOptionalState(ControllerButtonType optionalType, bool selectionState)
     {
         // Unmap logical button
-        string selection = profileDropdown.dropdown.captionText.text.ToString();
+        string selection = profileDropdown.dropdown.captionText.text;
         if (selectionState == false)
         {
             PerformMapping(optionalType, ControllerButtonType.Disabled);
