@@ -149,8 +149,7 @@ public class MappingButtonsPanelHandler : MonoBehaviour, IMappingPairHandler, IO
             return handler;
         }
 
-        handler = GetOptionalHandler(physicalButtonType);
-        return handler;
+        return GetOptionalHandler(physicalButtonType);
     }
 
     //--------------------------------------------------------------------------

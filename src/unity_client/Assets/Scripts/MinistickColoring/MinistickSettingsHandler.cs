@@ -147,8 +147,7 @@ public class MinistickSettingsHandler : MonoBehaviour, IGraphControls, IGraphPan
     private BaseGraphDataModel GenerateGraphModel()
     {
         string[] xAxisLabels = new string[3] { "S", "M", "L" };
-        BaseGraphDataModel graph = new GraphDataModel(4, 4, null, xAxisLabels, true, 315f);
-        return graph;
+        return new GraphDataModel(4, 4, null, xAxisLabels, true, 315f);
     }
 
     //--------------------------------------------------------------------------
