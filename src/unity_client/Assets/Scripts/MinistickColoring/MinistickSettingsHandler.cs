@@ -38,8 +38,8 @@ public class MinistickSettingsHandler : MonoBehaviour, IGraphControls, IGraphPan
         graphHandler.Setup(this, graphDataModel);
         graphControlsHandler.Setup(this, responseCurve);
 
-        var researveCurve = ResponseCurve;
-        RefreshGraph(ref researveCurve);
+        var currentCurve = ResponseCurve;
+        RefreshGraph(ref currentCurve);
         UpdateSelectedState(false);
 
         inactiveStateOverlay.SetActive(true);
@@ -56,8 +56,8 @@ public class MinistickSettingsHandler : MonoBehaviour, IGraphControls, IGraphPan
         graphControlsHandler.Setup(this, responseCurve);
         SetupGraphPointsTouchAreas();
 
-        var researveCurve = ResponseCurve;
-        RefreshGraph(ref researveCurve);
+        var currentCurve = ResponseCurve;
+        RefreshGraph(ref currentCurve);
         UpdateSelectedState(false);
         inactiveStateOverlay.SetActive(false);
     }
