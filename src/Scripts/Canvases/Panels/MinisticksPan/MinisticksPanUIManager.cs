@@ -92,12 +92,12 @@ public class MinisticksPanUIManager : BaseUIManager
     private void SetupMinistickHandlers(MinistickSettingsHandler settingsHandler, MinistickTestHandler testhandler, MiniStickAxisCurve curve, TM_DEVICE_MINISTICK ministick)
     {
 
-        TM_DEVICE_MINISTICK_SENSITIVITY sense;
-        TM_DEVICE_MINISTICK_DS4_MODE dsmode;
+        TM_DEVICE_MINISTICK_SENSITIVITY sensitivity;
+        TM_DEVICE_MINISTICK_DS4_MODE ds4Mode;
 
-        MappingManager.GetMinistickStates(ministick, out sense, out dsmode);
+        MappingManager.GetMinistickStates(ministick, out sensitivity, out ds4Mode);
 
-        if(sense == TM_DEVICE_MINISTICK_SENSITIVITY.MINISTICK_SENSITIVITY_HIGH)
+        if(sensitivity == TM_DEVICE_MINISTICK_SENSITIVITY.MINISTICK_SENSITIVITY_HIGH)
         {
             if(ministick == TM_DEVICE_MINISTICK.MINISTICK_LEFT)
             {
@@ -110,7 +110,7 @@ public class MinisticksPanUIManager : BaseUIManager
                 Debug.Log("Setting right ministick ON");
             }
         }
-        else if (sense == TM_DEVICE_MINISTICK_SENSITIVITY.MINISTICK_SENSITIVITY_STANDARD)
+        else if (sensitivity == TM_DEVICE_MINISTICK_SENSITIVITY.MINISTICK_SENSITIVITY_STANDARD)
         {
             if (ministick == TM_DEVICE_MINISTICK.MINISTICK_LEFT)
             {
@@ -129,6 +129,6 @@ public class MinisticksPanUIManager : BaseUIManager
         rightMinistickTester.UpdateMinistickModificationSuffered();
 
         settingsHandler.Setup(curve);
-        testhandler.Setup(lowerStickLimit: short.MinValue, upperStickLimit: short.MaxValue, sense, dsmode, MinistickTestStyle.CurveRepresentation);
+        testhandler.Setup(lowerStickLimit: short.MinValue, upperStickLimit: short.MaxValue, sensitivity, ds4Mode, MinistickTestStyle.CurveRepresentation);
     }
 }
