@@ -173,12 +173,12 @@ public class TriggerFeedbackHandler : MonoBehaviour
 
     Vector2 GetIntersectionPoint (Vector2 A1, Vector2 A2, Vector2 B1, Vector2 B2)
     {
-        float tmp = (B2.x - B1.x) * (A2.y - A1.y) - (B2.y - B1.y) * (A2.x - A1.x);
-        if (tmp == 0)
+        float denominator = (B2.x - B1.x) * (A2.y - A1.y) - (B2.y - B1.y) * (A2.x - A1.x);
+        if (denominator == 0)
         {
             return Vector2.zero;
         }
-        float mu = ((A1.x - B1.x) * (A2.y - A1.y) - (A1.y - B1.y) * (A2.x - A1.x)) / tmp;
+        float mu = ((A1.x - B1.x) * (A2.y - A1.y) - (A1.y - B1.y) * (A2.x - A1.x)) / denominator;
 
         return new Vector2( B1.x + (B2.x - B1.x) * mu, B1.y + (B2.y - B1.y) * mu );
     }
