@@ -38,8 +38,8 @@ public class MinistickSettingsHandler : MonoBehaviour, IGraphControls, IGraphPan
         graphHandler.Setup(this, graphDataModel);
         graphControlsHandler.Setup(this, responseCurve);
 
-        var researveCurve = ResponseCurve;
-        RefreshGraph(ref researveCurve);
+        var currentCurve = ResponseCurve;
+        RefreshGraph(ref currentCurve);
         UpdateSelectedState(false);
 
         inactiveStateOverlay.SetActive(true);
@@ -56,8 +56,8 @@ public class MinistickSettingsHandler : MonoBehaviour, IGraphControls, IGraphPan
         graphControlsHandler.Setup(this, responseCurve);
         SetupGraphPointsTouchAreas();
 
-        var researveCurve = ResponseCurve;
-        RefreshGraph(ref researveCurve);
+        var currentCurve = ResponseCurve;
+        RefreshGraph(ref currentCurve);
         UpdateSelectedState(false);
         inactiveStateOverlay.SetActive(false);
     }
@@ -147,8 +147,7 @@ public class MinistickSettingsHandler : MonoBehaviour, IGraphControls, IGraphPan
     private BaseGraphDataModel GenerateGraphModel()
     {
         string[] xAxisLabels = new string[3] { "S", "M", "L" };
-        BaseGraphDataModel graph = new GraphDataModel(4, 4, null, xAxisLabels, true, 315f);
-        return graph;
+        return new GraphDataModel(4, 4, null, xAxisLabels, true, 315f);
     }
 
     //--------------------------------------------------------------------------
