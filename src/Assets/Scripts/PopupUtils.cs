@@ -2,16 +2,16 @@ public class PopupUtils
 {
     public static bool IsSaveID(int popupId)
     {
-        return popupId >= 1200 && popupId <= 1299;
+        return popupId >= PopupConstants.kSaveMin && popupId <= PopupConstants.kSaveMax;
     }
 
     public static bool IsResetID(int popupId)
     {
-        return popupId >= 1300 && popupId <= 1399;
+        return popupId >= PopupConstants.kResetMin && popupId <= PopupConstants.kResetMax;
     }
 
     public static bool IsErrorID(int popupId)
     {
-        return popupId >= 1100 && popupId <= 1199;
+        return popupId >= PopupConstants.kErrorMin && popupId <= PopupConstants.kErrorMax;
     }
 }

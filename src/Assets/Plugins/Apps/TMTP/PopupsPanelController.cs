@@ -38,7 +38,7 @@ public class PopupsPanelController : MonoBehaviour
         PopupsPanelController.instance.ShowCustomPopup(popupModel);
     }
 
-    public static void HideCustomPopup(int popupId = 1001)
+    public static void HideCustomPopup(int popupId = PopupConstants.kCustomGeneric)
     {
         CustomPopupHandler popup = PopupsPanelController.instance.GetPopupWithID(popupId);
 
@@ -109,7 +109,7 @@ public class PopupsPanelController : MonoBehaviour
     }
 
 
-    public static void ShowSavePopup(CallbackBlock<PopupButtonType, int> callback, string profileName, bool locksInteraction, int popupId = 1202)
+    public static void ShowSavePopup(CallbackBlock<PopupButtonType, int> callback, string profileName, bool locksInteraction, int popupId = PopupConstants.kSaveSettings)
     {
         PopupsPanelController.instance.blockInteractionGO.SetActive(locksInteraction);
         string title = LocalizationManager.GetLocalizedValue("all settings have been saved on");
@@ -120,12 +120,12 @@ public class PopupsPanelController : MonoBehaviour
         PopupsPanelController.instance.ShowCustomPopup(popupModel);
     }
 
-    public static void HideSavePopup(int popupId = 1202)
+    public static void HideSavePopup(int popupId = PopupConstants.kSaveSettings)
     {
         HideCustomPopup(popupId);
     }
 
-    public static void ShowResetPopup(CanvasMainPanelsEnum screen, CallbackBlock<PopupButtonType, int> callback, bool locksInteraction = true, int popupId = 1302)
+    public static void ShowResetPopup(CanvasMainPanelsEnum screen, CallbackBlock<PopupButtonType, int> callback, bool locksInteraction = true, int popupId = PopupConstants.kResetSettings)
     {
         PopupsPanelController.instance.blockInteractionGO.SetActive(locksInteraction);
         string title = GetResetPopuptTitle(screen);
@@ -138,7 +138,7 @@ public class PopupsPanelController : MonoBehaviour
         ShowCustomPopup(new TwoOptionPopupModel(icon, title, description, popupId, closeButtonTitle, goButtonTitle, darkMode, callback), locksInteraction);
     }
 
-    public static void HideResetPopup(int popupId = 1302)
+    public static void HideResetPopup(int popupId = PopupConstants.kResetSettings)
     {
         HideCustomPopup(popupId);
     }
@@ -161,12 +161,12 @@ public class PopupsPanelController : MonoBehaviour
     {
         string title = LocalizationManager.GetLocalizedValue("Invalid configuration");
         string titleDesc = LocalizationManager.GetLocalizedValue("A button (except M1 to M6) can’t be assigned more than once, please fix duplicated assignations (highlighted in red) and try again.");
-        ShowErrorPopup(callback, title, titleDesc, true, 1152);
+        ShowErrorPopup(callback, title, titleDesc, true, PopupConstants.kErrorInvalidMappingPreview);
     }
 
     public static void HideInvalidMappingPreviewError()
     {
-        HideCustomPopup(1152);
+        HideCustomPopup(PopupConstants.kErrorInvalidMappingPreview);
     }
 
     public static void ShowInvalidGeographyError()
@@ -177,13 +177,13 @@ public class PopupsPanelController : MonoBehaviour
             popupContent: ImagesManager.instance.GetIcon("icon_exclamation_mark"),
             title: title,
             description: titleDesc,
-            popupId: 1150
+            popupId: PopupConstants.kErrorInvalidGeography
         ), true);
     }
 
     public static void HideInvalidGeometryError()
     {
-        HideCustomPopup(1150);
+        HideCustomPopup(PopupConstants.kErrorInvalidGeography);
     }
 
     public static void ShowNoDevicesWarning()
@@ -194,13 +194,13 @@ public class PopupsPanelController : MonoBehaviour
             popupContent: null,
             title: title,
             description: titleDesc,
-            popupId: 1148
+            popupId: PopupConstants.kErrorNoDevices
         ), true);
     }
 
     public static void HideNoDevicesWarning()
     {
-        HideCustomPopup(1148);
+        HideCustomPopup(PopupConstants.kErrorNoDevices);
     }
 
     public static void ShowMultipleDevicesWarning()
@@ -211,13 +211,13 @@ public class PopupsPanelController : MonoBehaviour
             popupContent: null,
             title: title,
             description: titleDesc,
-            popupId: 1149
+            popupId: PopupConstants.kErrorMultipleDevices
         ), true);
     }
 
     public static void HideMultipleDevicesWarning()
     {
-        HideCustomPopup(1149);
+        HideCustomPopup(PopupConstants.kErrorMultipleDevices);
     }
     public static void ShowReconnectDeviceWarning()
     {
@@ -228,17 +228,17 @@ public class PopupsPanelController : MonoBehaviour
             popupContent: null,
             title: title,
             description: titleDesc,
-            popupId: 1147
+            popupId: PopupConstants.kErrorReconnectDevice
         ), true);
     }
     public static void HideReconnectWarning()
     {
-        HideCustomPopup(1147);
+        HideCustomPopup(PopupConstants.kErrorReconnectDevice);
     }
 
     public static void HideFirmwareUpdateWarning()
     {
-        HideCustomPopup(1153);
+        HideCustomPopup(PopupConstants.kOldFirmwareWarning);
     }
 
     public static void ShowConnectControllerError(FeatureButtonType button)
@@ -318,7 +318,7 @@ public class PopupsPanelController : MonoBehaviour
 
         };
 
-        ShowCustomPopup(new TwoOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: 1153,
+        ShowCustomPopup(new TwoOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: PopupConstants.kOldFirmwareWarning,
         buttonLeftTitle: buttonLeft, buttonRightTitle: buttonRight, darkMode: false, buttonCallback: callback), true);
     }
 
@@ -344,11 +344,11 @@ public class PopupsPanelController : MonoBehaviour
         string buttonLeft = "Close";
         Utils.DelegateUtils.CallbackBlock<PopupButtonType, int> callback = delegate (PopupButtonType button, int popupID)
         {
-            HideCustomPopup(1155);
+            HideCustomPopup(PopupConstants.kOldFirmwareWarningOneButton);
 
         };
 
-        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: 1155,
+        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: PopupConstants.kOldFirmwareWarningOneButton,
        buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback),true);
     }
 
@@ -356,7 +356,7 @@ public class PopupsPanelController : MonoBehaviour
     {
         string titleDescr = LocalizationManager.GetLocalizedValue("IDS_REPLUG_DEVICE");
 
-        ShowCustomPopup(new BasePopupModel(popupContent: null, title: " ", description: titleDescr, popupId: 1156)
+        ShowCustomPopup(new BasePopupModel(popupContent: null, title: " ", description: titleDescr, popupId: PopupConstants.kReconnectController)
         , true);
     }
 
@@ -365,7 +365,7 @@ public class PopupsPanelController : MonoBehaviour
         string title = LocalizationManager.GetLocalizedValue("firmware update");
         string titleDescr = LocalizationManager.GetLocalizedValue("IDS_UPDATE_IN_PROGRESS");
 
-        ShowCustomPopup(new BasePopupModel(popupContent: null, title: title, description: titleDescr, popupId: 1157)
+        ShowCustomPopup(new BasePopupModel(popupContent: null, title: title, description: titleDescr, popupId: PopupConstants.kUpdatingFirmware)
         , true);
     }
 
@@ -388,7 +388,7 @@ public class PopupsPanelController : MonoBehaviour
 
         };
 
-        ShowCustomPopup(new TwoOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: 1153,
+        ShowCustomPopup(new TwoOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: PopupConstants.kOldFirmwareWarning,
         buttonLeftTitle: buttonLeft, buttonRightTitle: buttonRight, darkMode: false, buttonCallback: callback), true);
     }
 
@@ -400,11 +400,11 @@ public class PopupsPanelController : MonoBehaviour
         string buttonLeft = "Close";
         Utils.DelegateUtils.CallbackBlock<PopupButtonType, int> callback = delegate (PopupButtonType button, int popupID)
         {
-            HideCustomPopup(1158);
+            HideCustomPopup(PopupConstants.kUnableToCheckForUpdates);
 
         };
 
-        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: 1158,
+        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: PopupConstants.kUnableToCheckForUpdates,
        buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
     }
 
@@ -414,11 +414,11 @@ public class PopupsPanelController : MonoBehaviour
         string buttonLeft = LocalizationManager.GetLocalizedValue("Close", false);
         Utils.DelegateUtils.CallbackBlock<PopupButtonType, int> callback = delegate (PopupButtonType button, int popupID)
         {
-            HideCustomPopup(1159);
+            HideCustomPopup(PopupConstants.kSuccessfulFirmwareUpdate);
 
         };
 
-        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: 1159,
+        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: PopupConstants.kSuccessfulFirmwareUpdate,
        buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
     }
 
@@ -428,11 +428,11 @@ public class PopupsPanelController : MonoBehaviour
         string buttonLeft = "Close";
         Utils.DelegateUtils.CallbackBlock<PopupButtonType, int> callback = delegate (PopupButtonType button, int popupID)
         {
-            HideCustomPopup(1160);
+            HideCustomPopup(PopupConstants.kFailedFirmwareUpdate);
 
         };
 
-        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: 1160,
+        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: PopupConstants.kFailedFirmwareUpdate,
        buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
     }
 
@@ -442,10 +442,10 @@ public class PopupsPanelController : MonoBehaviour
         string buttonLeft = LocalizationManager.GetLocalizedValue("Close", false);
         Utils.DelegateUtils.CallbackBlock<PopupButtonType, int> callback = (PopupButtonType button, int popupID) =>
         {
-            HideCustomPopup(1161);
+            HideCustomPopup(PopupConstants.kNoInternetConnection);
         };
 
-        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: 1161,
+        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: PopupConstants.kNoInternetConnection,
        buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
     }
 
@@ -457,10 +457,10 @@ public class PopupsPanelController : MonoBehaviour
         string buttonLeft = LocalizationManager.GetLocalizedValue("Close", false);
         Utils.DelegateUtils.CallbackBlock<PopupButtonType, int> callback = (PopupButtonType button, int popupID) =>
         {
-            HideCustomPopup(1162);
+            HideCustomPopup(PopupConstants.kInstallingDriverMessage);
         };
 
-        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: 1162,
+        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: PopupConstants.kInstallingDriverMessage,
        buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
     }
 
@@ -522,7 +522,7 @@ public class PopupsPanelController : MonoBehaviour
             popupContent: null,
             title: title,
             description: titleDesc,
-            popupId: 1145
+            popupId: PopupConstants.kErrorDriverInitFailed
         ), true);
     }
 
