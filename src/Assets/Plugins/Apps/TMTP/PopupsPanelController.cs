@@ -115,8 +115,8 @@ public class PopupsPanelController : MonoBehaviour
         string title = LocalizationManager.GetLocalizedValue("all settings have been saved on");
         title = string.Format("{0} {1}", title, profileName.ToUpper());
         string confirmButtonTitle = LocalizationManager.GetLocalizedValue("Close");
-        bool darkMode = false;
-        OneOptionPopupModel popupModel = new OneOptionPopupModel(popupContent: null, title: title, description: null, popupId: popupId, buttonTitle: confirmButtonTitle, darkMode: darkMode, buttonCallback: callback);
+        bool autoHide = false;
+        OneOptionPopupModel popupModel = new OneOptionPopupModel(popupContent: null, title: title, description: null, popupId: popupId, buttonTitle: confirmButtonTitle, autoHide: autoHide, buttonCallback: callback);
         PopupsPanelController.instance.ShowCustomPopup(popupModel);
     }
 
@@ -133,9 +133,9 @@ public class PopupsPanelController : MonoBehaviour
         string closeButtonTitle = LocalizationManager.GetLocalizedValue("No");
         string goButtonTitle = LocalizationManager.GetLocalizedValue("Yes");
         Sprite icon = ImagesManager.instance.GetIcon("icon_exclamation_mark");
-        bool darkMode = false;
+        bool autoHide = false;
 
-        ShowCustomPopup(new TwoOptionPopupModel(icon, title, description, popupId, closeButtonTitle, goButtonTitle, darkMode, callback), locksInteraction);
+        ShowCustomPopup(new TwoOptionPopupModel(icon, title, description, popupId, closeButtonTitle, goButtonTitle, autoHide, callback), locksInteraction);
     }
 
     public static void HideResetPopup(int popupId = PopupConstants.kResetSettings)
@@ -147,9 +147,9 @@ public class PopupsPanelController : MonoBehaviour
     {
         Sprite icon = ImagesManager.instance.GetIcon("icon_exclamation_mark");
         string buttonTitle = LocalizationManager.GetLocalizedValue("Close");
-        bool darkMode = false;
+        bool autoHide = false;
 
-        ShowCustomPopup(new OneOptionPopupModel(icon, title, description, popupId, buttonTitle, darkMode, callback), locksInteraction);
+        ShowCustomPopup(new OneOptionPopupModel(icon, title, description, popupId, buttonTitle, autoHide, callback), locksInteraction);
     }
 
     public static void HideErrorPopup(int popupId = 1102)
@@ -319,7 +319,7 @@ public class PopupsPanelController : MonoBehaviour
         };
 
         ShowCustomPopup(new TwoOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: PopupConstants.kOldFirmwareWarning,
-        buttonLeftTitle: buttonLeft, buttonRightTitle: buttonRight, darkMode: false, buttonCallback: callback), true);
+        buttonLeftTitle: buttonLeft, buttonRightTitle: buttonRight, autoHide: false, buttonCallback: callback), true);
     }
 
     public static void FirstTimeOpenInfoFirmware()
@@ -334,7 +334,7 @@ public class PopupsPanelController : MonoBehaviour
         };
 
         ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: 1153,
-       buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
+       buttonTitle: buttonLeft, autoHide: false, buttonCallback: callback), true);
     }
 
     public static void OutdatedFirmwareWarningOneButton()
@@ -349,7 +349,7 @@ public class PopupsPanelController : MonoBehaviour
         };
 
         ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: PopupConstants.kOldFirmwareWarningOneButton,
-       buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback),true);
+       buttonTitle: buttonLeft, autoHide: false, buttonCallback: callback),true);
     }
 
     public static void ReconnectController()
@@ -389,7 +389,7 @@ public class PopupsPanelController : MonoBehaviour
         };
 
         ShowCustomPopup(new TwoOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: PopupConstants.kOldFirmwareWarning,
-        buttonLeftTitle: buttonLeft, buttonRightTitle: buttonRight, darkMode: false, buttonCallback: callback), true);
+        buttonLeftTitle: buttonLeft, buttonRightTitle: buttonRight, autoHide: false, buttonCallback: callback), true);
     }
 
 
@@ -405,7 +405,7 @@ public class PopupsPanelController : MonoBehaviour
         };
 
         ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: PopupConstants.kUnableToCheckForUpdates,
-       buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
+       buttonTitle: buttonLeft, autoHide: false, buttonCallback: callback), true);
     }
 
     public static void FirmwareUpdateSuccessful()
@@ -419,7 +419,7 @@ public class PopupsPanelController : MonoBehaviour
         };
 
         ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: PopupConstants.kSuccessfulFirmwareUpdate,
-       buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
+       buttonTitle: buttonLeft, autoHide: false, buttonCallback: callback), true);
     }
 
     public static void FailedFirmwareUpdate(string errorCode)
@@ -433,7 +433,7 @@ public class PopupsPanelController : MonoBehaviour
         };
 
         ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: PopupConstants.kFailedFirmwareUpdate,
-       buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
+       buttonTitle: buttonLeft, autoHide: false, buttonCallback: callback), true);
     }
 
     public static void NoInternetConnection()
@@ -446,7 +446,7 @@ public class PopupsPanelController : MonoBehaviour
         };
 
         ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: PopupConstants.kNoInternetConnection,
-       buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
+       buttonTitle: buttonLeft, autoHide: false, buttonCallback: callback), true);
     }
 
 
@@ -461,7 +461,7 @@ public class PopupsPanelController : MonoBehaviour
         };
 
         ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: PopupConstants.kInstallingDriverMessage,
-       buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
+       buttonTitle: buttonLeft, autoHide: false, buttonCallback: callback), true);
     }
 
     public static void openLink()

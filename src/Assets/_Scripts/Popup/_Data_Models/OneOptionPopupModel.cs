@@ -12,12 +12,12 @@ public class OneOptionPopupModel : BasePopupModel
                                 string description, 
                                 int popupId, 
                                 string buttonTitle, 
-                                bool darkMode, 
+                                bool autoHide, 
                                 DelegateUtils.CallbackBlock<PopupButtonType, int> buttonCallback):
                                 base(popupContent, title, description, popupId)
     {
         OptionText = buttonTitle;
         Callback = buttonCallback;
-        AutoHide = darkMode;
+        AutoHide = autoHide;
     }
 }

@@ -14,13 +14,13 @@ public class TwoOptionPopupModel : BasePopupModel
                                 int popupId, 
                                 string buttonLeftTitle, 
                                 string buttonRightTitle, 
-                                bool darkMode, 
+                                bool autoHide, 
                                 DelegateUtils.CallbackBlock<PopupButtonType, int> buttonCallback):
                                 base(popupContent, title, description, popupId)
     {
         LeftOptionText = buttonLeftTitle;
         RightOptionText = buttonRightTitle;
         Callback = buttonCallback;
-        AutoHide = darkMode;
+        AutoHide = autoHide;
     }
 }
