@@ -15,5 +15,5 @@ public class BasePopupModel
         PopupID = popupId;
     }
 
-    public BasePopupModel(string titleText, string descriptionText, GarbenixEGMapper.TMUtils.DISPLAY_POPUP_TEXT buttonIcon) : this(null, titleText, descriptionText, (int)buttonIcon) { }
+    public BasePopupModel(string titleText, string descriptionText, GarbenixEGMapper.TMUtils.DISPLAY_POPUP_TEXT popupId) : this(null, titleText, descriptionText, (int)popupId) { }
 }

@@ -16,7 +16,7 @@ public class NoDriverPanController : MonoBehaviour
         string title = LocalizationManager.GetLocalizedValue("Driver not found", true);
         string description = LocalizationManager.GetLocalizedValue("Please install/reinstall the driver", true);
 
-        BasePopupModel model = new BasePopupModel(titleText: title, descriptionText: description, buttonIcon: DISPLAY_POPUP_TEXT.POPUP_INSTALL_DRIVER); ;
+        BasePopupModel model = new BasePopupModel(titleText: title, descriptionText: description, popupId: DISPLAY_POPUP_TEXT.POPUP_INSTALL_DRIVER); ;
 
         popupHandler.Setup(model);
     }

@@ -11,6 +11,6 @@ public class PersistentPanPopupUtils
     {
         string title = LocalizationManager.GetLocalizedValue("DRIVER INCOMPATIBLE", false);
         string desc = LocalizationManager.GetLocalizedValue("PLEASE UPDATE THE DRIVER TO THE CORRECT VERSION.", false);
-        PopupsPanelController.ShowCustomPopup(new BasePopupModel(titleText: title, descriptionText: desc, buttonIcon: GarbenixEGMapper.TMUtils.DISPLAY_POPUP_TEXT.POPUP_CONTINUE_NO_KEYBOARD));
+        PopupsPanelController.ShowCustomPopup(new BasePopupModel(titleText: title, descriptionText: desc, popupId: GarbenixEGMapper.TMUtils.DISPLAY_POPUP_TEXT.POPUP_CONTINUE_NO_KEYBOARD));
     }
 }
