@@ -53,8 +53,7 @@ public class MappingPairHandler : MonoBehaviour
             return 0;
         }
 
-        float widthProportion = buttonRTransf.sizeDelta.x / parentRTransf.sizeDelta.x;
-        return widthProportion;
+        return buttonRTransf.sizeDelta.x / parentRTransf.sizeDelta.x;
     }
 
     public void ApplyClipping(SpecificPosition position)

@@ -24,7 +24,7 @@ public class ImageIntensityVisualizer : MonoBehaviour
         var imgsCount = images.Length;
         for (int i = 0; i < imgsCount; i++)
         {
-            var isActive = (float) i / (float) imgsCount < intensity;
+            var isActive = (float) i / imgsCount < intensity;
             images[i].gameObject.SetActive(true);
             images[i].color = isActive ? activeColor : inactiveColor;
         }

@@ -147,7 +147,7 @@ public class GraphControlsHandler : MonoBehaviour, ISteppersHandler
         }
         else if(id == kMediumMovesID)
         {
-            difference = Mathf.RoundToInt(mediumMovesPercentage - value);
+            difference = mediumMovesPercentage - value;
             mediumMovesPercentage = value;
             largeMovesPercentage += difference;
 
