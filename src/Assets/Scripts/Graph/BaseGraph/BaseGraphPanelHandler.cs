@@ -266,13 +266,13 @@ public class BaseGraphPanelHandler : MonoBehaviour, IGraphPoint
             return;
         }
 
-        Vector3 linePos = pointB - pointA;
-        float length = 1 / graphRTransf.lossyScale.x;
-        imageRectTransform.sizeDelta = new Vector2(linePos.magnitude * length, graphModel.LineWidth);
+        Vector3 lineVector = pointB - pointA;
+        float inverseScale = 1 / graphRTransf.lossyScale.x;
+        imageRectTransform.sizeDelta = new Vector2(lineVector.magnitude * inverseScale, graphModel.LineWidth);
         imageRectTransform.pivot = new Vector2(0f, .5f);
         imageRectTransform.position = pointA;
 
-        float angle = Mathf.Atan2(linePos.y, linePos.x) * Mathf.Rad2Deg;
+        float angle = Mathf.Atan2(lineVector.y, lineVector.x) * Mathf.Rad2Deg;
         imageRectTransform.rotation = Quaternion.Euler(0, 0, angle);
     }
 
