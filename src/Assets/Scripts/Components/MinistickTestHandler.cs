@@ -119,7 +119,7 @@ public class MinistickTestHandler : MonoBehaviour
     {
         return ministickDS4Mode;
     }
-    #region Destiny mode
+    #region Free Style
     /// <summary>
     /// Updates the position of the diplayed point on the test rect
     /// </summary>

@@ -47,9 +47,9 @@ public class ImageFitterHandler : MonoBehaviour
         }
 
         var rTransform = GetComponent<RectTransform>();
-        var currentWidth = rTransform.sizeDelta;
+        var currentSize = rTransform.sizeDelta;
         var texture = imageComp.mainTexture;
-        rTransform.sizeDelta = ViewUtils.ComputeResizing(currentWidth,
+        rTransform.sizeDelta = ViewUtils.ComputeResizing(currentSize,
                                                          new Vector2(texture.width, texture.height), fillMode);
     }
 
