@@ -38,7 +38,7 @@ public class PopupsPanelController : MonoBehaviour
         PopupsPanelController.instance.ShowCustomPopup(popupModel);
     }
 
-    public static void HideCustomPopup(int popupId = 1001)
+    public static void HideCustomPopup(int popupId = PopupConstants.kCustomGeneric)
     {
         CustomPopupHandler popup = PopupsPanelController.instance.GetPopupWithID(popupId);
 
@@ -109,23 +109,23 @@ public class PopupsPanelController : MonoBehaviour
     }
 
 
-    public static void ShowSavePopup(CallbackBlock<PopupButtonType, int> callback, string profileName, bool locksInteraction, int popupId = 1202)
+    public static void ShowSavePopup(CallbackBlock<PopupButtonType, int> callback, string profileName, bool locksInteraction, int popupId = PopupConstants.kSaveSettings)
     {
         PopupsPanelController.instance.blockInteractionGO.SetActive(locksInteraction);
         string title = LocalizationManager.GetLocalizedValue("all settings have been saved on");
         title = string.Format("{0} {1}", title, profileName.ToUpper());
         string confirmButtonTitle = LocalizationManager.GetLocalizedValue("Close");
-        bool darkMode = false;
-        OneOptionPopupModel popupModel = new OneOptionPopupModel(popupContent: null, title: title, description: null, popupId: popupId, buttonTitle: confirmButtonTitle, darkMode: darkMode, buttonCallback: callback);
+        bool autoHide = false;
+        OneOptionPopupModel popupModel = new OneOptionPopupModel(popupContent: null, title: title, description: null, popupId: popupId, buttonTitle: confirmButtonTitle, autoHide: autoHide, buttonCallback: callback);
         PopupsPanelController.instance.ShowCustomPopup(popupModel);
     }
 
-    public static void HideSavePopup(int popupId = 1202)
+    public static void HideSavePopup(int popupId = PopupConstants.kSaveSettings)
     {
         HideCustomPopup(popupId);
     }
 
-    public static void ShowResetPopup(CanvasMainPanelsEnum screen, CallbackBlock<PopupButtonType, int> callback, bool locksInteraction = true, int popupId = 1302)
+    public static void ShowResetPopup(CanvasMainPanelsEnum screen, CallbackBlock<PopupButtonType, int> callback, bool locksInteraction = true, int popupId = PopupConstants.kResetSettings)
     {
         PopupsPanelController.instance.blockInteractionGO.SetActive(locksInteraction);
         string title = GetResetPopuptTitle(screen);
@@ -133,12 +133,12 @@ public class PopupsPanelController : MonoBehaviour
         string closeButtonTitle = LocalizationManager.GetLocalizedValue("No");
         string goButtonTitle = LocalizationManager.GetLocalizedValue("Yes");
         Sprite icon = ImagesManager.instance.GetIcon("icon_exclamation_mark");
-        bool darkMode = false;
+        bool autoHide = false;
 
-        ShowCustomPopup(new TwoOptionPopupModel(icon, title, description, popupId, closeButtonTitle, goButtonTitle, darkMode, callback), locksInteraction);
+        ShowCustomPopup(new TwoOptionPopupModel(icon, title, description, popupId, closeButtonTitle, goButtonTitle, autoHide, callback), locksInteraction);
     }
 
-    public static void HideResetPopup(int popupId = 1302)
+    public static void HideResetPopup(int popupId = PopupConstants.kResetSettings)
     {
         HideCustomPopup(popupId);
     }
@@ -147,9 +147,9 @@ public class PopupsPanelController : MonoBehaviour
     {
         Sprite icon = ImagesManager.instance.GetIcon("icon_exclamation_mark");
         string buttonTitle = LocalizationManager.GetLocalizedValue("Close");
-        bool darkMode = false;
+        bool autoHide = false;
 
-        ShowCustomPopup(new OneOptionPopupModel(icon, title, description, popupId, buttonTitle, darkMode, callback), locksInteraction);
+        ShowCustomPopup(new OneOptionPopupModel(icon, title, description, popupId, buttonTitle, autoHide, callback), locksInteraction);
     }
 
     public static void HideErrorPopup(int popupId = 1102)
@@ -161,12 +161,12 @@ public class PopupsPanelController : MonoBehaviour
     {
         string title = LocalizationManager.GetLocalizedValue("Invalid configuration");
         string titleDesc = LocalizationManager.GetLocalizedValue("A button (except M1 to M6) can’t be assigned more than once, please fix duplicated assignations (highlighted in red) and try again.");
-        ShowErrorPopup(callback, title, titleDesc, true, 1152);
+        ShowErrorPopup(callback, title, titleDesc, true, PopupConstants.kErrorInvalidMappingPreview);
     }
 
     public static void HideInvalidMappingPreviewError()
     {
-        HideCustomPopup(1152);
+        HideCustomPopup(PopupConstants.kErrorInvalidMappingPreview);
     }
 
     public static void ShowInvalidGeographyError()
@@ -177,13 +177,13 @@ public class PopupsPanelController : MonoBehaviour
             popupContent: ImagesManager.instance.GetIcon("icon_exclamation_mark"),
             title: title,
             description: titleDesc,
-            popupId: 1150
+            popupId: PopupConstants.kErrorInvalidGeography
         ), true);
     }
 
     public static void HideInvalidGeometryError()
     {
-        HideCustomPopup(1150);
+        HideCustomPopup(PopupConstants.kErrorInvalidGeography);
     }
 
     public static void ShowNoDevicesWarning()
@@ -194,13 +194,13 @@ public class PopupsPanelController : MonoBehaviour
             popupContent: null,
             title: title,
             description: titleDesc,
-            popupId: 1148
+            popupId: PopupConstants.kErrorNoDevices
         ), true);
     }
 
     public static void HideNoDevicesWarning()
     {
-        HideCustomPopup(1148);
+        HideCustomPopup(PopupConstants.kErrorNoDevices);
     }
 
     public static void ShowMultipleDevicesWarning()
@@ -211,13 +211,13 @@ public class PopupsPanelController : MonoBehaviour
             popupContent: null,
             title: title,
             description: titleDesc,
-            popupId: 1149
+            popupId: PopupConstants.kErrorMultipleDevices
         ), true);
     }
 
     public static void HideMultipleDevicesWarning()
     {
-        HideCustomPopup(1149);
+        HideCustomPopup(PopupConstants.kErrorMultipleDevices);
     }
     public static void ShowReconnectDeviceWarning()
     {
@@ -228,17 +228,17 @@ public class PopupsPanelController : MonoBehaviour
             popupContent: null,
             title: title,
             description: titleDesc,
-            popupId: 1147
+            popupId: PopupConstants.kErrorReconnectDevice
         ), true);
     }
     public static void HideReconnectWarning()
     {
-        HideCustomPopup(1147);
+        HideCustomPopup(PopupConstants.kErrorReconnectDevice);
     }
 
     public static void HideFirmwareUpdateWarning()
     {
-        HideCustomPopup(1153);
+        HideCustomPopup(PopupConstants.kOldFirmwareWarning);
     }
 
     public static void ShowConnectControllerError(FeatureButtonType button)
@@ -318,8 +318,8 @@ public class PopupsPanelController : MonoBehaviour
 
         };
 
-        ShowCustomPopup(new TwoOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: 1153,
-        buttonLeftTitle: buttonLeft, buttonRightTitle: buttonRight, darkMode: false, buttonCallback: callback), true);
+        ShowCustomPopup(new TwoOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: PopupConstants.kOldFirmwareWarning,
+        buttonLeftTitle: buttonLeft, buttonRightTitle: buttonRight, autoHide: false, buttonCallback: callback), true);
     }
 
     public static void FirstTimeOpenInfoFirmware()
@@ -334,7 +334,7 @@ public class PopupsPanelController : MonoBehaviour
         };
 
         ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: 1153,
-       buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
+       buttonTitle: buttonLeft, autoHide: false, buttonCallback: callback), true);
     }
 
     public static void OutdatedFirmwareWarningOneButton()
@@ -344,19 +344,19 @@ public class PopupsPanelController : MonoBehaviour
         string buttonLeft = "Close";
         Utils.DelegateUtils.CallbackBlock<PopupButtonType, int> callback = delegate (PopupButtonType button, int popupID)
         {
-            HideCustomPopup(1155);
+            HideCustomPopup(PopupConstants.kOldFirmwareWarningOneButton);
 
         };
 
-        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: 1155,
-       buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback),true);
+        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: PopupConstants.kOldFirmwareWarningOneButton,
+       buttonTitle: buttonLeft, autoHide: false, buttonCallback: callback),true);
     }
 
     public static void ReconnectController()
     {
         string titleDescr = LocalizationManager.GetLocalizedValue("IDS_REPLUG_DEVICE");
 
-        ShowCustomPopup(new BasePopupModel(popupContent: null, title: " ", description: titleDescr, popupId: 1156)
+        ShowCustomPopup(new BasePopupModel(popupContent: null, title: " ", description: titleDescr, popupId: PopupConstants.kReconnectController)
         , true);
     }
 
@@ -365,7 +365,7 @@ public class PopupsPanelController : MonoBehaviour
         string title = LocalizationManager.GetLocalizedValue("firmware update");
         string titleDescr = LocalizationManager.GetLocalizedValue("IDS_UPDATE_IN_PROGRESS");
 
-        ShowCustomPopup(new BasePopupModel(popupContent: null, title: title, description: titleDescr, popupId: 1157)
+        ShowCustomPopup(new BasePopupModel(popupContent: null, title: title, description: titleDescr, popupId: PopupConstants.kUpdatingFirmware)
         , true);
     }
 
@@ -388,8 +388,8 @@ public class PopupsPanelController : MonoBehaviour
 
         };
 
-        ShowCustomPopup(new TwoOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: 1153,
-        buttonLeftTitle: buttonLeft, buttonRightTitle: buttonRight, darkMode: false, buttonCallback: callback), true);
+        ShowCustomPopup(new TwoOptionPopupModel(popupContent: null, title: title, description: titleDescr, popupId: PopupConstants.kOldFirmwareWarning,
+        buttonLeftTitle: buttonLeft, buttonRightTitle: buttonRight, autoHide: false, buttonCallback: callback), true);
     }
 
 
@@ -400,12 +400,12 @@ public class PopupsPanelController : MonoBehaviour
         string buttonLeft = "Close";
         Utils.DelegateUtils.CallbackBlock<PopupButtonType, int> callback = delegate (PopupButtonType button, int popupID)
         {
-            HideCustomPopup(1158);
+            HideCustomPopup(PopupConstants.kUnableToCheckForUpdates);
 
         };
 
-        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: 1158,
-       buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
+        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: PopupConstants.kUnableToCheckForUpdates,
+       buttonTitle: buttonLeft, autoHide: false, buttonCallback: callback), true);
     }
 
     public static void FirmwareUpdateSuccessful()
@@ -414,12 +414,12 @@ public class PopupsPanelController : MonoBehaviour
         string buttonLeft = LocalizationManager.GetLocalizedValue("Close", false);
         Utils.DelegateUtils.CallbackBlock<PopupButtonType, int> callback = delegate (PopupButtonType button, int popupID)
         {
-            HideCustomPopup(1159);
+            HideCustomPopup(PopupConstants.kSuccessfulFirmwareUpdate);
 
         };
 
-        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: 1159,
-       buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
+        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: PopupConstants.kSuccessfulFirmwareUpdate,
+       buttonTitle: buttonLeft, autoHide: false, buttonCallback: callback), true);
     }
 
     public static void FailedFirmwareUpdate(string errorCode)
@@ -428,12 +428,12 @@ public class PopupsPanelController : MonoBehaviour
         string buttonLeft = "Close";
         Utils.DelegateUtils.CallbackBlock<PopupButtonType, int> callback = delegate (PopupButtonType button, int popupID)
         {
-            HideCustomPopup(1160);
+            HideCustomPopup(PopupConstants.kFailedFirmwareUpdate);
 
         };
 
-        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: 1160,
-       buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
+        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: PopupConstants.kFailedFirmwareUpdate,
+       buttonTitle: buttonLeft, autoHide: false, buttonCallback: callback), true);
     }
 
     public static void NoInternetConnection()
@@ -442,11 +442,11 @@ public class PopupsPanelController : MonoBehaviour
         string buttonLeft = LocalizationManager.GetLocalizedValue("Close", false);
         Utils.DelegateUtils.CallbackBlock<PopupButtonType, int> callback = (PopupButtonType button, int popupID) =>
         {
-            HideCustomPopup(1161);
+            HideCustomPopup(PopupConstants.kNoInternetConnection);
         };
 
-        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: 1161,
-       buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
+        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: PopupConstants.kNoInternetConnection,
+       buttonTitle: buttonLeft, autoHide: false, buttonCallback: callback), true);
     }
 
 
@@ -457,11 +457,11 @@ public class PopupsPanelController : MonoBehaviour
         string buttonLeft = LocalizationManager.GetLocalizedValue("Close", false);
         Utils.DelegateUtils.CallbackBlock<PopupButtonType, int> callback = (PopupButtonType button, int popupID) =>
         {
-            HideCustomPopup(1162);
+            HideCustomPopup(PopupConstants.kInstallingDriverMessage);
         };
 
-        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: 1162,
-       buttonTitle: buttonLeft, darkMode: false, buttonCallback: callback), true);
+        ShowCustomPopup(new OneOptionPopupModel(popupContent: null, title: "", description: title, popupId: PopupConstants.kInstallingDriverMessage,
+       buttonTitle: buttonLeft, autoHide: false, buttonCallback: callback), true);
     }
 
     public static void openLink()
@@ -522,7 +522,7 @@ public class PopupsPanelController : MonoBehaviour
             popupContent: null,
             title: title,
             description: titleDesc,
-            popupId: 1145
+            popupId: PopupConstants.kErrorDriverInitFailed
         ), true);
     }
 
